@@ -1,0 +1,13 @@
+namespace edicenter
+{
+    public partial class page_login_pc
+    {
+        protected global::System.Web.UI.WebControls.TextBox txtUser;
+
+        protected global::System.Web.UI.WebControls.TextBox txtPass;
+
+        protected global::System.Web.UI.WebControls.DropDownList ddlPlant;
+
+        protected global::System.Web.UI.WebControls.Button btnSubmit;
+    }
+}

@@ -1,0 +1,26 @@
+namespace edicenter
+{
+    public partial class plan_pc_label_seq
+    {
+        protected global::System.Web.UI.WebControls.Label lblCompany;
+        protected global::System.Web.UI.WebControls.Label Label6;
+        protected global::System.Web.UI.WebControls.Label lblMGName;
+        protected global::System.Web.UI.WebControls.Label Label22;
+        protected global::System.Web.UI.WebControls.Label lblPlant;
+        protected global::System.Web.UI.WebControls.Label lblVenderID;
+        protected global::System.Web.UI.WebControls.Label lblVender;
+        protected global::System.Web.UI.WebControls.Label Label23;
+        protected global::System.Web.UI.WebControls.Label lblSANo;
+        protected global::System.Web.UI.WebControls.Label lblEvent;
+        protected global::System.Web.UI.WebControls.Label lblRound;
+        protected global::System.Web.UI.WebControls.Label lblDate;
+        protected global::System.Web.UI.WebControls.Label lblTime;
+        protected global::System.Web.UI.WebControls.Label lblResultSearch;
+        protected global::System.Web.UI.WebControls.Button btnDLAll;
+        protected global::System.Web.UI.WebControls.Button btnDLSH;
+        protected global::System.Web.UI.WebControls.Button btnDLLB;
+        protected global::System.Web.UI.WebControls.Button btnDLCommon;
+        protected global::System.Web.UI.WebControls.Button btnPreview;
+        protected global::System.Web.UI.WebControls.Repeater myRepeater;
+    }
+}

@@ -1,0 +1,16 @@
+namespace edicenter
+{
+    public partial class plan_revise_vender
+    {
+        protected global::System.Web.UI.WebControls.Label lblCompany;
+        protected global::System.Web.UI.WebControls.Label lblVenderID;
+        protected global::System.Web.UI.WebControls.Label lblVender;
+        protected global::System.Web.UI.WebControls.Label Label23;
+        protected global::System.Web.UI.WebControls.Label lblSANo;
+        protected global::System.Web.UI.WebControls.Label Label13;
+        protected global::System.Web.UI.WebControls.Label lblItem;
+        protected global::System.Web.UI.WebControls.Label lblEvent;
+        protected global::System.Web.UI.WebControls.Label lblResultSearch;
+        protected global::System.Web.UI.WebControls.Repeater myRepeater;
+    }
+}
