@@ -93,13 +93,13 @@ namespace edicenter
 
         public String str_con()
         {
-            string strCon = "Server=db.example;UID=sa;PASSWORD=<db-password>;Database=GARRETRA_EDI_Center;Max Pool Size=400;Connect Timeout=600;";
+            string strCon = System.Configuration.ConfigurationManager.ConnectionStrings["EDICenter"].ConnectionString;
             return strCon;
         }
 
         public String str_con_dbvender()
         {
-            string strCon = "Server=db.example;UID=sa;PASSWORD=<db-password>;Database=GARRETRA_VenderProfile;Max Pool Size=400;Connect Timeout=600;";
+            string strCon = System.Configuration.ConfigurationManager.ConnectionStrings["VenderProfile"].ConnectionString;
             return strCon;
         }
 

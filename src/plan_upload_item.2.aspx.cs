@@ -147,7 +147,7 @@ namespace edicenter
                 conn.Close();
                 
                  // connect to sql server 
-                 strQryC = "Server=sqlserver.example;UID=<user>;PASSWORD=<password>;Database=GARRETRA_VenderProfile;Max Pool Size=400;Connect Timeout=600;";
+                 strQryC = System.Configuration.ConfigurationManager.ConnectionStrings["VenderProfile"].ConnectionString;
                  var connection = new SqlConnection(strQryC);
                 connection.Open();
 
@@ -486,13 +486,13 @@ namespace edicenter
                     oCmd.Parameters.AddWithValue("?", venderTel);
                     oCmd.ExecuteNonQuery();
                     oCmd = new OleDbCommand("UPDATE [Plan$B4:B4] SET F1 = ?", oConn);
-                    oCmd.Parameters.AddWithValue("?", obj_new.PelrodexNamePlant(lblPlant.Text.Trim()));
+                    oCmd.Parameters.AddWithValue("?", obj_new.SummitNamePlant(lblPlant.Text.Trim()));
                     oCmd.ExecuteNonQuery();
                     oCmd = new OleDbCommand("UPDATE [Plan$B2:B2] SET F1 = ?", oConn);
-                    oCmd.Parameters.AddWithValue("?", obj_new.PelrodexNamePlantShort(lblPlant.Text.Trim()));
+                    oCmd.Parameters.AddWithValue("?", obj_new.SummitNamePlantShort(lblPlant.Text.Trim()));
                     oCmd.ExecuteNonQuery();
                     oCmd = new OleDbCommand("UPDATE [Plan$B3:B3] SET F1 = ?", oConn);
-                    oCmd.Parameters.AddWithValue("?", obj_new.PelrodexNamePlantCen(lblPlant.Text.Trim()));
+                    oCmd.Parameters.AddWithValue("?", obj_new.SummitNamePlantCen(lblPlant.Text.Trim()));
                     oCmd.ExecuteNonQuery();
                     // loopCt, the number of matching send-mail log rows, goes into AO7.
                     oCmd = new OleDbCommand("UPDATE [Plan$AO7:AO7] SET F1 = '" + loopCt + "'", oConn);

@@ -109,7 +109,7 @@ namespace edicenter
                 {
                     strCount = "0";
                 }
-                string connstrm = "Server=dbserver.example;UID=<user>;PASSWORD=<password>;Database=GARRETRA_VenderProfile;Max Pool Size=400;Connect Timeout=600;";
+                string connstrm = System.Configuration.ConfigurationManager.ConnectionStrings["VenderProfile"].ConnectionString;
                 System.Data.SqlClient.SqlConnection objConnMail = new System.Data.SqlClient.SqlConnection(connstrm);
                 objConnMail.Open();
                 string strvcTel1 = "";

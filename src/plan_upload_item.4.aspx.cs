@@ -154,7 +154,7 @@ namespace edicenter
                 }
 
 
-                string str_conn_s = "Server=vendordb.example;UID=sa;PASSWORD=<password>;Database=VenderProfile;Max Pool Size=400;Connect Timeout=600;";
+                string str_conn_s = System.Configuration.ConfigurationManager.ConnectionStrings["VenderProfile"].ConnectionString;
                 SqlConnection con_v = new SqlConnection(str_conn_s);
                 con_v.Open();
 
