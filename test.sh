@@ -14,3 +14,7 @@ if [ -n "$need" ] && [ "$(id -u)" = 0 ]; then
 fi
 
 dotnet build src/edicenter.csproj
+dotnet build stubs/SqlServer
+if [ -d tests ]; then
+    dotnet test tests
+fi

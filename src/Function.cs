@@ -17,24 +17,26 @@ namespace edicenter
     {
         public string Count_p1;
         public string SAMaster = "";
-        public string MRP_FTPDir1 = @"C:\EDIFiles";
-        public string MRP_FTPDir2 = @"C:\EDIFiles\MRP";
-        public string MRP_FTPDir3 = @"C:\EDIFiles\MRP\FTP";
-        public string MRP_FTPDirShip = @"C:\EDIFiles\MRP\SLBC";
-        public string MRP_FTPDirSA = @"C:\EDIFiles\MRP\SA";
-        public string VDI_FTPDir1 = @"C:\EDIFiles";
-        public string VDI_FTPDir2 = @"C:\EDIFiles\VDI";
-        public string VDI_FTPDir3 = @"C:\EDIFiles\VDI\FTP";
-        public string VDI_FTPDirShip = @"C:\EDIFiles\VDI\SLBC";
-        public string VDI_FTPDirSA = @"C:\EDIFiles\VDI\SA";
-        public string MGR_FTPDir1 = @"C:\EDIFiles";
-        public string MGR_FTPDir2 = @"C:\EDIFiles\MGR";
-        public string MGR_FTPDir3 = @"C:\EDIFiles\MGR\FTP";
-        public string MGR_FTPDirShip = @"C:\EDIFiles\MGR\SLBC";
-        public string MGR_FTPDirSA = @"C:\EDIFiles\MGR\SA";
-        public string FTP_Path_Ship = "ftp://files.example/SL_Document/Client_900/";
-        public string FTP_Path_Label = "ftp://files.example/BC_Document/Client_900/";
-        public string FTP_Path_SAForm = "ftp://files.example/SA_Document/Client_900/";
+        static readonly string EDIFiles = System.IO.Path.GetFullPath(System.Web.HttpRuntime.AppDomainAppPath + System.Configuration.ConfigurationManager.AppSettings["EDIFiles"]);
+        static readonly string FtpServer = System.Configuration.ConfigurationManager.AppSettings["files.example"];
+        public string MRP_FTPDir1 = EDIFiles;
+        public string MRP_FTPDir2 = EDIFiles + "/MRP";
+        public string MRP_FTPDir3 = EDIFiles + "/MRP/FTP";
+        public string MRP_FTPDirShip = EDIFiles + "/MRP/SLBC";
+        public string MRP_FTPDirSA = EDIFiles + "/MRP/SA";
+        public string VDI_FTPDir1 = EDIFiles;
+        public string VDI_FTPDir2 = EDIFiles + "/VDI";
+        public string VDI_FTPDir3 = EDIFiles + "/VDI/FTP";
+        public string VDI_FTPDirShip = EDIFiles + "/VDI/SLBC";
+        public string VDI_FTPDirSA = EDIFiles + "/VDI/SA";
+        public string MGR_FTPDir1 = EDIFiles;
+        public string MGR_FTPDir2 = EDIFiles + "/MGR";
+        public string MGR_FTPDir3 = EDIFiles + "/MGR/FTP";
+        public string MGR_FTPDirShip = EDIFiles + "/MGR/SLBC";
+        public string MGR_FTPDirSA = EDIFiles + "/MGR/SA";
+        public string FTP_Path_Ship = FtpServer + "SL_Document/Client_900/";
+        public string FTP_Path_Label = FtpServer + "BC_Document/Client_900/";
+        public string FTP_Path_SAForm = FtpServer + "SA_Document/Client_900/";
         public string FTP_User = "root";
         public string FTP_Pass = "<ftp-password>";
         public string FTP_User_1001 = "p1001";
@@ -197,10 +199,10 @@ namespace edicenter
                 Msg.IsBodyHtml = true;
                 // Settings
                 System.Net.NetworkCredential cred = new System.Net.NetworkCredential("edi.notify@mail.example", "<smtp-password>");
-                client.Host = "smtp.gmail.com";
+                client.Host = System.Configuration.ConfigurationManager.AppSettings["smtp.gmail.com"];
                 // Port 587 with EnableSsl set means SmtpClient upgrades the plain connection with
                 // STARTTLS before it logs in.
-                client.Port = Int32.Parse("587"); //smtppost
+                client.Port = Int32.Parse(System.Configuration.ConfigurationManager.AppSettings["smtp.gmail.com.port"]); //smtppost
                 client.EnableSsl = true;
                 // UseDefaultCredentials must be false before Credentials is set, or the process
                 // identity would be offered instead of the mailbox login.
@@ -240,9 +242,9 @@ namespace edicenter
                 Msg.From = new MailAddress("edi.notify@mail.example");
                 Msg.To.Add(emails);
                 Msg.IsBodyHtml = true;
-                client.Host = "smtp.gmail.com";
+                client.Host = System.Configuration.ConfigurationManager.AppSettings["smtp.gmail.com"];
                 System.Net.NetworkCredential cred = new System.Net.NetworkCredential("edi.notify@mail.example", "<smtp-password>");
-                client.Port = Int32.Parse("587");
+                client.Port = Int32.Parse(System.Configuration.ConfigurationManager.AppSettings["smtp.gmail.com.port"]);
                 client.EnableSsl = true;
                 client.UseDefaultCredentials = false;
                 client.Credentials = cred;
@@ -278,9 +280,9 @@ namespace edicenter
                 Msg.From = new MailAddress("edi.notify@mail.example");
                 Msg.To.Add(emails);
                 Msg.IsBodyHtml = true;
-                client.Host = "smtp.gmail.com";
+                client.Host = System.Configuration.ConfigurationManager.AppSettings["smtp.gmail.com"];
                 System.Net.NetworkCredential cred = new System.Net.NetworkCredential("edi.notify@mail.example", "<smtp-password>");
-                client.Port = Int32.Parse("587");
+                client.Port = Int32.Parse(System.Configuration.ConfigurationManager.AppSettings["smtp.gmail.com.port"]);
                 client.EnableSsl = true;
                 client.UseDefaultCredentials = false;
                 client.Credentials = cred;
@@ -325,9 +327,9 @@ namespace edicenter
                 Msg.From = new MailAddress("edi.notify@mail.example");
                 Msg.To.Add(emails);
                 Msg.IsBodyHtml = true;
-                client.Host = "smtp.gmail.com";
+                client.Host = System.Configuration.ConfigurationManager.AppSettings["smtp.gmail.com"];
                 System.Net.NetworkCredential cred = new System.Net.NetworkCredential("edi.notify@mail.example", "<smtp-password>");
-                client.Port = Int32.Parse("587");
+                client.Port = Int32.Parse(System.Configuration.ConfigurationManager.AppSettings["smtp.gmail.com.port"]);
                 client.EnableSsl = true;
                 client.UseDefaultCredentials = false;
                 client.Credentials = cred;
@@ -365,9 +367,9 @@ namespace edicenter
                 Msg.From = new MailAddress("edi.notify@mail.example");
                 Msg.To.Add(emails);
                 Msg.IsBodyHtml = true;
-                client.Host = "smtp.gmail.com";
+                client.Host = System.Configuration.ConfigurationManager.AppSettings["smtp.gmail.com"];
                 System.Net.NetworkCredential cred = new System.Net.NetworkCredential("edi.notify@mail.example", "<smtp-password>");
-                client.Port = Int32.Parse("587");
+                client.Port = Int32.Parse(System.Configuration.ConfigurationManager.AppSettings["smtp.gmail.com.port"]);
                 client.EnableSsl = true;
                 client.UseDefaultCredentials = false;
                 client.Credentials = cred;
@@ -396,9 +398,9 @@ namespace edicenter
                 Msg.From = new MailAddress("edi.notify@mail.example");
                 Msg.To.Add(emails);
                 Msg.IsBodyHtml = true;
-                client.Host = "smtp.gmail.com";
+                client.Host = System.Configuration.ConfigurationManager.AppSettings["smtp.gmail.com"];
                 System.Net.NetworkCredential cred = new System.Net.NetworkCredential("edi.notify@mail.example", "<smtp-password>");
-                client.Port = Int32.Parse("587");
+                client.Port = Int32.Parse(System.Configuration.ConfigurationManager.AppSettings["smtp.gmail.com.port"]);
                 client.EnableSsl = true;
                 client.UseDefaultCredentials = false;
                 client.Credentials = cred;
@@ -903,7 +905,7 @@ namespace edicenter
 
                 // SmtpServer is a static setting of System.Web.Mail, so it applies to every sender
                 // in the process, not only this call.
-                System.Web.Mail.SmtpMail.SmtpServer = "mail.example";
+                System.Web.Mail.SmtpMail.SmtpServer = System.Configuration.ConfigurationManager.AppSettings["mail.example"];
                 System.Web.Mail.SmtpMail.Send(A_mail);
 
                 A_mail = null;
@@ -926,7 +928,7 @@ namespace edicenter
                         A_mail.Body = D_mail;
                         A_mail.Subject = H_mail;
 
-                        System.Web.Mail.SmtpMail.SmtpServer = "mail.example";
+                        System.Web.Mail.SmtpMail.SmtpServer = System.Configuration.ConfigurationManager.AppSettings["mail.example"];
                         System.Web.Mail.SmtpMail.Send(A_mail);
 
                         A_mail = null;

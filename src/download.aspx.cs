@@ -99,6 +99,7 @@ namespace edicenter
         }
         private void InitDate()
         {
+            if (IsPostBack) return;
             string Ds = System.DateTime.Now.ToString("dd-MM-yyyy");
             int MtStr = Convert.ToInt32(Ds.Substring(3, 2));
             int YrStr = Convert.ToInt32(Ds.Substring(6, 4));
@@ -149,12 +150,12 @@ namespace edicenter
                 Directory.CreateDirectory(obj_new.VDI_FTPDir3);
             }
 
-            if (!Directory.Exists(obj_new.VDI_FTPDir3 + "\\" + id))
+            if (!Directory.Exists(obj_new.VDI_FTPDir3 + "/" + id))
             {
-                Directory.CreateDirectory(obj_new.VDI_FTPDir3 + "\\" + id);
+                Directory.CreateDirectory(obj_new.VDI_FTPDir3 + "/" + id);
             }
 
-            DirectoryInfo di = new DirectoryInfo(obj_new.VDI_FTPDir3 + "\\" + id);
+            DirectoryInfo di = new DirectoryInfo(obj_new.VDI_FTPDir3 + "/" + id);
             foreach (FileInfo file in di.GetFiles())
             {
                 file.Delete();
@@ -164,12 +165,12 @@ namespace edicenter
                 subDirectory.Delete(true);
             }
 
-            if (!Directory.Exists(obj_new.VDI_FTPDirSA + "\\" + id))
+            if (!Directory.Exists(obj_new.VDI_FTPDirSA + "/" + id))
             {
-                Directory.CreateDirectory(obj_new.VDI_FTPDirSA + "\\" + id);
+                Directory.CreateDirectory(obj_new.VDI_FTPDirSA + "/" + id);
             }
 
-            DirectoryInfo dii = new DirectoryInfo(obj_new.VDI_FTPDirSA + "\\" + id);
+            DirectoryInfo dii = new DirectoryInfo(obj_new.VDI_FTPDirSA + "/" + id);
             foreach (FileInfo file in dii.GetFiles())
             {
                 file.Delete();
@@ -222,13 +223,13 @@ namespace edicenter
                         for (int i = 0; i < FilesandDir.Count; i++)
                         {
                             ck = 1;
-                            FTPDownload_PDF(FTP_URL + FilesandDir[i].ToString().Trim(), obj_new.VDI_FTPDir3 + "\\" + Session["id_vender"].ToString() + "\\" + FilesandDir[i].ToString().Trim());
+                            FTPDownload_PDF(FTP_URL + FilesandDir[i].ToString().Trim(), obj_new.VDI_FTPDir3 + "/" + Session["id_vender"].ToString() + "/" + FilesandDir[i].ToString().Trim());
                         }
 
                         if (ck != 0)
                         {
                             string fileName = "SAForm_" + Session["id_vender"].ToString() + "_" + GetSmt_conv + "_to_" + GetEma_conv + ".zip";
-                            FTPDownload_ZIP(obj_new.VDI_FTPDir3 + "\\" + Session["id_vender"].ToString(), fileName);
+                            FTPDownload_ZIP(obj_new.VDI_FTPDir3 + "/" + Session["id_vender"].ToString(), fileName);
                         }
                         else
                         {
@@ -249,8 +250,7 @@ namespace edicenter
                 {
 
                     //plus
-                    int len = id_vd.Length;
-                    for (int t = 0; t < len; t++)
+                    while (id_vd.Length < 10)
                     {
                         id_vd = "0" + id_vd;
                     }
@@ -268,13 +268,13 @@ namespace edicenter
                             for (int i = 0; i < FilesandDir.Count; i++)
                             {
                                 ck = 1;
-                                FTPDownload_PDF(FTP_URL + FilesandDir[i].ToString().Trim(), obj_new.VDI_FTPDir3 + "\\" + Session["id_vender"].ToString() + "\\" + FilesandDir[i].ToString().Trim());
+                                FTPDownload_PDF(FTP_URL + FilesandDir[i].ToString().Trim(), obj_new.VDI_FTPDir3 + "/" + Session["id_vender"].ToString() + "/" + FilesandDir[i].ToString().Trim());
                             }
 
                             if (ck != 0)
                             {
                                 string fileName = "SAForm_" + Session["id_vender"].ToString() + "_" + GetSmt_conv + "_to_" + GetEma_conv + ".zip";
-                                FTPDownload_ZIP(obj_new.VDI_FTPDir3 + "\\" + Session["id_vender"].ToString(), fileName);
+                                FTPDownload_ZIP(obj_new.VDI_FTPDir3 + "/" + Session["id_vender"].ToString(), fileName);
                             }
                             else
                             {

@@ -85,6 +85,7 @@ namespace edicenter
         }
         private void InitDate()
         {
+            if (IsPostBack) return;
             string date = DateTime.Now.ToString("dd-MM-yyyy");
             int mounth = Convert.ToInt32(date.Substring(3, 2));
             int year = Convert.ToInt32(date.Substring(6, 4));
@@ -129,8 +130,8 @@ namespace edicenter
             if (!Directory.Exists(obj_new.MRP_FTPDir1)) Directory.CreateDirectory(obj_new.MRP_FTPDir1);
             if (!Directory.Exists(obj_new.MRP_FTPDir2)) Directory.CreateDirectory(obj_new.MRP_FTPDir2);
             if (!Directory.Exists(obj_new.MRP_FTPDir3)) Directory.CreateDirectory(obj_new.MRP_FTPDir3);
-            if (!Directory.Exists(obj_new.MRP_FTPDir3 + "\\" + id)) Directory.CreateDirectory(obj_new.MRP_FTPDir3 + "\\" + id);
-            DirectoryInfo directory = new DirectoryInfo(obj_new.MRP_FTPDir3 + "\\" + id);
+            if (!Directory.Exists(obj_new.MRP_FTPDir3 + "/" + id)) Directory.CreateDirectory(obj_new.MRP_FTPDir3 + "/" + id);
+            DirectoryInfo directory = new DirectoryInfo(obj_new.MRP_FTPDir3 + "/" + id);
             foreach (FileInfo fil in directory.GetFiles())
             {
                 fil.Delete();
@@ -140,8 +141,8 @@ namespace edicenter
                 dir.Delete(true);
             }
 
-            if (!Directory.Exists(obj_new.MRP_FTPDirSA + "\\" + id)) Directory.CreateDirectory(obj_new.MRP_FTPDirSA + "\\" + id);
-            directory = new DirectoryInfo(obj_new.MRP_FTPDirSA + "\\" + id);
+            if (!Directory.Exists(obj_new.MRP_FTPDirSA + "/" + id)) Directory.CreateDirectory(obj_new.MRP_FTPDirSA + "/" + id);
+            directory = new DirectoryInfo(obj_new.MRP_FTPDirSA + "/" + id);
             foreach (FileInfo fil in directory.GetFiles())
             {
                 fil.Delete();
@@ -188,13 +189,13 @@ namespace edicenter
                         for (int i = 0; i < allFile.Count; i++)
                         {
                             te = 1;
-                            FTPDownload_PDF(ftpPath + allFile[i].ToString().Trim(), obj_new.MRP_FTPDir3 + "\\" + Session["id_vender"].ToString() + "\\" + allFile[i].ToString().Trim());
+                            FTPDownload_PDF(ftpPath + allFile[i].ToString().Trim(), obj_new.MRP_FTPDir3 + "/" + Session["id_vender"].ToString() + "/" + allFile[i].ToString().Trim());
                         }//end for
 
                         if (te != 0)
                         {
                             string zipFile = "SAForm_" + Session["id_vender"].ToString() + "_" + getStart + "_to_" + getStop + ".zip";
-                            FTPDownload_ZIP(obj_new.MRP_FTPDir3 + "\\" + Session["id_vender"].ToString(), zipFile);
+                            FTPDownload_ZIP(obj_new.MRP_FTPDir3 + "/" + Session["id_vender"].ToString(), zipFile);
                         }
                         else
                         {
@@ -210,7 +211,7 @@ namespace edicenter
 
                 if (chkFT == 0)
                 {
-                    for (int x = id_vd.Length, k = 0; k < x; k++)
+                    while (id_vd.Length < 10)
                     {
                         id_vd = "0" + id_vd;
                     }
@@ -226,13 +227,13 @@ namespace edicenter
                             for (int i = 0; i < allFile.Count; i++)
                             {
                                 te = 1;
-                                FTPDownload_PDF(ftpPath + allFile[i].ToString().Trim(), obj_new.MRP_FTPDir3 + "\\" + Session["id_vender"].ToString() + "\\" + allFile[i].ToString().Trim());
+                                FTPDownload_PDF(ftpPath + allFile[i].ToString().Trim(), obj_new.MRP_FTPDir3 + "/" + Session["id_vender"].ToString() + "/" + allFile[i].ToString().Trim());
                             }//end for
 
                             if (te != 0)
                             {
                                 string zipFile = "SAForm_" + Session["id_vender"].ToString() + "_" + getStart + "_to_" + getStop + ".zip";
-                                FTPDownload_ZIP(obj_new.MRP_FTPDir3 + "\\" + Session["id_vender"].ToString(), zipFile);
+                                FTPDownload_ZIP(obj_new.MRP_FTPDir3 + "/" + Session["id_vender"].ToString(), zipFile);
                             }
                             else
                             {

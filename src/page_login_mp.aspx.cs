@@ -31,7 +31,7 @@ namespace edicenter
                         string V_ulogin = Session["ULogin"].ToString();
                         string V_us_name = Session["USNAME"].ToString();
                         string V_vender_id = Session["VENDER"].ToString();
-                        string V_site_n = Session["SITE"].ToString();
+                        string V_site_n = Session["SITE_LOGIN"].ToString();
 
                         objConn =
                             new System.Data.SqlClient.SqlConnection(objStr.str_con());

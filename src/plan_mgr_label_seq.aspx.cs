@@ -1382,24 +1382,24 @@ namespace edicenter
                 Directory.CreateDirectory(obj_new.MGR_FTPDir3);
             }
 
-            if (!Directory.Exists(obj_new.MGR_FTPDir3 + "\\" + id))
+            if (!Directory.Exists(obj_new.MGR_FTPDir3 + "/" + id))
             {
-                Directory.CreateDirectory(obj_new.MGR_FTPDir3 + "\\" + id);
+                Directory.CreateDirectory(obj_new.MGR_FTPDir3 + "/" + id);
             }
 
-            if (!Directory.Exists(obj_new.MGR_FTPDirShip + "\\" + id))
+            if (!Directory.Exists(obj_new.MGR_FTPDirShip + "/" + id))
             {
-                Directory.CreateDirectory(obj_new.MGR_FTPDirShip + "\\" + id);
+                Directory.CreateDirectory(obj_new.MGR_FTPDirShip + "/" + id);
             }
 
-            if (!Directory.Exists(obj_new.MGR_FTPDir3 + "\\" + id + "\\" + uid))
+            if (!Directory.Exists(obj_new.MGR_FTPDir3 + "/" + id + "/" + uid))
             {
-                Directory.CreateDirectory(obj_new.MGR_FTPDir3 + "\\" + id + "\\" + uid);
+                Directory.CreateDirectory(obj_new.MGR_FTPDir3 + "/" + id + "/" + uid);
             }
 
             // Only the per-user folder is cleared. Other users working on the same SA keep their
             // files.
-            DirectoryInfo dir = new DirectoryInfo(obj_new.MGR_FTPDir3 + "\\" + id + "\\" + uid);
+            DirectoryInfo dir = new DirectoryInfo(obj_new.MGR_FTPDir3 + "/" + id + "/" + uid);
 
             foreach (FileInfo file in dir.GetFiles())
             {
@@ -1411,12 +1411,12 @@ namespace edicenter
                 subDirectory.Delete(true);
             }
 
-            if (!Directory.Exists(obj_new.MGR_FTPDirShip + "\\" + id + "\\" + uid))
+            if (!Directory.Exists(obj_new.MGR_FTPDirShip + "/" + id + "/" + uid))
             {
-                Directory.CreateDirectory(obj_new.MGR_FTPDirShip + "\\" + id + "\\" + uid);
+                Directory.CreateDirectory(obj_new.MGR_FTPDirShip + "/" + id + "/" + uid);
             }
 
-            DirectoryInfo dirShip = new DirectoryInfo(obj_new.MGR_FTPDirShip + "\\" + id + "\\" + uid);
+            DirectoryInfo dirShip = new DirectoryInfo(obj_new.MGR_FTPDirShip + "/" + id + "/" + uid);
 
             foreach (FileInfo file in dirShip.GetFiles())
             {
@@ -1491,7 +1491,7 @@ namespace edicenter
                         string version = obj_new.CheckVersion(fname, rfc);
 
                         ShippingFName = ShippingFName + "_" + version + ".PDF";
-                        int gf1 = FTPDownload_PDF(FTP1 + ShippingFName, obj_new.MGR_FTPDir3 + "\\" + Session["selectSA"].ToString() + "\\" + Session["ULogin"].ToString().Trim() + "\\" + ShippingFName);
+                        int gf1 = FTPDownload_PDF(FTP1 + ShippingFName, obj_new.MGR_FTPDir3 + "/" + Session["selectSA"].ToString() + "/" + Session["ULogin"].ToString().Trim() + "/" + ShippingFName);
 
                         // The first attempt failed, so up to 10 more are made. Only a return of 1
                         // counts as a file obtained.
@@ -1499,7 +1499,7 @@ namespace edicenter
                         {
                             for (int j = 0; j < 10; j++)
                             {
-                                int gf2 = FTPDownload_PDF(FTP1 + ShippingFName, obj_new.MGR_FTPDir3 + "\\" + Session["selectSA"].ToString() + "\\" + Session["ULogin"].ToString().Trim() + "\\" + ShippingFName);
+                                int gf2 = FTPDownload_PDF(FTP1 + ShippingFName, obj_new.MGR_FTPDir3 + "/" + Session["selectSA"].ToString() + "/" + Session["ULogin"].ToString().Trim() + "/" + ShippingFName);
 
                                 if (gf2 == 2)
                                 {
@@ -1538,7 +1538,7 @@ namespace edicenter
                 {
                     string dlFile = "Shipping_" + Session["selectSA"].ToString() + "_" + Session["ShipDate"].ToString().Trim().Substring(2, 2) + Session["ShipDate"].ToString().Trim().Substring(5, 2) + Session["ShipDate"].ToString().Trim().Substring(8, 2) + "_" + Session["ShipTime"].ToString().Trim().Replace(":", "") + "_" + Session["id_vender"].ToString() + ".zip";
 
-                    FTPDownload_ZIP(obj_new.MGR_FTPDir3 + "\\" + Session["selectSA"].ToString() + "\\" + Session["ULogin"].ToString().Trim(), dlFile);
+                    FTPDownload_ZIP(obj_new.MGR_FTPDir3 + "/" + Session["selectSA"].ToString() + "/" + Session["ULogin"].ToString().Trim(), dlFile);
                 }
                 else
                 {
@@ -1601,13 +1601,13 @@ namespace edicenter
                         string version = obj_new.CheckVersion(fname, rfc);
 
                         ShippingFName = ShippingFName + "_" + version + ".PDF";
-                        int gf1 = FTPDownload_PDF(FTP1 + ShippingFName, obj_new.MGR_FTPDir3 + "\\" + Session["selectSA"].ToString() + "\\" + Session["ULogin"].ToString().Trim() + "\\" + ShippingFName);
+                        int gf1 = FTPDownload_PDF(FTP1 + ShippingFName, obj_new.MGR_FTPDir3 + "/" + Session["selectSA"].ToString() + "/" + Session["ULogin"].ToString().Trim() + "/" + ShippingFName);
 
                         if (gf1 == 0)
                         {
                             for (int j = 0; j < 10; j++)
                             {
-                                int gf2 = FTPDownload_PDF(FTP1 + ShippingFName, obj_new.MGR_FTPDir3 + "\\" + Session["selectSA"].ToString() + "\\" + Session["ULogin"].ToString().Trim() + "\\" + ShippingFName);
+                                int gf2 = FTPDownload_PDF(FTP1 + ShippingFName, obj_new.MGR_FTPDir3 + "/" + Session["selectSA"].ToString() + "/" + Session["ULogin"].ToString().Trim() + "/" + ShippingFName);
 
                                 if (gf2 == 2)
                                 {
@@ -1640,7 +1640,7 @@ namespace edicenter
                 {
                     string dlFile = "Label_" + Session["selectSA"].ToString() + "_" + Session["ShipDate"].ToString().Trim().Substring(2, 2) + Session["ShipDate"].ToString().Trim().Substring(5, 2) + Session["ShipDate"].ToString().Trim().Substring(8, 2) + "_" + Session["ShipTime"].ToString().Trim().Replace(":", "") + "_" + Session["id_vender"].ToString() + ".zip";
 
-                    FTPDownload_ZIP(obj_new.MGR_FTPDir3 + "\\" + Session["selectSA"].ToString() + "\\" + Session["ULogin"].ToString().Trim(), dlFile);
+                    FTPDownload_ZIP(obj_new.MGR_FTPDir3 + "/" + Session["selectSA"].ToString() + "/" + Session["ULogin"].ToString().Trim(), dlFile);
                 }
                 else
                 {
@@ -1711,13 +1711,13 @@ namespace edicenter
                         // alone added.
                         int prssn1 = numSaCreate1;
                         int prssn2 = numSaCreate2;
-                        gf1 = FTPDownload_PDF(FTPShipping + ShippingFName, obj_new.MGR_FTPDir3 + "\\" + Session["selectSA"].ToString() + "\\" + Session["ULogin"].ToString().Trim() + "\\" + ShippingFName);
+                        gf1 = FTPDownload_PDF(FTPShipping + ShippingFName, obj_new.MGR_FTPDir3 + "/" + Session["selectSA"].ToString() + "/" + Session["ULogin"].ToString().Trim() + "/" + ShippingFName);
 
                         if (gf1 == 0)
                         {
                             for (int j = 0; j < 10; j++)
                             {
-                                gf2 = FTPDownload_PDF(FTPShipping + ShippingFName, obj_new.MGR_FTPDir3 + "\\" + Session["selectSA"].ToString() + "\\" + Session["ULogin"].ToString().Trim() + "\\" + ShippingFName);
+                                gf2 = FTPDownload_PDF(FTPShipping + ShippingFName, obj_new.MGR_FTPDir3 + "/" + Session["selectSA"].ToString() + "/" + Session["ULogin"].ToString().Trim() + "/" + ShippingFName);
 
                                 if (gf2 == 2)
                                 {
@@ -1739,13 +1739,13 @@ namespace edicenter
 
                         // The label fetch runs even when the shipping fetch failed, so one pair
                         // can add a file to one counter only.
-                        gf1 = FTPDownload_PDF(FTPLabel + LabelFName, obj_new.MGR_FTPDir3 + "\\" + Session["selectSA"].ToString() + "\\" + Session["ULogin"].ToString().Trim() + "\\" + LabelFName);
+                        gf1 = FTPDownload_PDF(FTPLabel + LabelFName, obj_new.MGR_FTPDir3 + "/" + Session["selectSA"].ToString() + "/" + Session["ULogin"].ToString().Trim() + "/" + LabelFName);
 
                         if (gf1 == 0)
                         {
                             for (int j = 0; j < 10; j++)
                             {
-                                gf2 = FTPDownload_PDF(FTPLabel + LabelFName, obj_new.MGR_FTPDir3 + "\\" + Session["selectSA"].ToString() + "\\" + Session["ULogin"].ToString().Trim() + "\\" + LabelFName);
+                                gf2 = FTPDownload_PDF(FTPLabel + LabelFName, obj_new.MGR_FTPDir3 + "/" + Session["selectSA"].ToString() + "/" + Session["ULogin"].ToString().Trim() + "/" + LabelFName);
 
                                 if (gf2 == 2)
                                 {
@@ -1789,7 +1789,7 @@ namespace edicenter
                     if (numSaCreate1 == numSaCreate2 && flgdOwn == flgDown)
                     {
                         string dlFile = "ShippingAndLabel_" + Session["selectSA"].ToString() + "_" + Session["ShipDate"].ToString().Trim().Substring(2, 2) + Session["ShipDate"].ToString().Trim().Substring(5, 2) + Session["ShipDate"].ToString().Trim().Substring(8, 2) + "_" + Session["ShipTime"].ToString().Trim().Replace(":", "") + "_" + Session["id_vender"].ToString() + ".zip";
-                        FTPDownload_ZIP(obj_new.MGR_FTPDir3 + "\\" + Session["selectSA"].ToString() + "\\" + Session["ULogin"].ToString().Trim(), dlFile);
+                        FTPDownload_ZIP(obj_new.MGR_FTPDir3 + "/" + Session["selectSA"].ToString() + "/" + Session["ULogin"].ToString().Trim(), dlFile);
                     }
                     else
                         ShowMessage("ผิดพลาด จำนวนไฟล์ไม่สมบูรณ์ โปรดทำรายการใหม่อีกครั้ง", this.Page);
@@ -2049,13 +2049,13 @@ namespace edicenter
                         file1 = file1 + "_" + version + ".PDF";
                         // Only one attempt is made here, with no retry loop as in the download
                         // buttons.
-                        int gf1 = FTPDownload_PDF(FTP1 + file1, obj_new.MGR_FTPDir3 + "\\" + Session["selectSA"].ToString() + "\\" + Session["ULogin"].ToString().Trim() + "\\" + file1);
+                        int gf1 = FTPDownload_PDF(FTP1 + file1, obj_new.MGR_FTPDir3 + "/" + Session["selectSA"].ToString() + "/" + Session["ULogin"].ToString().Trim() + "/" + file1);
 
                         // flgDown becomes 1 as soon as any single pair's PDF was fetched.
                         if (gf1 != 0)
                         {
                             flgDown = 1;
-                            fileReadSave = obj_new.MGR_FTPDir3 + "\\" + Session["selectSA"].ToString() + "\\" + Session["ULogin"].ToString().Trim() + "\\" + file1;
+                            fileReadSave = obj_new.MGR_FTPDir3 + "/" + Session["selectSA"].ToString() + "/" + Session["ULogin"].ToString().Trim() + "/" + file1;
                             dlFilePdf[numSaCreate] = fileReadSave;
                         }
                     }
@@ -2073,7 +2073,7 @@ namespace edicenter
                     string fileWantToReadToBrowser = "Shipping_" + Session["selectSA"].ToString() + "_" + Session["ShipDate"].ToString().Trim().Substring(2, 2) + Session["ShipDate"].ToString().Trim().Substring(5, 2) + Session["ShipDate"].ToString().Trim().Substring(8, 2) + "_" + Session["ShipTime"].ToString().Trim().Replace(":", "") + "_" + Session["id_vender"].ToString() + ".PDF";
                     // The merged file is written into the same per-user folder as the downloaded
                     // parts. Its "Shipping_..." name cannot clash with the "SL_..." parts.
-                    string fileReadTemp = obj_new.MGR_FTPDir3 + "\\" + Session["selectSA"].ToString() + "\\" + Session["ULogin"].ToString().Trim() + "\\" + fileWantToReadToBrowser;
+                    string fileReadTemp = obj_new.MGR_FTPDir3 + "/" + Session["selectSA"].ToString() + "/" + Session["ULogin"].ToString().Trim() + "/" + fileWantToReadToBrowser;
 
                     MergePDFs(dlFilePdf, fileReadTemp);
                     readPDF(fileReadTemp, fileWantToReadToBrowser);

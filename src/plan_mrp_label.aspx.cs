@@ -18,7 +18,7 @@ namespace edicenter
     public partial class plan_mrp_label : System.Web.UI.Page
     {
         #region SMTP Configuration
-        private const string SMTP_SERVER = "smtp-relay.mailhost.example";
+        private static readonly string SMTP_SERVER = ConfigurationManager.AppSettings["smtp-relay.mailhost.example"];
         private const int SMTP_PORT = 25;
         private const bool SMTP_USE_SSL = false;
         private const string SMTP_FROM_EMAIL = "edi-notify@mailhost.example";
@@ -727,8 +727,8 @@ namespace edicenter
 
         private static void CheckPathSegment(string baseDir, string segment)
         {
-            string root = Path.GetFullPath(baseDir + "\\").TrimEnd('\\');
-            string parent = Path.GetDirectoryName(Path.GetFullPath(baseDir + "\\" + segment));
+            string root = Path.GetFullPath(baseDir + "/").TrimEnd('\\');
+            string parent = Path.GetDirectoryName(Path.GetFullPath(baseDir + "/" + segment));
             if (parent == null || !string.Equals(parent.TrimEnd('\\'), root, StringComparison.OrdinalIgnoreCase))
                 throw new ArgumentException("Invalid folder name: " + segment);
         }
@@ -736,17 +736,17 @@ namespace edicenter
         private void CreateDirForSaveFTP(string id, string uid)
         {
             CheckPathSegment(obj_new.MRP_FTPDir3, id);
-            CheckPathSegment(obj_new.MRP_FTPDir3 + "\\" + id, uid);
+            CheckPathSegment(obj_new.MRP_FTPDir3 + "/" + id, uid);
             CheckPathSegment(obj_new.MRP_FTPDirShip, id);
-            CheckPathSegment(obj_new.MRP_FTPDirShip + "\\" + id, uid);
+            CheckPathSegment(obj_new.MRP_FTPDirShip + "/" + id, uid);
             if (!Directory.Exists(obj_new.MRP_FTPDir1)) Directory.CreateDirectory(obj_new.MRP_FTPDir1);
             if (!Directory.Exists(obj_new.MRP_FTPDir2)) Directory.CreateDirectory(obj_new.MRP_FTPDir2);
             if (!Directory.Exists(obj_new.MRP_FTPDir3)) Directory.CreateDirectory(obj_new.MRP_FTPDir3);
-            if (!Directory.Exists(obj_new.MRP_FTPDir3 + "\\" + id)) Directory.CreateDirectory(obj_new.MRP_FTPDir3 + "\\" + id); //id vender
-            if (!Directory.Exists(obj_new.MRP_FTPDirShip + "\\" + id)) Directory.CreateDirectory(obj_new.MRP_FTPDirShip + "\\" + id); //id vender
+            if (!Directory.Exists(obj_new.MRP_FTPDir3 + "/" + id)) Directory.CreateDirectory(obj_new.MRP_FTPDir3 + "/" + id); //id vender
+            if (!Directory.Exists(obj_new.MRP_FTPDirShip + "/" + id)) Directory.CreateDirectory(obj_new.MRP_FTPDirShip + "/" + id); //id vender
             //create folder login user
-            if (!Directory.Exists(obj_new.MRP_FTPDir3 + "\\" + id + "\\" + uid)) Directory.CreateDirectory(obj_new.MRP_FTPDir3 + "\\" + id + "\\" + uid); //id vender + uid
-            DirectoryInfo dir = new DirectoryInfo(obj_new.MRP_FTPDir3 + "\\" + id + "\\" + uid);
+            if (!Directory.Exists(obj_new.MRP_FTPDir3 + "/" + id + "/" + uid)) Directory.CreateDirectory(obj_new.MRP_FTPDir3 + "/" + id + "/" + uid); //id vender + uid
+            DirectoryInfo dir = new DirectoryInfo(obj_new.MRP_FTPDir3 + "/" + id + "/" + uid);
             // Empty out the directory.
             foreach (FileInfo file in dir.GetFiles())
             {
@@ -756,8 +756,8 @@ namespace edicenter
             {
                 subDirectory.Delete(true);
             }
-            if (!Directory.Exists(obj_new.MRP_FTPDirShip + "\\" + id + "\\" + uid)) Directory.CreateDirectory(obj_new.MRP_FTPDirShip + "\\" + id + "\\" + uid); //id vender + uid
-            DirectoryInfo dirShip = new DirectoryInfo(obj_new.MRP_FTPDirShip + "\\" + id + "\\" + uid);
+            if (!Directory.Exists(obj_new.MRP_FTPDirShip + "/" + id + "/" + uid)) Directory.CreateDirectory(obj_new.MRP_FTPDirShip + "/" + id + "/" + uid); //id vender + uid
+            DirectoryInfo dirShip = new DirectoryInfo(obj_new.MRP_FTPDirShip + "/" + id + "/" + uid);
             // Empty out the directory.
             foreach (FileInfo file in dirShip.GetFiles())
             {
@@ -853,13 +853,13 @@ namespace edicenter
                             //get version 01-99
                             string verFileName = obj_new.CheckVersion(fileName2, rfc);
                             fileName += ("_" + verFileName + ".PDF");
-                            Int32 chkDLS = FTPDownload_PDF(getFTPFile + fileName, obj_new.MRP_FTPDir3 + "\\" + Session["selectSA"].ToString() + "\\" + Session["ULogin"].ToString().Trim() + "\\" + fileName);
+                            Int32 chkDLS = FTPDownload_PDF(getFTPFile + fileName, obj_new.MRP_FTPDir3 + "/" + Session["selectSA"].ToString() + "/" + Session["ULogin"].ToString().Trim() + "/" + fileName);
 
                             if (chkDLS == 0)
                             {
                                 for (int i = 0; i < 10; i++)
                                 {
-                                    Int32 chkDLS2 = FTPDownload_PDF(getFTPFile + fileName, obj_new.MRP_FTPDir3 + "\\" + Session["selectSA"].ToString() + "\\" + Session["ULogin"].ToString().Trim() + "\\" + fileName);
+                                    Int32 chkDLS2 = FTPDownload_PDF(getFTPFile + fileName, obj_new.MRP_FTPDir3 + "/" + Session["selectSA"].ToString() + "/" + Session["ULogin"].ToString().Trim() + "/" + fileName);
                                     if (chkDLS2 == 2)
                                     {
                                         i = 10;
@@ -888,7 +888,7 @@ namespace edicenter
                     if (ck_q_cpy > 0)
                     {
                         string nameZIP = "Shipping_" + Session["selectSA"].ToString() + "_" + swDtDL + "_to_" + ewDtDL + "_" + lblMRP.Text.Trim() + "P" + lblPlant.Text.Trim() + "_" + Session["id_vender"].ToString() + ".zip";
-                        FTPDownload_ZIP(obj_new.MRP_FTPDir3 + "\\" + Session["selectSA"].ToString() + "\\" + Session["ULogin"].ToString().Trim(), nameZIP);
+                        FTPDownload_ZIP(obj_new.MRP_FTPDir3 + "/" + Session["selectSA"].ToString() + "/" + Session["ULogin"].ToString().Trim(), nameZIP);
                     }
                     else
                     {
@@ -991,13 +991,13 @@ namespace edicenter
                             //get version 01-99
                             string verFileName = obj_new.CheckVersion(fileName2, rfc);
                             fileName += ("_" + verFileName + ".PDF");
-                            Int32 chkDLS = FTPDownload_PDF(getFTPFile + fileName, obj_new.MRP_FTPDir3 + "\\" + Session["selectSA"].ToString() + "\\" + Session["ULogin"].ToString().Trim() + "\\" + fileName);
+                            Int32 chkDLS = FTPDownload_PDF(getFTPFile + fileName, obj_new.MRP_FTPDir3 + "/" + Session["selectSA"].ToString() + "/" + Session["ULogin"].ToString().Trim() + "/" + fileName);
 
                             if (chkDLS == 0)
                             {
                                 for (int i = 0; i < 10; i++)
                                 {
-                                    Int32 chkDLS2 = FTPDownload_PDF(getFTPFile + fileName, obj_new.MRP_FTPDir3 + "\\" + Session["selectSA"].ToString() + "\\" + Session["ULogin"].ToString().Trim() + "\\" + fileName);
+                                    Int32 chkDLS2 = FTPDownload_PDF(getFTPFile + fileName, obj_new.MRP_FTPDir3 + "/" + Session["selectSA"].ToString() + "/" + Session["ULogin"].ToString().Trim() + "/" + fileName);
                                     if (chkDLS2 == 2)
                                     {
                                         i = 10;
@@ -1026,7 +1026,7 @@ namespace edicenter
                     if (ck_q_cpy > 0)
                     {
                         string nameZIP = "Label_" + Session["selectSA"].ToString() + "_" + swDtDL + "_to_" + ewDtDL + "_" + lblMRP.Text.Trim() + "P" + lblPlant.Text.Trim() + "_" + Session["id_vender"].ToString() + ".zip";
-                        FTPDownload_ZIP(obj_new.MRP_FTPDir3 + "\\" + Session["selectSA"].ToString() + "\\" + Session["ULogin"].ToString().Trim(), nameZIP);
+                        FTPDownload_ZIP(obj_new.MRP_FTPDir3 + "/" + Session["selectSA"].ToString() + "/" + Session["ULogin"].ToString().Trim(), nameZIP);
                     }
                     else
                     {
@@ -1138,13 +1138,13 @@ namespace edicenter
                             fileName_2 += ("_" + verFileName + ".PDF");
                             Int32 chkDLS = ckSHIP;
                             Int32 chkDLL = ckLABEL;
-                            Int32 chkDLS2 = FTPDownload_PDF(fileName_dir1 + fileName_1, obj_new.MRP_FTPDir3 + "\\" + Session["selectSA"].ToString() + "\\" + Session["ULogin"].ToString().Trim() + "\\" + fileName_1);
+                            Int32 chkDLS2 = FTPDownload_PDF(fileName_dir1 + fileName_1, obj_new.MRP_FTPDir3 + "/" + Session["selectSA"].ToString() + "/" + Session["ULogin"].ToString().Trim() + "/" + fileName_1);
 
                             if (chkDLS2 == 0)
                             {
                                 for (int i = 0; i < 10; i++)
                                 {
-                                    Int32 chkDLS2_1 = FTPDownload_PDF(fileName_dir1 + fileName_1, obj_new.MRP_FTPDir3 + "\\" + Session["selectSA"].ToString() + "\\" + Session["ULogin"].ToString().Trim() + "\\" + fileName_1);
+                                    Int32 chkDLS2_1 = FTPDownload_PDF(fileName_dir1 + fileName_1, obj_new.MRP_FTPDir3 + "/" + Session["selectSA"].ToString() + "/" + Session["ULogin"].ToString().Trim() + "/" + fileName_1);
                                     if (chkDLS2_1 == 2)
                                     {
                                         i = 10;
@@ -1163,14 +1163,14 @@ namespace edicenter
                                 ckSHIP++;
                             }
 
-                            Int32 chkDLL2 = FTPDownload_PDF(fileName_dir2 + fileName_2, obj_new.MRP_FTPDir3 + "\\" + Session["selectSA"].ToString() + "\\" + Session["ULogin"].ToString().Trim() + "\\" + fileName_2);
+                            Int32 chkDLL2 = FTPDownload_PDF(fileName_dir2 + fileName_2, obj_new.MRP_FTPDir3 + "/" + Session["selectSA"].ToString() + "/" + Session["ULogin"].ToString().Trim() + "/" + fileName_2);
 
 
                             if (chkDLL2 == 0)
                             {
                                 for (int i = 0; i < 10; i++)
                                 {
-                                    Int32 chkDLL2_1 = FTPDownload_PDF(fileName_dir2 + fileName_2, obj_new.MRP_FTPDir3 + "\\" + Session["selectSA"].ToString() + "\\" + Session["ULogin"].ToString().Trim() + "\\" + fileName_2);
+                                    Int32 chkDLL2_1 = FTPDownload_PDF(fileName_dir2 + fileName_2, obj_new.MRP_FTPDir3 + "/" + Session["selectSA"].ToString() + "/" + Session["ULogin"].ToString().Trim() + "/" + fileName_2);
                                     if (chkDLL2_1 == 2)
                                     {
                                         i = 10;
@@ -1203,7 +1203,7 @@ namespace edicenter
                         if ((ckSHIP == ckLABEL) && (chk2DLCom == ck_q_cpy))
                         {
                             string nameZIP = "ShippingAndLabel_" + Session["selectSA"].ToString() + "_" + swDtDL + "_to_" + ewDtDL + "_" + lblMRP.Text.Trim() + "P" + lblPlant.Text.Trim() + "_" + Session["id_vender"].ToString() + ".zip";
-                            FTPDownload_ZIP(obj_new.MRP_FTPDir3 + "\\" + Session["selectSA"].ToString() + "\\" + Session["ULogin"].ToString().Trim(), nameZIP);
+                            FTPDownload_ZIP(obj_new.MRP_FTPDir3 + "/" + Session["selectSA"].ToString() + "/" + Session["ULogin"].ToString().Trim(), nameZIP);
                         }
                         else ShowMessage("ผิดพลาด จำนวนไฟล์ไม่สมบูรณ์ โปรดทำรายการใหม่อีกครั้ง", this.Page);
                     }
@@ -1494,13 +1494,13 @@ namespace edicenter
                                 fileName_2 += ("_" + verFileName + ".PDF");
                                 Int32 chkDLS_copy = ckSHIP;
                                 Int32 chkDLL_copy = ckLABEL;
-                                Int32 chkDLS2 = FTPDownload_PDF(fileName_dir1 + fileName_1, obj_new.MRP_FTPDir3 + "\\" + Session["selectSA"].ToString() + "\\" + Session["ULogin"].ToString().Trim() + "\\" + fileName_1);
+                                Int32 chkDLS2 = FTPDownload_PDF(fileName_dir1 + fileName_1, obj_new.MRP_FTPDir3 + "/" + Session["selectSA"].ToString() + "/" + Session["ULogin"].ToString().Trim() + "/" + fileName_1);
 
                                 if (chkDLS2 == 0)
                                 {
                                     for (int i = 0; i < 10; i++)
                                     {
-                                        Int32 chkDLS2_1 = FTPDownload_PDF(fileName_dir1 + fileName_1, obj_new.MRP_FTPDir3 + "\\" + Session["selectSA"].ToString() + "\\" + Session["ULogin"].ToString().Trim() + "\\" + fileName_1);
+                                        Int32 chkDLS2_1 = FTPDownload_PDF(fileName_dir1 + fileName_1, obj_new.MRP_FTPDir3 + "/" + Session["selectSA"].ToString() + "/" + Session["ULogin"].ToString().Trim() + "/" + fileName_1);
                                         if (chkDLS2_1 == 2)
                                         {
                                             i = 10;
@@ -1519,14 +1519,14 @@ namespace edicenter
                                     ckSHIP++;
                                 }
 
-                                Int32 chkDLL2 = FTPDownload_PDF(fileName_dir2 + fileName_2, obj_new.MRP_FTPDir3 + "\\" + Session["selectSA"].ToString() + "\\" + Session["ULogin"].ToString().Trim() + "\\" + fileName_2);
+                                Int32 chkDLL2 = FTPDownload_PDF(fileName_dir2 + fileName_2, obj_new.MRP_FTPDir3 + "/" + Session["selectSA"].ToString() + "/" + Session["ULogin"].ToString().Trim() + "/" + fileName_2);
 
 
                                 if (chkDLL2 == 0)
                                 {
                                     for (int i = 0; i < 10; i++)
                                     {
-                                        Int32 chkDLL2_1 = FTPDownload_PDF(fileName_dir2 + fileName_2, obj_new.MRP_FTPDir3 + "\\" + Session["selectSA"].ToString() + "\\" + Session["ULogin"].ToString().Trim() + "\\" + fileName_2);
+                                        Int32 chkDLL2_1 = FTPDownload_PDF(fileName_dir2 + fileName_2, obj_new.MRP_FTPDir3 + "/" + Session["selectSA"].ToString() + "/" + Session["ULogin"].ToString().Trim() + "/" + fileName_2);
                                         if (chkDLL2_1 == 2)
                                         {
                                             i = 10;
@@ -1558,8 +1558,8 @@ namespace edicenter
                         {
                             if ((ckSHIP == ckLABEL) && (chk2DLCom == ck_q_cpy))
                             {
-                                string nameZIP = obj_new.MRP_FTPDirShip + "\\" + Session["selectSA"].ToString() + "\\" + Session["ULogin"].ToString().Trim() + "\\" + "ShippingAndLabel_" + Session["selectSA"].ToString() + "_" + swDtDL + "_to_" + ewDtDL + "_" + lblMRP.Text.Trim() + "P" + lblPlant.Text.Trim() + "_" + Session["id_vender"].ToString() + ".zip";
-                                FTPDownloadSend_ZIP(obj_new.MRP_FTPDir3 + "\\" + Session["selectSA"].ToString() + "\\" + Session["ULogin"].ToString().Trim(), nameZIP);
+                                string nameZIP = obj_new.MRP_FTPDirShip + "/" + Session["selectSA"].ToString() + "/" + Session["ULogin"].ToString().Trim() + "/" + "ShippingAndLabel_" + Session["selectSA"].ToString() + "_" + swDtDL + "_to_" + ewDtDL + "_" + lblMRP.Text.Trim() + "P" + lblPlant.Text.Trim() + "_" + Session["id_vender"].ToString() + ".zip";
+                                FTPDownloadSend_ZIP(obj_new.MRP_FTPDir3 + "/" + Session["selectSA"].ToString() + "/" + Session["ULogin"].ToString().Trim(), nameZIP);
                                 SendShipLabel(nameZIP);
                             }
                             else ShowMessage("ผิดพลาด จำนวนไฟล์ไม่สมบูรณ์ โปรดทำรายการใหม่อีกครั้ง", this.Page);
@@ -1607,7 +1607,7 @@ namespace edicenter
             int chkSendMail = send_mail(SMTP_FROM_EMAIL, to_mail, msg_mail, filesend);
             if (chkSendMail == 1)
             {
-                InsertLogSend(valueSM, obj_new.MRP_FTPDir3 + "\\" + Session["selectSA"].ToString() + "\\" + Session["ULogin"].ToString().Trim());
+                InsertLogSend(valueSM, obj_new.MRP_FTPDir3 + "/" + Session["selectSA"].ToString() + "/" + Session["ULogin"].ToString().Trim());
                 BindData_New();
                 string objValueMail = "ส่งถึง";
                 for (int iSend = 0; iSend < valueSM.Count; iSend++)

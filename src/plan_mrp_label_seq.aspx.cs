@@ -1183,17 +1183,17 @@ namespace edicenter
                 Directory.CreateDirectory(obj_new.MRP_FTPDir2);
             if (!Directory.Exists(obj_new.MRP_FTPDir3))
                 Directory.CreateDirectory(obj_new.MRP_FTPDir3);
-            if (!Directory.Exists(obj_new.MRP_FTPDir3 + "\\" + id))
-                Directory.CreateDirectory(obj_new.MRP_FTPDir3 + "\\" + id);
-            if (!Directory.Exists(obj_new.MRP_FTPDirShip + "\\" + id))
-                Directory.CreateDirectory(obj_new.MRP_FTPDirShip + "\\" + id);
+            if (!Directory.Exists(obj_new.MRP_FTPDir3 + "/" + id))
+                Directory.CreateDirectory(obj_new.MRP_FTPDir3 + "/" + id);
+            if (!Directory.Exists(obj_new.MRP_FTPDirShip + "/" + id))
+                Directory.CreateDirectory(obj_new.MRP_FTPDirShip + "/" + id);
 
-            if (!Directory.Exists(obj_new.MRP_FTPDir3 + "\\" + id + "\\" + uid))
-                Directory.CreateDirectory(obj_new.MRP_FTPDir3 + "\\" + id + "\\" + uid);
+            if (!Directory.Exists(obj_new.MRP_FTPDir3 + "/" + id + "/" + uid))
+                Directory.CreateDirectory(obj_new.MRP_FTPDir3 + "/" + id + "/" + uid);
             // The per-user working folder is emptied on every call. This is why the zip or merged
             // PDF holds only files downloaded in this request, and not leftovers from an earlier
             // SA, date or location set.
-            System.IO.DirectoryInfo di = new DirectoryInfo(obj_new.MRP_FTPDir3 + "\\" + id + "\\" + uid);
+            System.IO.DirectoryInfo di = new DirectoryInfo(obj_new.MRP_FTPDir3 + "/" + id + "/" + uid);
             foreach (FileInfo file in di.GetFiles())
             {
                 file.Delete();
@@ -1205,9 +1205,9 @@ namespace edicenter
 
             // The send folder, which holds the zip that gets mailed, is also emptied per user.
             // Without this, an earlier zip with another name could stay next to the new one.
-            if (!Directory.Exists(obj_new.MRP_FTPDirShip + "\\" + id + "\\" + uid))
-                Directory.CreateDirectory(obj_new.MRP_FTPDirShip + "\\" + id + "\\" + uid);
-            DirectoryInfo di2 = new DirectoryInfo(obj_new.MRP_FTPDirShip + "\\" + id + "\\" + uid);
+            if (!Directory.Exists(obj_new.MRP_FTPDirShip + "/" + id + "/" + uid))
+                Directory.CreateDirectory(obj_new.MRP_FTPDirShip + "/" + id + "/" + uid);
+            DirectoryInfo di2 = new DirectoryInfo(obj_new.MRP_FTPDirShip + "/" + id + "/" + uid);
             foreach (FileInfo file in di2.GetFiles())
             {
                 file.Delete();
@@ -1269,7 +1269,7 @@ namespace edicenter
                         // loop.
                         string vs = obj_new.CheckVersion(filename,rfc);
                         filedown += "_" + vs + ".PDF";
-                        int re = FTPDownload_PDF(_FTPDir + filedown, obj_new.MRP_FTPDir3 + "\\" + Session["selectSA"].ToString() + "\\" + Session["ULogin"].ToString().Trim() + "\\" + filedown);
+                        int re = FTPDownload_PDF(_FTPDir + filedown, obj_new.MRP_FTPDir3 + "/" + Session["selectSA"].ToString() + "/" + Session["ULogin"].ToString().Trim() + "/" + filedown);
                         // FTPDownload_PDF returns 1 on success, 2 when the server reply contains
                         // 550 (file not found), and 0 for any other failure. Only a 0 is retried,
                         // up to ten more times. A 550 stops at once, because asking again will not
@@ -1278,7 +1278,7 @@ namespace edicenter
                         {
                             for(int k=0;k<10;k++)
                             {
-                                int kk = FTPDownload_PDF(_FTPDir + filedown, obj_new.MRP_FTPDir3 + "\\" + Session["selectSA"].ToString() + "\\" + Session["ULogin"].ToString().Trim() + "\\" + filedown);
+                                int kk = FTPDownload_PDF(_FTPDir + filedown, obj_new.MRP_FTPDir3 + "/" + Session["selectSA"].ToString() + "/" + Session["ULogin"].ToString().Trim() + "/" + filedown);
                                 // Setting k to 10 and breaking both leave the retry loop. Only a
                                 // success (1) adds to the count of downloaded files.
                                 if(kk == 2) { k = 10;break; }
@@ -1301,7 +1301,7 @@ namespace edicenter
                     // id with its leading zeros. The vendor id without zeros is used only for the
                     // FTP folder.
                     string FTPZipFile = "Shipping_" + Session["selectSA"].ToString() + "_" + Session["ShipDate"].ToString().Trim().Substring(2, 2) + Session["ShipDate"].ToString().Trim().Substring(5, 2) + Session["ShipDate"].ToString().Trim().Substring(8, 2) + "_" + Session["ShipTime"].ToString().Trim().Replace(":", "") + "_" + lblMRP.Text.Trim() + "P" + lblPlant.Text.Trim() + "_" + Session["id_vender"].ToString() + ".zip";
-                    FTPDownload_ZIP(obj_new.MRP_FTPDir3 + "\\" + Session["selectSA"].ToString() + "\\" + Session["ULogin"].ToString().Trim(), FTPZipFile);
+                    FTPDownload_ZIP(obj_new.MRP_FTPDir3 + "/" + Session["selectSA"].ToString() + "/" + Session["ULogin"].ToString().Trim(), FTPZipFile);
                 }
                 else
                 {
@@ -1350,12 +1350,12 @@ namespace edicenter
                         string filename = lblSANo.Text.Trim() + "_" + lblMRP.Text.Trim() + l[i].ToString().Trim() + "_" + Session["ShipDate"].ToString().Trim().Substring(2, 2) + Session["ShipDate"].ToString().Trim().Substring(5, 2) + Session["ShipDate"].ToString().Trim().Substring(8, 2) + "_" + Session["ShipTime"].ToString().Trim().Replace(":", "");
                         string vs = obj_new.CheckVersion(filename,rfc);
                         filedown += "_" + vs + ".PDF";
-                        int re = FTPDownload_PDF(_FTPDir + filedown, obj_new.MRP_FTPDir3 + "\\" + Session["selectSA"].ToString() + "\\" + Session["ULogin"].ToString().Trim() + "\\" + filedown);
+                        int re = FTPDownload_PDF(_FTPDir + filedown, obj_new.MRP_FTPDir3 + "/" + Session["selectSA"].ToString() + "/" + Session["ULogin"].ToString().Trim() + "/" + filedown);
                         if (re == 0)
                         {
                             for (int k = 0; k < 10; k++)
                             {
-                                int kk = FTPDownload_PDF(_FTPDir + filedown, obj_new.MRP_FTPDir3 + "\\" + Session["selectSA"].ToString() + "\\" + Session["ULogin"].ToString().Trim() + "\\" + filedown);
+                                int kk = FTPDownload_PDF(_FTPDir + filedown, obj_new.MRP_FTPDir3 + "/" + Session["selectSA"].ToString() + "/" + Session["ULogin"].ToString().Trim() + "/" + filedown);
                                 if (kk == 2) { k = 10; break; }
                                 if (kk == 1) { flagDown++; k = 10; break; }
                             }
@@ -1373,7 +1373,7 @@ namespace edicenter
                 if (flagDown > 0)
                 {
                     string FTPZipFile = "Label_" + Session["selectSA"].ToString() + "_" + Session["ShipDate"].ToString().Trim().Substring(2, 2) + Session["ShipDate"].ToString().Trim().Substring(5, 2) + Session["ShipDate"].ToString().Trim().Substring(8, 2) + "_" + Session["ShipTime"].ToString().Trim().Replace(":", "") + "_" + lblMRP.Text.Trim() + "P" + lblPlant.Text.Trim() + "_" + Session["id_vender"].ToString() + ".zip";
-                    FTPDownload_ZIP(obj_new.MRP_FTPDir3 + "\\" + Session["selectSA"].ToString() + "\\" + Session["ULogin"].ToString().Trim(), FTPZipFile);
+                    FTPDownload_ZIP(obj_new.MRP_FTPDir3 + "/" + Session["selectSA"].ToString() + "/" + Session["ULogin"].ToString().Trim(), FTPZipFile);
                 }
                 else
                 {
@@ -1431,12 +1431,12 @@ namespace edicenter
                         // The label download runs even when the shipping file failed, so each
                         // location reports on both files separately.
                         int flagcurBC = flagdownBC;
-                        int re = FTPDownload_PDF(_FTPDir + filedown, obj_new.MRP_FTPDir3 + "\\" + Session["selectSA"].ToString() + "\\" + Session["ULogin"].ToString().Trim() + "\\" + filedown);
+                        int re = FTPDownload_PDF(_FTPDir + filedown, obj_new.MRP_FTPDir3 + "/" + Session["selectSA"].ToString() + "/" + Session["ULogin"].ToString().Trim() + "/" + filedown);
                         if (re == 0)
                         {
                             for (int k = 0; k < 10; k++)
                             {
-                                int kk = FTPDownload_PDF(_FTPDir + filedown, obj_new.MRP_FTPDir3 + "\\" + Session["selectSA"].ToString() + "\\" + Session["ULogin"].ToString().Trim() + "\\" + filedown);
+                                int kk = FTPDownload_PDF(_FTPDir + filedown, obj_new.MRP_FTPDir3 + "/" + Session["selectSA"].ToString() + "/" + Session["ULogin"].ToString().Trim() + "/" + filedown);
                                 if (kk == 2) { k = 10; break; }
                                 if (kk == 1) { flagdown++; k = 10; break; }
                             }
@@ -1446,12 +1446,12 @@ namespace edicenter
                             flagdown++;
                         }
                         //-----BC Labeling Downloa-----
-                        re = FTPDownload_PDF(_FTPDir2 + filedown2, obj_new.MRP_FTPDir3 + "\\" + Session["selectSA"].ToString() + "\\" + Session["ULogin"].ToString().Trim() + "\\" + filedown2);
+                        re = FTPDownload_PDF(_FTPDir2 + filedown2, obj_new.MRP_FTPDir3 + "/" + Session["selectSA"].ToString() + "/" + Session["ULogin"].ToString().Trim() + "/" + filedown2);
                         if (re == 0)
                         {
                             for (int k = 0; k < 10; k++)
                             {
-                                int kk = FTPDownload_PDF(_FTPDir2 + filedown2, obj_new.MRP_FTPDir3 + "\\" + Session["selectSA"].ToString() + "\\" + Session["ULogin"].ToString().Trim() + "\\" + filedown2);
+                                int kk = FTPDownload_PDF(_FTPDir2 + filedown2, obj_new.MRP_FTPDir3 + "/" + Session["selectSA"].ToString() + "/" + Session["ULogin"].ToString().Trim() + "/" + filedown2);
                                 if (kk == 2) { k = 10; break; }
                                 if (kk == 1) { flagdownBC++; k = 10; break; }
                             }
@@ -1487,7 +1487,7 @@ namespace edicenter
                     if (flagdown == flagdownBC && flagdownError == flagdownSum)
                     {
                         string FTPZipFile = "ShippingAndLabel_" + Session["selectSA"].ToString() + "_" + Session["ShipDate"].ToString().Trim().Substring(2, 2) + Session["ShipDate"].ToString().Trim().Substring(5, 2) + Session["ShipDate"].ToString().Trim().Substring(8, 2) + "_" + Session["ShipTime"].ToString().Trim().Replace(":", "") + "_" + lblMRP.Text.Trim() + "P" + lblPlant.Text.Trim() + "_" + Session["id_vender"].ToString() + ".zip";
-                        FTPDownload_ZIP(obj_new.MRP_FTPDir3 + "\\" + Session["selectSA"].ToString() + "\\" + Session["ULogin"].ToString().Trim(), FTPZipFile);
+                        FTPDownload_ZIP(obj_new.MRP_FTPDir3 + "/" + Session["selectSA"].ToString() + "/" + Session["ULogin"].ToString().Trim(), FTPZipFile);
                     }
                     else ShowMessage("ผิดพลาด จำนวนไฟล์ไม่สมบูรณ์ โปรดทำรายการใหม่อีกครั้ง", this.Page);
                 }
@@ -1740,7 +1740,7 @@ namespace edicenter
                             // SendShipLabel. Both describe the same SA, date, time, MRP/plant and
                             // vendor. This one also adds the sender's name from lblMRPName.
                             mail.Subject = "Northwind ShippingAndLabel " + Session["selectSA"].ToString() + " " + Session["ShipDate"].ToString().Substring(2, 2) + Session["ShipDate"].ToString().Substring(5, 2) + Session["ShipDate"].ToString().Substring(8, 2) + " " + lblTime.Text.Substring(0, 2) + lblTime.Text.Substring(3, 2) + lblTime.Text.Substring(6, 2) + " " + lblMRP.Text + "P" + lblPlant.Text + " " + Session["id_vender"].ToString() + " by " + lblMRPName.Text.Trim();
-                            SmtpMail.SmtpServer = "mail.northwind.example";
+                            SmtpMail.SmtpServer = ConfigurationManager.AppSettings["mail.northwind.example"];
                             mail.Attachments.Add(new System.Web.Mail.MailAttachment(filepath));
                             SmtpMail.Send(mail);
                             mail = null;
@@ -1868,12 +1868,12 @@ namespace edicenter
                             filedown2 += "_" + vs + ".PDF";
                             int flagcur = flagdown;
                             int flagcurBC = flagdownBC;
-                            int re = FTPDownload_PDF(_FTPDir + filedown, obj_new.MRP_FTPDir3 + "\\" + Session["selectSA"].ToString() + "\\" + Session["ULogin"].ToString().Trim() + "\\" + filedown);
+                            int re = FTPDownload_PDF(_FTPDir + filedown, obj_new.MRP_FTPDir3 + "/" + Session["selectSA"].ToString() + "/" + Session["ULogin"].ToString().Trim() + "/" + filedown);
                             if (re == 0)
                             {
                                 for (int k = 0; k < 10; k++)
                                 {
-                                    int kk = FTPDownload_PDF(_FTPDir + filedown, obj_new.MRP_FTPDir3 + "\\" + Session["selectSA"].ToString() + "\\" + Session["ULogin"].ToString().Trim() + "\\" + filedown);
+                                    int kk = FTPDownload_PDF(_FTPDir + filedown, obj_new.MRP_FTPDir3 + "/" + Session["selectSA"].ToString() + "/" + Session["ULogin"].ToString().Trim() + "/" + filedown);
                                     if (kk == 2) { k = 10; break; }
                                     if (kk == 1) { flagdown++; k = 10; break; }
                                 }
@@ -1883,12 +1883,12 @@ namespace edicenter
                                 flagdown++;
                             }
                             //-----BC Labeling Downloa-----
-                            re = FTPDownload_PDF(_FTPDir2 + filedown2, obj_new.MRP_FTPDir3 + "\\" + Session["selectSA"].ToString() + "\\" + Session["ULogin"].ToString().Trim() + "\\" + filedown2);
+                            re = FTPDownload_PDF(_FTPDir2 + filedown2, obj_new.MRP_FTPDir3 + "/" + Session["selectSA"].ToString() + "/" + Session["ULogin"].ToString().Trim() + "/" + filedown2);
                             if (re == 0)
                             {
                                 for (int k = 0; k < 10; k++)
                                 {
-                                    int kk = FTPDownload_PDF(_FTPDir2 + filedown2, obj_new.MRP_FTPDir3 + "\\" + Session["selectSA"].ToString() + "\\" + Session["ULogin"].ToString().Trim() + "\\" + filedown2);
+                                    int kk = FTPDownload_PDF(_FTPDir2 + filedown2, obj_new.MRP_FTPDir3 + "/" + Session["selectSA"].ToString() + "/" + Session["ULogin"].ToString().Trim() + "/" + filedown2);
                                     if (kk == 2) { k = 10; break; }
                                     if (kk == 1) { flagdownBC++; k = 10; break; }
                                 }
@@ -1923,10 +1923,10 @@ namespace edicenter
                             // The zip for mailing is written under MRP_FTPDirShip, not
                             // MRP_FTPDir3. Keeping it out of the working folder stops it from
                             // zipping itself.
-                            string zipPh = obj_new.MRP_FTPDirShip + "\\" + Session["selectSA"].ToString() + "\\" + Session["ULogin"].ToString().Trim() + "\\\\" + "ShippingAndLabel_" + Session["selectSA"].ToString() + "_" + Session["ShipDate"].ToString().Substring(2, 2) + Session["ShipDate"].ToString().Substring(5, 2) + Session["ShipDate"].ToString().Substring(8, 2) + "_" + lblTime.Text.Substring(0, 2) + lblTime.Text.Substring(3, 2) + lblTime.Text.Substring(6, 2) + "_" + lblMRP.Text + "P" + lblPlant.Text + "_" + Session["id_vender"].ToString() + ".zip"; 
+                            string zipPh = obj_new.MRP_FTPDirShip + "/" + Session["selectSA"].ToString() + "/" + Session["ULogin"].ToString().Trim() + "\\\\" + "ShippingAndLabel_" + Session["selectSA"].ToString() + "_" + Session["ShipDate"].ToString().Substring(2, 2) + Session["ShipDate"].ToString().Substring(5, 2) + Session["ShipDate"].ToString().Substring(8, 2) + "_" + lblTime.Text.Substring(0, 2) + lblTime.Text.Substring(3, 2) + lblTime.Text.Substring(6, 2) + "_" + lblMRP.Text + "P" + lblPlant.Text + "_" + Session["id_vender"].ToString() + ".zip"; 
                             // The working folder holds only this request's PDFs, because
                             // CreateDirForSaveFTP emptied it first.
-                            FTPDownloadSend_ZIP(obj_new.MRP_FTPDir3 + "\\" + Session["selectSA"].ToString() + "\\" + Session["ULogin"].ToString().Trim(), zipPh);
+                            FTPDownloadSend_ZIP(obj_new.MRP_FTPDir3 + "/" + Session["selectSA"].ToString() + "/" + Session["ULogin"].ToString().Trim(), zipPh);
                             SendShipLabel(zipPh);
                         }
                         else ShowMessage("ผิดพลาด จำนวนไฟล์ไม่สมบูรณ์ โปรดทำรายการใหม่อีกครั้ง", this.Page);
@@ -1985,14 +1985,14 @@ namespace edicenter
                         string filename = lblSANo.Text.Trim() + "_" + lblMRP.Text.Trim() + l[i].ToString().Trim() + "_" + Session["ShipDate"].ToString().Trim().Substring(2, 2) + Session["ShipDate"].ToString().Trim().Substring(5, 2) + Session["ShipDate"].ToString().Trim().Substring(8, 2) + "_" + Session["ShipTime"].ToString().Trim().Replace(":", "");
                         string vs = obj_new.CheckVersion(filename,rfc);
                         filedown += "_" + vs + ".PDF";
-                        int re = FTPDownload_PDF(_FTPDir + filedown, obj_new.MRP_FTPDir3 + "\\" + Session["selectSA"].ToString() + "\\" + Session["ULogin"].ToString().Trim() + "\\" + filedown);
+                        int re = FTPDownload_PDF(_FTPDir + filedown, obj_new.MRP_FTPDir3 + "/" + Session["selectSA"].ToString() + "/" + Session["ULogin"].ToString().Trim() + "/" + filedown);
                         // Both 1 (downloaded) and 2 (not found) count here, because only a 0 is
                         // treated as a failure. Preview makes one attempt per file, with no
                         // retries.
                         if (re != 0)
                         {
                             flagFile = 1;
-                            fileshow = obj_new.MRP_FTPDir3 + "\\" + Session["selectSA"].ToString() + "\\" + Session["ULogin"].ToString().Trim() + "\\" + filedown;
+                            fileshow = obj_new.MRP_FTPDir3 + "/" + Session["selectSA"].ToString() + "/" + Session["ULogin"].ToString().Trim() + "/" + filedown;
                             showall[i] = fileshow;
                         }
                     }
@@ -2008,13 +2008,13 @@ namespace edicenter
                     // and time.
                     if (l.Count == 1)
                     {
-                        fileshow = obj_new.MRP_FTPDir3 + "\\" + Session["selectSA"].ToString() + "\\" + Session["ULogin"].ToString().Trim() + "\\" + filedown;
+                        fileshow = obj_new.MRP_FTPDir3 + "/" + Session["selectSA"].ToString() + "/" + Session["ULogin"].ToString().Trim() + "/" + filedown;
                         readPDF(fileshow, filedown);
                     }
                     else
                     {
                         string filename2 = "SL_" + Session["selectSA"].ToString() + "_" + Session["ShipDate"].ToString().Trim().Substring(2, 2) + Session["ShipDate"].ToString().Trim().Substring(5, 2) + Session["ShipDate"].ToString().Trim().Substring(8, 2) + "_" + Session["ShipTime"].ToString().Trim().Replace(":", "") + ".PDF";
-                        string Savetopath = obj_new.MRP_FTPDir3 + "\\" + Session["selectSA"].ToString() + "\\" + Session["ULogin"].ToString().Trim() + "\\" + filename2;
+                        string Savetopath = obj_new.MRP_FTPDir3 + "/" + Session["selectSA"].ToString() + "/" + Session["ULogin"].ToString().Trim() + "/" + filename2;
                         MergePDFs(showall, Savetopath);
                         readPDF(Savetopath, filename2);
                     }

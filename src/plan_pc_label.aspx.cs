@@ -801,18 +801,18 @@ namespace edicenter
                 Directory.CreateDirectory(obj_new.MGR_FTPDir3);
 
             // Create Dir SA NO.
-            if (!Directory.Exists(obj_new.MGR_FTPDir3 + "\\" + id))
-                Directory.CreateDirectory(obj_new.MGR_FTPDir3 + "\\" + id);
+            if (!Directory.Exists(obj_new.MGR_FTPDir3 + "/" + id))
+                Directory.CreateDirectory(obj_new.MGR_FTPDir3 + "/" + id);
 
-            if (!Directory.Exists(obj_new.MGR_FTPDirShip + "\\" + id))
-                Directory.CreateDirectory(obj_new.MGR_FTPDirShip + "\\" + id);
+            if (!Directory.Exists(obj_new.MGR_FTPDirShip + "/" + id))
+                Directory.CreateDirectory(obj_new.MGR_FTPDirShip + "/" + id);
 
             // Create Dir SA Login ID of Vender
-            if (!Directory.Exists(obj_new.MGR_FTPDir3 + "\\" + id + "\\" + uid))
-                Directory.CreateDirectory(obj_new.MGR_FTPDir3 + "\\" + id + "\\" + uid);
+            if (!Directory.Exists(obj_new.MGR_FTPDir3 + "/" + id + "/" + uid))
+                Directory.CreateDirectory(obj_new.MGR_FTPDir3 + "/" + id + "/" + uid);
 
 
-            DirectoryInfo dir1 = new DirectoryInfo(obj_new.MGR_FTPDir3 + "\\" + id + "\\" + uid);
+            DirectoryInfo dir1 = new DirectoryInfo(obj_new.MGR_FTPDir3 + "/" + id + "/" + uid);
             foreach (FileInfo file1 in dir1.GetFiles())
             {
                 file1.Delete();
@@ -824,11 +824,11 @@ namespace edicenter
             }
 
 
-            if (!Directory.Exists(obj_new.MGR_FTPDirShip + "\\" + id + "\\" + uid))
-                Directory.CreateDirectory(obj_new.MGR_FTPDirShip + "\\" + id + "\\" + uid);
+            if (!Directory.Exists(obj_new.MGR_FTPDirShip + "/" + id + "/" + uid))
+                Directory.CreateDirectory(obj_new.MGR_FTPDirShip + "/" + id + "/" + uid);
 
 
-            DirectoryInfo dir2 = new DirectoryInfo(obj_new.MGR_FTPDirShip + "\\" + id + "\\" + uid);
+            DirectoryInfo dir2 = new DirectoryInfo(obj_new.MGR_FTPDirShip + "/" + id + "/" + uid);
             foreach (FileInfo file21 in dir2.GetFiles())
             {
                 file21.Delete();

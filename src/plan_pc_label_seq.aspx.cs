@@ -1427,20 +1427,20 @@ namespace edicenter
             if (!Directory.Exists(obj_new.MGR_FTPDir3))
                 System.IO.Directory.CreateDirectory(obj_new.MGR_FTPDir3);
 
-            if (!Directory.Exists(obj_new.MGR_FTPDir3 + "\\" + id))
-                System.IO.Directory.CreateDirectory(obj_new.MGR_FTPDir3 + "\\" + id);
+            if (!Directory.Exists(obj_new.MGR_FTPDir3 + "/" + id))
+                System.IO.Directory.CreateDirectory(obj_new.MGR_FTPDir3 + "/" + id);
 
-            if (!Directory.Exists(obj_new.MGR_FTPDirShip + "\\" + id))
-                System.IO.Directory.CreateDirectory(obj_new.MGR_FTPDirShip + "\\" + id);
+            if (!Directory.Exists(obj_new.MGR_FTPDirShip + "/" + id))
+                System.IO.Directory.CreateDirectory(obj_new.MGR_FTPDirShip + "/" + id);
 
 
-            if (!Directory.Exists(obj_new.MGR_FTPDir3 + "\\" + id + "\\" + uid))
-                System.IO.Directory.CreateDirectory(obj_new.MGR_FTPDir3 + "\\" + id + "\\" + uid);
+            if (!Directory.Exists(obj_new.MGR_FTPDir3 + "/" + id + "/" + uid))
+                System.IO.Directory.CreateDirectory(obj_new.MGR_FTPDir3 + "/" + id + "/" + uid);
 
             // Both files and subfolders are removed, because FTPDownload_ZIP packs every file it
             // finds in the folder.
             DirectoryInfo TempFolder;
-            TempFolder = new DirectoryInfo(obj_new.MGR_FTPDir3 + "\\" + id + "\\" + uid);
+            TempFolder = new DirectoryInfo(obj_new.MGR_FTPDir3 + "/" + id + "/" + uid);
             foreach (System.IO.FileInfo file in TempFolder.GetFiles())
             {
                 file.Delete();
@@ -1450,11 +1450,11 @@ namespace edicenter
                 subDirectory.Delete(true);
             }
 
-            if (!Directory.Exists(obj_new.MGR_FTPDirShip + "\\" + id + "\\" + uid))
-                System.IO.Directory.CreateDirectory(obj_new.MGR_FTPDirShip + "\\" + id + "\\" + uid);
+            if (!Directory.Exists(obj_new.MGR_FTPDirShip + "/" + id + "/" + uid))
+                System.IO.Directory.CreateDirectory(obj_new.MGR_FTPDirShip + "/" + id + "/" + uid);
 
             DirectoryInfo TempFolder2;
-            TempFolder2 = new DirectoryInfo(obj_new.MGR_FTPDirShip + "\\" + id + "\\" + uid);
+            TempFolder2 = new DirectoryInfo(obj_new.MGR_FTPDirShip + "/" + id + "/" + uid);
             foreach (System.IO.FileInfo file in TempFolder2.GetFiles())
             {
                 file.Delete();
@@ -1518,7 +1518,7 @@ namespace edicenter
                         String LogisticVer = lblSANo.Text.Trim() + "_" + dataTemp[i].ToString().Trim() + dataTemp[i + 1].ToString().Trim() + "_" + Session["ShipDate"].ToString().Trim().Substring(2, 2) + Session["ShipDate"].ToString().Trim().Substring(5, 2) + Session["ShipDate"].ToString().Trim().Substring(8, 2) + "_" + Session["ShipTime"].ToString().Trim().Replace(":", "");
                         string LVersion = obj_new.CheckVersion(LogisticVer, rfc);
                         FTPFileName1 = FTPFileName1 + "_" + LVersion + ".PDF";
-                        int flCheck = FTPDownload_PDF(SaveToPath + FTPFileName1, obj_new.MGR_FTPDir3 + "\\" + Session["selectSA"].ToString() + "\\" + Session["ULogin"].ToString().Trim() + "\\" + FTPFileName1);
+                        int flCheck = FTPDownload_PDF(SaveToPath + FTPFileName1, obj_new.MGR_FTPDir3 + "/" + Session["selectSA"].ToString() + "/" + Session["ULogin"].ToString().Trim() + "/" + FTPFileName1);
 
                         // On a first failure the download is tried up to ten more times. It stops
                         // at the first success, and each file counts at most once.
@@ -1526,7 +1526,7 @@ namespace edicenter
                         {
                             for (int refresh = 0; refresh < 10; refresh++)
                             {
-                                int flag = FTPDownload_PDF(SaveToPath + FTPFileName1, obj_new.MGR_FTPDir3 + "\\" + Session["selectSA"].ToString() + "\\" + Session["ULogin"].ToString().Trim() + "\\" + FTPFileName1);
+                                int flag = FTPDownload_PDF(SaveToPath + FTPFileName1, obj_new.MGR_FTPDir3 + "/" + Session["selectSA"].ToString() + "/" + Session["ULogin"].ToString().Trim() + "/" + FTPFileName1);
                                 if (flag == 2)
                                 {
                                     refresh = 10;
@@ -1557,7 +1557,7 @@ namespace edicenter
                 if (IndexFile > 0)
                 {
                     string FTPFileName = "Shipping_" + Session["selectSA"].ToString() + "_" + Session["ShipDate"].ToString().Trim().Substring(2, 2) + Session["ShipDate"].ToString().Trim().Substring(5, 2) + Session["ShipDate"].ToString().Trim().Substring(8, 2) + "_" + Session["ShipTime"].ToString().Trim().Replace(":", "") + "_" + Session["id_vender"].ToString() + ".zip";
-                    FTPDownload_ZIP(obj_new.MGR_FTPDir3 + "\\" + Session["selectSA"].ToString() + "\\" + Session["ULogin"].ToString().Trim(), FTPFileName);
+                    FTPDownload_ZIP(obj_new.MGR_FTPDir3 + "/" + Session["selectSA"].ToString() + "/" + Session["ULogin"].ToString().Trim(), FTPFileName);
                 }
                 else
                 {
@@ -1611,13 +1611,13 @@ namespace edicenter
                         String LogisticVer = lblSANo.Text.Trim() + "_" + dataTemp[i].ToString().Trim() + dataTemp[i + 1].ToString().Trim() + "_" + Session["ShipDate"].ToString().Trim().Substring(2, 2) + Session["ShipDate"].ToString().Trim().Substring(5, 2) + Session["ShipDate"].ToString().Trim().Substring(8, 2) + "_" + Session["ShipTime"].ToString().Trim().Replace(":", "");
                         string LVersion = obj_new.CheckVersion(LogisticVer, rfc);
                         FTPFileName1 = FTPFileName1 + "_" + LVersion + ".PDF";
-                        int flCheck = FTPDownload_PDF(SaveToPath + FTPFileName1, obj_new.MGR_FTPDir3 + "\\" + Session["selectSA"].ToString() + "\\" + Session["ULogin"].ToString().Trim() + "\\" + FTPFileName1);
+                        int flCheck = FTPDownload_PDF(SaveToPath + FTPFileName1, obj_new.MGR_FTPDir3 + "/" + Session["selectSA"].ToString() + "/" + Session["ULogin"].ToString().Trim() + "/" + FTPFileName1);
 
                         if (flCheck == 0)
                         {
                             for (int refresh = 0; refresh < 10; refresh++)
                             {
-                                int flag = FTPDownload_PDF(SaveToPath + FTPFileName1, obj_new.MGR_FTPDir3 + "\\" + Session["selectSA"].ToString() + "\\" + Session["ULogin"].ToString().Trim() + "\\" + FTPFileName1);
+                                int flag = FTPDownload_PDF(SaveToPath + FTPFileName1, obj_new.MGR_FTPDir3 + "/" + Session["selectSA"].ToString() + "/" + Session["ULogin"].ToString().Trim() + "/" + FTPFileName1);
 
                                 if (flag == 2)
                                 {
@@ -1647,7 +1647,7 @@ namespace edicenter
                 if (IndexFile > 0)
                 {
                     string FTPFileName = "Label_" + Session["selectSA"].ToString() + "_" + Session["ShipDate"].ToString().Trim().Substring(2, 2) + Session["ShipDate"].ToString().Trim().Substring(5, 2) + Session["ShipDate"].ToString().Trim().Substring(8, 2) + "_" + Session["ShipTime"].ToString().Trim().Replace(":", "") + "_" + Session["id_vender"].ToString() + ".zip";
-                    FTPDownload_ZIP(obj_new.MGR_FTPDir3 + "\\" + Session["selectSA"].ToString() + "\\" + Session["ULogin"].ToString().Trim(), FTPFileName);
+                    FTPDownload_ZIP(obj_new.MGR_FTPDir3 + "/" + Session["selectSA"].ToString() + "/" + Session["ULogin"].ToString().Trim(), FTPFileName);
                 }
                 else
                 {
@@ -1717,13 +1717,13 @@ namespace edicenter
                         int TempIndexShipping = IndexShipping;
                         int TempIndexLabel = IndexLabel;
 
-                        int flCheck1 = FTPDownload_PDF(SaveToPath1 + FTPFileName1, obj_new.MGR_FTPDir3 + "\\" + Session["selectSA"].ToString() + "\\" + Session["ULogin"].ToString().Trim() + "\\" + FTPFileName1);
+                        int flCheck1 = FTPDownload_PDF(SaveToPath1 + FTPFileName1, obj_new.MGR_FTPDir3 + "/" + Session["selectSA"].ToString() + "/" + Session["ULogin"].ToString().Trim() + "/" + FTPFileName1);
 
                         if (flCheck1 == 0)
                         {
                             for (int refresh = 0; refresh < 10; refresh++)
                             {
-                                int flag = FTPDownload_PDF(SaveToPath1 + FTPFileName1, obj_new.MGR_FTPDir3 + "\\" + Session["selectSA"].ToString() + "\\" + Session["ULogin"].ToString().Trim() + "\\" + FTPFileName1);
+                                int flag = FTPDownload_PDF(SaveToPath1 + FTPFileName1, obj_new.MGR_FTPDir3 + "/" + Session["selectSA"].ToString() + "/" + Session["ULogin"].ToString().Trim() + "/" + FTPFileName1);
 
                                 if (flag == 2)
                                 {
@@ -1743,13 +1743,13 @@ namespace edicenter
                             IndexShipping = IndexShipping + 1;
                         }
 
-                        int flCheck2 = FTPDownload_PDF(SaveToPath2 + FTPFileName2, obj_new.MGR_FTPDir3 + "\\" + Session["selectSA"].ToString() + "\\" + Session["ULogin"].ToString().Trim() + "\\" + FTPFileName2);
+                        int flCheck2 = FTPDownload_PDF(SaveToPath2 + FTPFileName2, obj_new.MGR_FTPDir3 + "/" + Session["selectSA"].ToString() + "/" + Session["ULogin"].ToString().Trim() + "/" + FTPFileName2);
 
                         if (flCheck2 == 0)
                         {
                             for (int refresh = 0; refresh < 10; refresh++)
                             {
-                                int flag = FTPDownload_PDF(SaveToPath2 + FTPFileName2, obj_new.MGR_FTPDir3 + "\\" + Session["selectSA"].ToString() + "\\" + Session["ULogin"].ToString().Trim() + "\\" + FTPFileName2);
+                                int flag = FTPDownload_PDF(SaveToPath2 + FTPFileName2, obj_new.MGR_FTPDir3 + "/" + Session["selectSA"].ToString() + "/" + Session["ULogin"].ToString().Trim() + "/" + FTPFileName2);
 
                                 if (flag == 2)
                                 {
@@ -1791,7 +1791,7 @@ namespace edicenter
                     if (IndexShipping == IndexLabel && IndexError == en1)
                     {
                         string FTPFileName = "ShippingAndLabel_" + Session["selectSA"].ToString() + "_" + Session["ShipDate"].ToString().Trim().Substring(2, 2) + Session["ShipDate"].ToString().Trim().Substring(5, 2) + Session["ShipDate"].ToString().Trim().Substring(8, 2) + "_" + Session["ShipTime"].ToString().Trim().Replace(":", "") + "_" + Session["id_vender"].ToString() + ".zip";
-                        FTPDownload_ZIP(obj_new.MGR_FTPDir3 + "\\" + Session["selectSA"].ToString() + "\\" + Session["ULogin"].ToString().Trim(), FTPFileName);
+                        FTPDownload_ZIP(obj_new.MGR_FTPDir3 + "/" + Session["selectSA"].ToString() + "/" + Session["ULogin"].ToString().Trim(), FTPFileName);
                     }
                     else
                         ShowMessage("ผิดพลาด จำนวนไฟล์ไม่สมบูรณ์ โปรดทำรายการใหม่อีกครั้ง", this.Page);
@@ -2017,12 +2017,12 @@ namespace edicenter
                         FTPFileName1 = FTPFileName1 + "_" + LVersion + ".PDF";
                         // Unlike the download buttons, the preview makes a single attempt per file
                         // with no retries.
-                        int flCheck = FTPDownload_PDF(SaveToPath1 + FTPFileName1, obj_new.MGR_FTPDir3 + "\\" + Session["selectSA"].ToString() + "\\" + Session["ULogin"].ToString().Trim() + "\\" + FTPFileName1);
+                        int flCheck = FTPDownload_PDF(SaveToPath1 + FTPFileName1, obj_new.MGR_FTPDir3 + "/" + Session["selectSA"].ToString() + "/" + Session["ULogin"].ToString().Trim() + "/" + FTPFileName1);
 
                         if (flCheck != 0)
                         {
                             check = 1;
-                            dir_temp = obj_new.MGR_FTPDir3 + "\\" + Session["selectSA"].ToString() + "\\" + Session["ULogin"].ToString().Trim() + "\\" + FTPFileName1;
+                            dir_temp = obj_new.MGR_FTPDir3 + "/" + Session["selectSA"].ToString() + "/" + Session["ULogin"].ToString().Trim() + "/" + FTPFileName1;
                             temp_dir[en] = dir_temp;
                         }
                     }
@@ -2038,7 +2038,7 @@ namespace edicenter
                 if (check == 1)
                 {
                     String FTPFileName = "Shipping_" + Session["selectSA"].ToString() + "_" + Session["ShipDate"].ToString().Trim().Substring(2, 2) + Session["ShipDate"].ToString().Trim().Substring(5, 2) + Session["ShipDate"].ToString().Trim().Substring(8, 2) + "_" + Session["ShipTime"].ToString().Trim().Replace(":", "") + "_" + Session["id_vender"].ToString() + ".PDF";
-                    string DestinationPDF = obj_new.MGR_FTPDir3 + "\\" + Session["selectSA"].ToString() + "\\" + Session["ULogin"].ToString().Trim() + "\\" + FTPFileName;
+                    string DestinationPDF = obj_new.MGR_FTPDir3 + "/" + Session["selectSA"].ToString() + "/" + Session["ULogin"].ToString().Trim() + "/" + FTPFileName;
                     MergePDFs(temp_dir, DestinationPDF);
 
                     readPDF(DestinationPDF, FTPFileName);

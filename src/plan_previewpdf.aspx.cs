@@ -37,7 +37,7 @@ namespace edicenter
 
         private string DateSearch = System.DateTime.Now.ToString("dd-MM-yyyy");
         RfcConfigParameters rfc = new RfcConfigParameters();
-        private const string SMTP_SERVER = "mail.contoso.example";
+        private static readonly string SMTP_SERVER = ConfigurationManager.AppSettings["mail.contoso.example"];
 private const int SMTP_PORT_SEND = 25;
 private const int SMTP_PORT_RECEIVE = 25;
 private const bool SMTP_USE_SSL = false;
@@ -1139,17 +1139,17 @@ private const bool USE_SYSTEM_CREDENTIALS = true;
             if (!(System.IO.Directory.Exists(obj_new.MRP_FTPDir1))) System.IO.Directory.CreateDirectory(obj_new.MRP_FTPDir1);
             if (!(System.IO.Directory.Exists(obj_new.MRP_FTPDir2))) System.IO.Directory.CreateDirectory(obj_new.MRP_FTPDir2);
             if (!(System.IO.Directory.Exists(obj_new.MRP_FTPDir3))) System.IO.Directory.CreateDirectory(obj_new.MRP_FTPDir3);
-            if (!(System.IO.Directory.Exists(obj_new.MRP_FTPDir3 + "\\" + id))) System.IO.Directory.CreateDirectory(obj_new.MRP_FTPDir3 + "\\" + id);
-            if (!(System.IO.Directory.Exists(obj_new.MRP_FTPDirShip + "\\" + id))) System.IO.Directory.CreateDirectory(obj_new.MRP_FTPDirShip + "\\" + id);
-            if (!(System.IO.Directory.Exists(obj_new.MRP_FTPDir3 + "\\" + id + "\\" + uid))) System.IO.Directory.CreateDirectory(obj_new.MRP_FTPDir3 + "\\" + id + "\\" + uid);
-            DirectoryInfo di = new DirectoryInfo(obj_new.MRP_FTPDir3 + "\\" + id + "\\" + uid);
+            if (!(System.IO.Directory.Exists(obj_new.MRP_FTPDir3 + "/" + id))) System.IO.Directory.CreateDirectory(obj_new.MRP_FTPDir3 + "/" + id);
+            if (!(System.IO.Directory.Exists(obj_new.MRP_FTPDirShip + "/" + id))) System.IO.Directory.CreateDirectory(obj_new.MRP_FTPDirShip + "/" + id);
+            if (!(System.IO.Directory.Exists(obj_new.MRP_FTPDir3 + "/" + id + "/" + uid))) System.IO.Directory.CreateDirectory(obj_new.MRP_FTPDir3 + "/" + id + "/" + uid);
+            DirectoryInfo di = new DirectoryInfo(obj_new.MRP_FTPDir3 + "/" + id + "/" + uid);
             // Deletes everything under <MRP_FTPDir3>\<id>\<uid> and the matching ship folder,
             // including subfolders. Any work file for the same SA and user from another request is
             // lost.
             foreach (FileInfo file in di.GetFiles()) { file.Delete(); }
             foreach (DirectoryInfo subDirectory in di.GetDirectories()) { subDirectory.Delete(true); }
-            if (!(System.IO.Directory.Exists(obj_new.MRP_FTPDirShip + "\\" + id + "\\" + uid))) System.IO.Directory.CreateDirectory(obj_new.MRP_FTPDirShip + "\\" + id + "\\" + uid);
-            DirectoryInfo di2 = new DirectoryInfo(obj_new.MRP_FTPDirShip + "\\" + id + "\\" + uid);
+            if (!(System.IO.Directory.Exists(obj_new.MRP_FTPDirShip + "/" + id + "/" + uid))) System.IO.Directory.CreateDirectory(obj_new.MRP_FTPDirShip + "/" + id + "/" + uid);
+            DirectoryInfo di2 = new DirectoryInfo(obj_new.MRP_FTPDirShip + "/" + id + "/" + uid);
             foreach (FileInfo file in di2.GetFiles()) { file.Delete(); }
             foreach (DirectoryInfo subDirectory in di2.GetDirectories()) { subDirectory.Delete(true); }
         }
@@ -1682,7 +1682,7 @@ private const bool USE_SYSTEM_CREDENTIALS = true;
                         // FTPDownload_PDF returns 1 when the file is saved, 2 when the FTP error
                         // text contains 550 (the file is not on the server), and 0 for any other
                         // failure. Only a 0 leads to the retry loop below.
-                        int flagStatus = FTPDownload_PDF(fpath + filesend, obj_new.MRP_FTPDir3 + "\\" + Session["selectSA"].ToString() + "\\" + Session["ULogin"].ToString().Trim() + "\\" + filesend);
+                        int flagStatus = FTPDownload_PDF(fpath + filesend, obj_new.MRP_FTPDir3 + "/" + Session["selectSA"].ToString() + "/" + Session["ULogin"].ToString().Trim() + "/" + filesend);
                         if (flagStatus == 0)
                         {
                             // Retries up to 10 more times, but only for transient failures. A 550
@@ -1690,7 +1690,7 @@ private const bool USE_SYSTEM_CREDENTIALS = true;
                             // by asking again.
                             for (int m = 0; m < 10; m++)
                             {
-                                int flag = FTPDownload_PDF(fpath + filesend, obj_new.MRP_FTPDir3 + "\\" + Session["selectSA"].ToString() + "\\" + Session["ULogin"].ToString().Trim() + "\\" + filesend);
+                                int flag = FTPDownload_PDF(fpath + filesend, obj_new.MRP_FTPDir3 + "/" + Session["selectSA"].ToString() + "/" + Session["ULogin"].ToString().Trim() + "/" + filesend);
                                 if (flag == 2)
                                 {
                                     m = 10;
@@ -1703,7 +1703,7 @@ private const bool USE_SYSTEM_CREDENTIALS = true;
                                     // label never downloads leaves a null slot, and MergePDFs
                                     // skips null slots, so the merged file simply lacks that
                                     // location's pages.
-                                    filedir[i] = obj_new.MRP_FTPDir3 + "\\" + Session["selectSA"].ToString() + "\\" + Session["ULogin"].ToString().Trim() + "\\" + filesend;
+                                    filedir[i] = obj_new.MRP_FTPDir3 + "/" + Session["selectSA"].ToString() + "/" + Session["ULogin"].ToString().Trim() + "/" + filesend;
                                     m = 10;
                                     break;
                                 }
@@ -1712,7 +1712,7 @@ private const bool USE_SYSTEM_CREDENTIALS = true;
                         else if (flagStatus == 1)
                         {
                             con++;
-                            todir = obj_new.MRP_FTPDir3 + "\\" + Session["selectSA"].ToString() + "\\" + Session["ULogin"].ToString().Trim() + "\\" + filesend;
+                            todir = obj_new.MRP_FTPDir3 + "/" + Session["selectSA"].ToString() + "/" + Session["ULogin"].ToString().Trim() + "/" + filesend;
                             filedir[i] = todir;
                         }
                     }
@@ -1728,7 +1728,7 @@ private const bool USE_SYSTEM_CREDENTIALS = true;
                     // is known to have succeeded.
                     if (splace.Count == 1)
                     {
-                            todir = obj_new.MRP_FTPDir3 + "\\" + Session["selectSA"].ToString() + "\\" + Session["ULogin"].ToString().Trim() + "\\" + filesend;
+                            todir = obj_new.MRP_FTPDir3 + "/" + Session["selectSA"].ToString() + "/" + Session["ULogin"].ToString().Trim() + "/" + filesend;
                             string getfile = filesend;
                             readPDF(todir, getfile);
                     }
@@ -1738,7 +1738,7 @@ private const bool USE_SYSTEM_CREDENTIALS = true;
                         // It has the form SL_<SA>_<yyMMdd>_<HHmmss>.PDF, and it lives in the same
                         // per-user folder that CreateDirForSaveFTP empties.
                         string targetPdf = "SL_" + Session["selectSA"].ToString() + "_" + Session["ShipDate"].ToString().Trim().Substring(2, 2) + Session["ShipDate"].ToString().Trim().Substring(5, 2) + Session["ShipDate"].ToString().Trim().Substring(8, 2) + "_" + Session["ShipTime"].ToString().Trim().Replace(":", "") + ".PDF";
-                        string targetPdfdir = obj_new.MRP_FTPDir3 + "\\" + Session["selectSA"].ToString() + "\\" + Session["ULogin"].ToString().Trim() + "\\" + targetPdf;
+                        string targetPdfdir = obj_new.MRP_FTPDir3 + "/" + Session["selectSA"].ToString() + "/" + Session["ULogin"].ToString().Trim() + "/" + targetPdf;
                         MergePDFs(filedir, targetPdfdir);
                         readPDF(targetPdfdir, targetPdf);
                     }

@@ -1115,16 +1115,16 @@ namespace edicenter
             if (!Directory.Exists(this.obj_new.VDI_FTPDir1)) Directory.CreateDirectory(this.obj_new.VDI_FTPDir1);
             if (!Directory.Exists(this.obj_new.VDI_FTPDir2)) Directory.CreateDirectory(this.obj_new.VDI_FTPDir2);
             if (!Directory.Exists(this.obj_new.VDI_FTPDir3)) Directory.CreateDirectory(this.obj_new.VDI_FTPDir3);
-            if (!Directory.Exists(this.obj_new.VDI_FTPDir3 + "\\" + id)) Directory.CreateDirectory(this.obj_new.VDI_FTPDir3 + "\\" + id);
-            if (!Directory.Exists(this.obj_new.VDI_FTPDirShip + "\\" + id)) Directory.CreateDirectory(this.obj_new.VDI_FTPDirShip + "\\" + id);
-            if (!Directory.Exists(this.obj_new.VDI_FTPDir3 + "\\" + id + "\\" + uid)) Directory.CreateDirectory(this.obj_new.VDI_FTPDir3 + "\\" + id + "\\" + uid);
+            if (!Directory.Exists(this.obj_new.VDI_FTPDir3 + "/" + id)) Directory.CreateDirectory(this.obj_new.VDI_FTPDir3 + "/" + id);
+            if (!Directory.Exists(this.obj_new.VDI_FTPDirShip + "/" + id)) Directory.CreateDirectory(this.obj_new.VDI_FTPDirShip + "/" + id);
+            if (!Directory.Exists(this.obj_new.VDI_FTPDir3 + "/" + id + "/" + uid)) Directory.CreateDirectory(this.obj_new.VDI_FTPDir3 + "/" + id + "/" + uid);
 
-            DirectoryInfo dir = new DirectoryInfo(this.obj_new.VDI_FTPDir3 + "\\" + id + "\\" + uid);
+            DirectoryInfo dir = new DirectoryInfo(this.obj_new.VDI_FTPDir3 + "/" + id + "/" + uid);
             foreach (FileInfo file in dir.GetFiles()) { try { file.Delete(); } catch { } } // clear files in directory
             foreach (DirectoryInfo subDirectory in dir.GetDirectories()) { subDirectory.Delete(true); } // clear subdirectories in directory
 
-            if (!Directory.Exists(this.obj_new.VDI_FTPDirShip + "\\" + id + "\\" + uid)) Directory.CreateDirectory(this.obj_new.VDI_FTPDirShip + "\\" + id + "\\" + uid);
-            DirectoryInfo dir2 = new DirectoryInfo(this.obj_new.VDI_FTPDirShip + "\\" + id + "\\" + uid);
+            if (!Directory.Exists(this.obj_new.VDI_FTPDirShip + "/" + id + "/" + uid)) Directory.CreateDirectory(this.obj_new.VDI_FTPDirShip + "/" + id + "/" + uid);
+            DirectoryInfo dir2 = new DirectoryInfo(this.obj_new.VDI_FTPDirShip + "/" + id + "/" + uid);
             foreach (FileInfo file in dir2.GetFiles()) { try { file.Delete(); } catch { } } // clear files in directory
             foreach (DirectoryInfo subDirectory in dir2.GetDirectories()) { subDirectory.Delete(true); } // clear subdirectories in directory
         }
@@ -1168,7 +1168,7 @@ namespace edicenter
                                             + "_" + Session["ShipDate"].ToString().Trim().Substring(2, 2) + Session["ShipDate"].ToString().Trim().Substring(5, 2) + Session["ShipDate"].ToString().Trim().Substring(8, 2)
                                             + "_" + Session["ShipTime"].ToString().Trim().Replace(":", "") + ".PDF";//SA0100012_AA011_170516_140008.PDF
 
-                        int x3 = FTPDownload_PDF(PDFDirectory + PDF1, this.obj_new.VDI_FTPDir3 + "\\" + Session["selectSA"].ToString() + "\\" + Session["ULogin"].ToString().Trim() + "\\" + PDF1);
+                        int x3 = FTPDownload_PDF(PDFDirectory + PDF1, this.obj_new.VDI_FTPDir3 + "/" + Session["selectSA"].ToString() + "/" + Session["ULogin"].ToString().Trim() + "/" + PDF1);
                         if (x3 != 0) 
                             ShipFile = 1;
                     }
@@ -1181,7 +1181,7 @@ namespace edicenter
                 {
                     string zipFileName = "Shipping_" + Session["selectSA"].ToString() + "_" + Session["ShipDate"].ToString().Trim().Substring(2, 2) + Session["ShipDate"].ToString().Trim().Substring(5, 2) + Session["ShipDate"].ToString().Trim().Substring(8, 2)
                         + "_" + Session["ShipTime"].ToString().Trim().Replace(":", "") + "_" + Session["id_vender"].ToString() + ".zip";
-                    FTPDownload_ZIP(obj_new.VDI_FTPDir3 + "\\" + Session["selectSA"].ToString() + "\\" + Session["ULogin"].ToString().Trim(), zipFileName);
+                    FTPDownload_ZIP(obj_new.VDI_FTPDir3 + "/" + Session["selectSA"].ToString() + "/" + Session["ULogin"].ToString().Trim(), zipFileName);
                 }
                 else
                 {
@@ -1231,7 +1231,7 @@ namespace edicenter
                                             + "_" + Session["ShipDate"].ToString().Trim().Substring(2, 2) + Session["ShipDate"].ToString().Trim().Substring(5, 2) + Session["ShipDate"].ToString().Trim().Substring(8, 2)
                                             + "_" + Session["ShipTime"].ToString().Trim().Replace(":", "") + ".PDF";//SA0100012_AA011_170516_140008.PDF
 
-                        int x3 = FTPDownload_PDF(PDFDirectory + PDF1, this.obj_new.VDI_FTPDir3 + "\\" + Session["selectSA"].ToString() + "\\" + Session["ULogin"].ToString().Trim() + "\\" + PDF1);
+                        int x3 = FTPDownload_PDF(PDFDirectory + PDF1, this.obj_new.VDI_FTPDir3 + "/" + Session["selectSA"].ToString() + "/" + Session["ULogin"].ToString().Trim() + "/" + PDF1);
                         if (x3 != 0) ShipFile = 1;
                     }
                     catch { }
@@ -1243,7 +1243,7 @@ namespace edicenter
                 {
                     string zipFileName = "Label_" + Session["selectSA"].ToString() + "_" + Session["ShipDate"].ToString().Trim().Substring(2, 2) + Session["ShipDate"].ToString().Trim().Substring(5, 2) + Session["ShipDate"].ToString().Trim().Substring(8, 2)
                         + "_" + Session["ShipTime"].ToString().Trim().Replace(":", "") + "_" + Session["id_vender"].ToString() + ".zip";
-                    FTPDownload_ZIP(obj_new.VDI_FTPDir3 + "\\" + Session["selectSA"].ToString() + "\\" + Session["ULogin"].ToString().Trim(), zipFileName);
+                    FTPDownload_ZIP(obj_new.VDI_FTPDir3 + "/" + Session["selectSA"].ToString() + "/" + Session["ULogin"].ToString().Trim(), zipFileName);
                 }
                 else
                 {
@@ -1298,8 +1298,8 @@ namespace edicenter
                                             + "_" + Session["ShipDate"].ToString().Trim().Substring(2, 2) + Session["ShipDate"].ToString().Trim().Substring(5, 2) + Session["ShipDate"].ToString().Trim().Substring(8, 2)
                                             + "_" + Session["ShipTime"].ToString().Trim().Replace(":", "") + ".PDF";//SA0100012_AA011_170516_140008.PDF
 
-                        int x31 = FTPDownload_PDF(PDFDirectory1 + PDF1, this.obj_new.VDI_FTPDir3 + "\\" + Session["selectSA"].ToString() + "\\" + Session["ULogin"].ToString().Trim() + "\\" + PDF1);
-                        int x32 = FTPDownload_PDF(PDFDirectory2 + PDF2, this.obj_new.VDI_FTPDir3 + "\\" + Session["selectSA"].ToString() + "\\" + Session["ULogin"].ToString().Trim() + "\\" + PDF2);
+                        int x31 = FTPDownload_PDF(PDFDirectory1 + PDF1, this.obj_new.VDI_FTPDir3 + "/" + Session["selectSA"].ToString() + "/" + Session["ULogin"].ToString().Trim() + "/" + PDF1);
+                        int x32 = FTPDownload_PDF(PDFDirectory2 + PDF2, this.obj_new.VDI_FTPDir3 + "/" + Session["selectSA"].ToString() + "/" + Session["ULogin"].ToString().Trim() + "/" + PDF2);
                         if (x31 != 0 && x32 != 0) 
                             ShipFile = 1;
                     }
@@ -1312,7 +1312,7 @@ namespace edicenter
                 {
                     string zipFileName = "ShippingAndLabel_" + Session["selectSA"].ToString() + "_" + Session["ShipDate"].ToString().Trim().Substring(2, 2) + Session["ShipDate"].ToString().Trim().Substring(5, 2) + Session["ShipDate"].ToString().Trim().Substring(8, 2)
                         + "_" + Session["ShipTime"].ToString().Trim().Replace(":", "") + "_" + Session["id_vender"].ToString() + ".zip";
-                    FTPDownload_ZIP(obj_new.VDI_FTPDir3 + "\\" + Session["selectSA"].ToString() + "\\" + Session["ULogin"].ToString().Trim(), zipFileName);
+                    FTPDownload_ZIP(obj_new.VDI_FTPDir3 + "/" + Session["selectSA"].ToString() + "/" + Session["ULogin"].ToString().Trim(), zipFileName);
                 }
                 else
                 {
@@ -1496,11 +1496,11 @@ namespace edicenter
                                             + "_" + Session["ShipDate"].ToString().Trim().Substring(2, 2) + Session["ShipDate"].ToString().Trim().Substring(5, 2) + Session["ShipDate"].ToString().Trim().Substring(8, 2)
                                             + "_" + Session["ShipTime"].ToString().Trim().Replace(":", "") + ".PDF";//SA0100012_AA011_170516_140008.PDF
 
-                        int x3 = FTPDownload_PDF(PDFDirectory + PDF1, this.obj_new.VDI_FTPDir3 + "\\" + Session["selectSA"].ToString() + "\\" + Session["ULogin"].ToString().Trim() + "\\" + PDF1);
+                        int x3 = FTPDownload_PDF(PDFDirectory + PDF1, this.obj_new.VDI_FTPDir3 + "/" + Session["selectSA"].ToString() + "/" + Session["ULogin"].ToString().Trim() + "/" + PDF1);
                         if (x3 != 0)
                         {
                             ShipFile = 1;
-                            filepathShip = this.obj_new.VDI_FTPDir3 + "\\" + Session["selectSA"].ToString() + "\\" + Session["ULogin"].ToString().Trim() + "\\" + PDF1;
+                            filepathShip = this.obj_new.VDI_FTPDir3 + "/" + Session["selectSA"].ToString() + "/" + Session["ULogin"].ToString().Trim() + "/" + PDF1;
                             file[KPl] = filepathShip;
                         }
                     }
@@ -1513,7 +1513,7 @@ namespace edicenter
                 {
                     string Shipping_File = "Shipping_" + Session["selectSA"].ToString() + "_" + Session["ShipDate"].ToString().Trim().Substring(2, 2) + Session["ShipDate"].ToString().Trim().Substring(5, 2) + Session["ShipDate"].ToString().Trim().Substring(8, 2)
                         + "_" + Session["ShipTime"].ToString().Trim().Replace(":", "") + "_" + Session["id_vender"].ToString() + ".PDF";
-                    string ShippingPDF = this.obj_new.VDI_FTPDir3 + "\\" + Session["selectSA"].ToString() + "\\" + Session["ULogin"].ToString().Trim() + "\\" + Shipping_File;
+                    string ShippingPDF = this.obj_new.VDI_FTPDir3 + "/" + Session["selectSA"].ToString() + "/" + Session["ULogin"].ToString().Trim() + "/" + Shipping_File;
                     MergePDFs(file, ShippingPDF);
                     readPDF(ShippingPDF, Shipping_File);
                 }
@@ -1575,11 +1575,11 @@ namespace edicenter
                         string strChk_Ver = this.obj_new.CheckVersion(strSANo, rfc);
                         PDF1 = SA_RecNo + "_" + strChk_Ver + ".PDF";
 
-                        int x3 = FTPDownload_PDF(PDFDirectory + PDF1, this.obj_new.VDI_FTPDir3 + "\\" + Session["selectSA"].ToString() + "\\" + Session["ULogin"].ToString().Trim() + "\\" + PDF1);
+                        int x3 = FTPDownload_PDF(PDFDirectory + PDF1, this.obj_new.VDI_FTPDir3 + "/" + Session["selectSA"].ToString() + "/" + Session["ULogin"].ToString().Trim() + "/" + PDF1);
                         if (x3 != 0)
                         {
                             ShipFile = 1;
-                            filepathShip = this.obj_new.VDI_FTPDir3 + "\\" + Session["selectSA"].ToString() + "\\" + Session["ULogin"].ToString().Trim() + "\\" + PDF1;
+                            filepathShip = this.obj_new.VDI_FTPDir3 + "/" + Session["selectSA"].ToString() + "/" + Session["ULogin"].ToString().Trim() + "/" + PDF1;
                             file[KPl] = filepathShip;
                         }
                     }
@@ -1592,7 +1592,7 @@ namespace edicenter
                 {
                     string Shipping_File = "Shipping_" + Session["selectSA"].ToString() + "_" + Session["ShipDate"].ToString().Trim().Substring(2, 2) + Session["ShipDate"].ToString().Trim().Substring(5, 2) + Session["ShipDate"].ToString().Trim().Substring(8, 2)
                         + "_" + Session["ShipTime"].ToString().Trim().Replace(":", "") + "_" + Session["id_vender"].ToString() + ".PDF";
-                    string ShippingPDF = this.obj_new.VDI_FTPDir3 + "\\" + Session["selectSA"].ToString() + "\\" + Session["ULogin"].ToString().Trim() + "\\" + Shipping_File;
+                    string ShippingPDF = this.obj_new.VDI_FTPDir3 + "/" + Session["selectSA"].ToString() + "/" + Session["ULogin"].ToString().Trim() + "/" + Shipping_File;
                     MergePDFs(file, ShippingPDF);
                     readPDF(ShippingPDF, Shipping_File);
                 }

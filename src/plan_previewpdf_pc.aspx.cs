@@ -1161,12 +1161,12 @@ namespace edicenter
             if (!Directory.Exists(obj_new.VDI_FTPDir1)) Directory.CreateDirectory(obj_new.VDI_FTPDir1);
             if (!Directory.Exists(obj_new.VDI_FTPDir2)) Directory.CreateDirectory(obj_new.VDI_FTPDir2);
             if (!Directory.Exists(obj_new.VDI_FTPDir3)) Directory.CreateDirectory(obj_new.VDI_FTPDir3);
-            if (!Directory.Exists(obj_new.VDI_FTPDir3 + "\\" + id)) Directory.CreateDirectory(obj_new.VDI_FTPDir3 + "\\" + id);
-            if (!Directory.Exists(obj_new.VDI_FTPDirShip + "\\" + id)) Directory.CreateDirectory(obj_new.VDI_FTPDirShip + "\\" + id);
+            if (!Directory.Exists(obj_new.VDI_FTPDir3 + "/" + id)) Directory.CreateDirectory(obj_new.VDI_FTPDir3 + "/" + id);
+            if (!Directory.Exists(obj_new.VDI_FTPDirShip + "/" + id)) Directory.CreateDirectory(obj_new.VDI_FTPDirShip + "/" + id);
 
-            if (!Directory.Exists(obj_new.VDI_FTPDir3 + "\\" + id + "\\" + uid)) Directory.CreateDirectory(obj_new.VDI_FTPDir3 + "\\" + id + "\\" + uid);
+            if (!Directory.Exists(obj_new.VDI_FTPDir3 + "/" + id + "/" + uid)) Directory.CreateDirectory(obj_new.VDI_FTPDir3 + "/" + id + "/" + uid);
 
-            DirectoryInfo dirTemp = new DirectoryInfo(obj_new.VDI_FTPDir3 + "\\" + id + "\\" + uid);
+            DirectoryInfo dirTemp = new DirectoryInfo(obj_new.VDI_FTPDir3 + "/" + id + "/" + uid);
             foreach (System.IO.FileInfo file in dirTemp.GetFiles())
             {
                 try { file.Delete(); }
@@ -1177,8 +1177,8 @@ namespace edicenter
                 subDirectory.Delete(true);
             }
 
-            if (!Directory.Exists(obj_new.VDI_FTPDirShip + "\\" + id + "\\" + uid)) Directory.CreateDirectory(obj_new.VDI_FTPDirShip + "\\" + id + "\\" + uid);
-            DirectoryInfo dirTemp3 = new DirectoryInfo(obj_new.VDI_FTPDirShip + "\\" + id + "\\" + uid);
+            if (!Directory.Exists(obj_new.VDI_FTPDirShip + "/" + id + "/" + uid)) Directory.CreateDirectory(obj_new.VDI_FTPDirShip + "/" + id + "/" + uid);
+            DirectoryInfo dirTemp3 = new DirectoryInfo(obj_new.VDI_FTPDirShip + "/" + id + "/" + uid);
             foreach (System.IO.FileInfo file in dirTemp3.GetFiles())
             {
                 try { file.Delete(); }
@@ -1232,7 +1232,7 @@ namespace edicenter
                             Session["ShipDate"].ToString().Trim().Substring(2, 2) + Session["ShipDate"].ToString().Trim().Substring(5, 2) + Session["ShipDate"].ToString().Trim().Substring(8, 2) + "_" +
                             Session["ShipTime"].ToString().Trim().Replace(":", "") + ".PDF";
 
-                        int dpdf = FTPDownload_PDF(dirFTPShip + namefileSAShip, obj_new.VDI_FTPDir3 + "\\" + Session["selectSA"].ToString() + "\\" + Session["ULogin"].ToString().Trim() + "\\" + namefileSAShip);
+                        int dpdf = FTPDownload_PDF(dirFTPShip + namefileSAShip, obj_new.VDI_FTPDir3 + "/" + Session["selectSA"].ToString() + "/" + Session["ULogin"].ToString().Trim() + "/" + namefileSAShip);
                         if (dpdf != 0)
                         { intCheckError = 1; }
                     }
@@ -1246,7 +1246,7 @@ namespace edicenter
                     string strNameZIP = "Shipping_" + Session["selectSA"].ToString() + "_" +
                         Session["ShipDate"].ToString().Trim().Substring(2, 2) + Session["ShipDate"].ToString().Trim().Substring(5, 2) + Session["ShipDate"].ToString().Trim().Substring(8, 2) + "_" +
                         Session["ShipTime"].ToString().Trim().Replace(":", "") + "_" + Session["id_vender"].ToString() + ".zip";
-                    FTPDownload_ZIP(obj_new.VDI_FTPDir3 + "\\" + Session["selectSA"].ToString() + "\\" + Session["ULogin"].ToString().Trim(), strNameZIP);
+                    FTPDownload_ZIP(obj_new.VDI_FTPDir3 + "/" + Session["selectSA"].ToString() + "/" + Session["ULogin"].ToString().Trim(), strNameZIP);
                 }
                 else
                 { ShowMessage("ไม่พบไฟล์ โปรดติดต่อเจ้าหน้าที่ที่ท่านติดต่อประสานงาน", this.Page); }
@@ -1296,7 +1296,7 @@ namespace edicenter
                             Session["ShipDate"].ToString().Trim().Substring(2, 2) + Session["ShipDate"].ToString().Trim().Substring(5, 2) + Session["ShipDate"].ToString().Trim().Substring(8, 2) + "_" +
                             Session["ShipTime"].ToString().Trim().Replace(":", "") + ".PDF";
 
-                        int dpdf = FTPDownload_PDF(dirFTPShip + namefileSAShip, obj_new.VDI_FTPDir3 + "\\" + Session["selectSA"].ToString() + "\\" + Session["ULogin"].ToString().Trim() + "\\" + namefileSAShip);
+                        int dpdf = FTPDownload_PDF(dirFTPShip + namefileSAShip, obj_new.VDI_FTPDir3 + "/" + Session["selectSA"].ToString() + "/" + Session["ULogin"].ToString().Trim() + "/" + namefileSAShip);
                         if (dpdf != 0)
                         { intCheckError = 1; }
                     }
@@ -1310,7 +1310,7 @@ namespace edicenter
                     string strNameZIP = "Label_" + Session["selectSA"].ToString() + "_" +
                         Session["ShipDate"].ToString().Trim().Substring(2, 2) + Session["ShipDate"].ToString().Trim().Substring(5, 2) + Session["ShipDate"].ToString().Trim().Substring(8, 2) + "_" +
                         Session["ShipTime"].ToString().Trim().Replace(":", "") + "_" + Session["id_vender"].ToString() + ".zip";
-                    FTPDownload_ZIP(obj_new.VDI_FTPDir3 + "\\" + Session["selectSA"].ToString() + "\\" + Session["ULogin"].ToString().Trim(), strNameZIP);
+                    FTPDownload_ZIP(obj_new.VDI_FTPDir3 + "/" + Session["selectSA"].ToString() + "/" + Session["ULogin"].ToString().Trim(), strNameZIP);
                 }
                 else
                 {
@@ -1371,8 +1371,8 @@ namespace edicenter
                             Session["ShipDate"].ToString().Trim().Substring(2, 2) + Session["ShipDate"].ToString().Trim().Substring(5, 2) + Session["ShipDate"].ToString().Trim().Substring(8, 2) + "_" +
                             Session["ShipTime"].ToString().Trim().Replace(":", "") + ".PDF";
 
-                        int dpdf1 = FTPDownload_PDF(dirFTPShip + namefileSAShip, obj_new.VDI_FTPDir3 + "\\" + Session["selectSA"].ToString() + "\\" + Session["ULogin"].ToString().Trim() + "\\" + namefileSAShip);
-                        int dpdf2 = FTPDownload_PDF(dirFTPLab + namefileSALab, obj_new.VDI_FTPDir3 + "\\" + Session["selectSA"].ToString() + "\\" + Session["ULogin"].ToString().Trim() + "\\" + namefileSALab);
+                        int dpdf1 = FTPDownload_PDF(dirFTPShip + namefileSAShip, obj_new.VDI_FTPDir3 + "/" + Session["selectSA"].ToString() + "/" + Session["ULogin"].ToString().Trim() + "/" + namefileSAShip);
+                        int dpdf2 = FTPDownload_PDF(dirFTPLab + namefileSALab, obj_new.VDI_FTPDir3 + "/" + Session["selectSA"].ToString() + "/" + Session["ULogin"].ToString().Trim() + "/" + namefileSALab);
                         if ((dpdf1 != 0) && (dpdf2 != 0))
                         { intCheckError = 1; }
                     }
@@ -1386,7 +1386,7 @@ namespace edicenter
                     string strNameZIP = "ShippingAndLabel_" + Session["selectSA"].ToString() + "_" +
                         Session["ShipDate"].ToString().Trim().Substring(2, 2) + Session["ShipDate"].ToString().Trim().Substring(5, 2) + Session["ShipDate"].ToString().Trim().Substring(8, 2) + "_" +
                         Session["ShipTime"].ToString().Trim().Replace(":", "") + "_" + Session["id_vender"].ToString() + ".zip";
-                    FTPDownload_ZIP(obj_new.VDI_FTPDir3 + "\\" + Session["selectSA"].ToString() + "\\" + Session["ULogin"].ToString().Trim(), strNameZIP);
+                    FTPDownload_ZIP(obj_new.VDI_FTPDir3 + "/" + Session["selectSA"].ToString() + "/" + Session["ULogin"].ToString().Trim(), strNameZIP);
                 }
                 else
                 {
@@ -1574,11 +1574,11 @@ namespace edicenter
                             Session["ShipDate"].ToString().Trim().Substring(2, 2) + Session["ShipDate"].ToString().Trim().Substring(5, 2) + Session["ShipDate"].ToString().Trim().Substring(8, 2) + "_" +
                             Session["ShipTime"].ToString().Trim().Replace(":", "") + ".PDF";
 
-                        int dpdf = FTPDownload_PDF(dirFTPShip + namefileSAShip, obj_new.VDI_FTPDir3 + "\\" + Session["selectSA"].ToString() + "\\" + Session["ULogin"].ToString().Trim() + "\\" + namefileSAShip);
+                        int dpdf = FTPDownload_PDF(dirFTPShip + namefileSAShip, obj_new.VDI_FTPDir3 + "/" + Session["selectSA"].ToString() + "/" + Session["ULogin"].ToString().Trim() + "/" + namefileSAShip);
                         if (dpdf != 0)
                         {
                             intCheckError = 1;
-                            strTemp = obj_new.VDI_FTPDir3 + "\\" + Session["selectSA"].ToString() + "\\" + Session["ULogin"].ToString().Trim() + "\\" + namefileSAShip;
+                            strTemp = obj_new.VDI_FTPDir3 + "/" + Session["selectSA"].ToString() + "/" + Session["ULogin"].ToString().Trim() + "/" + namefileSAShip;
                             oTemp[iSave] = strTemp;
                         }
                     }
@@ -1593,7 +1593,7 @@ namespace edicenter
                     string strNameZIP = "Shipping_" + Session["selectSA"].ToString() + "_" +
                         Session["ShipDate"].ToString().Trim().Substring(2, 2) + Session["ShipDate"].ToString().Trim().Substring(5, 2) + Session["ShipDate"].ToString().Trim().Substring(8, 2) + "_" +
                         Session["ShipTime"].ToString().Trim().Replace(":", "") + "_" + Session["id_vender"].ToString() + ".PDF";
-                    string outFile = obj_new.VDI_FTPDir3 + "\\" + Session["selectSA"].ToString() + "\\" + Session["ULogin"].ToString().Trim() + "\\" + strNameZIP;
+                    string outFile = obj_new.VDI_FTPDir3 + "/" + Session["selectSA"].ToString() + "/" + Session["ULogin"].ToString().Trim() + "/" + strNameZIP;
                     MergePDFs(oTemp, outFile);
                     readPDF(outFile, strNameZIP);
                 }
@@ -1659,11 +1659,11 @@ namespace edicenter
                         String versiontxt = obj_new.CheckVersion(fileSAShip, rfc);
 
                         namefileSAShip = namefileSAShip + "_" + versiontxt + ".PDF";
-                        int dpdf = FTPDownload_PDF(dirFTPShip + namefileSAShip, obj_new.VDI_FTPDir3 + "\\" + Session["selectSA"].ToString() + "\\" + Session["ULogin"].ToString().Trim() + "\\" + namefileSAShip);
+                        int dpdf = FTPDownload_PDF(dirFTPShip + namefileSAShip, obj_new.VDI_FTPDir3 + "/" + Session["selectSA"].ToString() + "/" + Session["ULogin"].ToString().Trim() + "/" + namefileSAShip);
                         if (dpdf != 0)
                         {
                             intCheckError = 1;
-                            strTemp = obj_new.VDI_FTPDir3 + "\\" + Session["selectSA"].ToString() + "\\" + Session["ULogin"].ToString().Trim() + "\\" + namefileSAShip;
+                            strTemp = obj_new.VDI_FTPDir3 + "/" + Session["selectSA"].ToString() + "/" + Session["ULogin"].ToString().Trim() + "/" + namefileSAShip;
                             oTemp[iSave] = strTemp;
                         }
                     }
@@ -1678,7 +1678,7 @@ namespace edicenter
                     string strNameZIP = "Shipping_" + Session["selectSA"].ToString() + "_" +
                         Session["ShipDate"].ToString().Trim().Substring(2, 2) + Session["ShipDate"].ToString().Trim().Substring(5, 2) + Session["ShipDate"].ToString().Trim().Substring(8, 2) + "_" +
                         Session["ShipTime"].ToString().Trim().Replace(":", "") + "_" + Session["id_vender"].ToString() + ".PDF";
-                    string outFile = obj_new.VDI_FTPDir3 + "\\" + Session["selectSA"].ToString() + "\\" + Session["ULogin"].ToString().Trim() + "\\" + strNameZIP;
+                    string outFile = obj_new.VDI_FTPDir3 + "/" + Session["selectSA"].ToString() + "/" + Session["ULogin"].ToString().Trim() + "/" + strNameZIP;
                     MergePDFs(oTemp, outFile);
                     readPDF(outFile, strNameZIP);
                 }

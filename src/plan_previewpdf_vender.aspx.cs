@@ -1169,16 +1169,16 @@ namespace edicenter
             if (!Directory.Exists(obj_new.VDI_FTPDir3))
                 Directory.CreateDirectory(obj_new.VDI_FTPDir3);
 
-            if (!Directory.Exists(obj_new.VDI_FTPDir3 + @"\" + id))
-                Directory.CreateDirectory(obj_new.VDI_FTPDir3 + @"\" + id);
+            if (!Directory.Exists(obj_new.VDI_FTPDir3 + "/" + id))
+                Directory.CreateDirectory(obj_new.VDI_FTPDir3 + "/" + id);
 
-            if (!Directory.Exists(obj_new.VDI_FTPDirShip + @"\" + id))
-                Directory.CreateDirectory(obj_new.VDI_FTPDirShip + @"\" + id);
+            if (!Directory.Exists(obj_new.VDI_FTPDirShip + "/" + id))
+                Directory.CreateDirectory(obj_new.VDI_FTPDirShip + "/" + id);
 
-            if (!Directory.Exists(obj_new.VDI_FTPDir3 + @"\" + id + @"\" + uid))
-                Directory.CreateDirectory(obj_new.VDI_FTPDir3 + @"\" + id + @"\" + uid);
+            if (!Directory.Exists(obj_new.VDI_FTPDir3 + "/" + id + "/" + uid))
+                Directory.CreateDirectory(obj_new.VDI_FTPDir3 + "/" + id + "/" + uid);
 
-            DirectoryInfo di = new DirectoryInfo(obj_new.VDI_FTPDir3 + @"\" + id + @"\" + uid);
+            DirectoryInfo di = new DirectoryInfo(obj_new.VDI_FTPDir3 + "/" + id + "/" + uid);
             foreach (FileInfo yourFiles in di.GetFiles())
             {
                 try
@@ -1194,10 +1194,10 @@ namespace edicenter
                 yourDirs.Delete(true);
             }
 
-            if (!Directory.Exists(obj_new.VDI_FTPDirShip + @"\" + id + @"\" + uid))
-                Directory.CreateDirectory(obj_new.VDI_FTPDirShip + @"\" + id + @"\" + uid);
+            if (!Directory.Exists(obj_new.VDI_FTPDirShip + "/" + id + "/" + uid))
+                Directory.CreateDirectory(obj_new.VDI_FTPDirShip + "/" + id + "/" + uid);
 
-            DirectoryInfo di2 = new DirectoryInfo(obj_new.VDI_FTPDirShip + @"\" + id + @"\" + uid);
+            DirectoryInfo di2 = new DirectoryInfo(obj_new.VDI_FTPDirShip + "/" + id + "/" + uid);
             foreach (FileInfo yourFiles in di2.GetFiles())
             {
                 try
@@ -1249,7 +1249,7 @@ namespace edicenter
                             string face_ = "SL_" + lblSANo.Text.Trim() + "_" + (string)confirm_[cntConfL] + (string)confirm_[cntConfL + 1] + "_" +
                                 Session["ShipDate"].ToString().Trim().Substring(2, 2) + Session["ShipDate"].ToString().Trim().Substring(5, 2) + Session["ShipDate"].ToString().Trim().Substring(8, 2) + "_" +
                                 Session["ShipTime"].ToString().Trim().Replace(":", "") + ".PDF";
-                            int ans_0 = FTPDownload_PDF(path_ + face_, obj_new.VDI_FTPDir3 + @"\" + Session["selectSA"].ToString() + @"\" + Session["ULogin"].ToString().Trim() + @"\" + face_);
+                            int ans_0 = FTPDownload_PDF(path_ + face_, obj_new.VDI_FTPDir3 + "/" + Session["selectSA"].ToString() + "/" + Session["ULogin"].ToString().Trim() + "/" + face_);
                             if (ans_0 != 0)
                                 check_ = 1;
                     }
@@ -1265,7 +1265,7 @@ namespace edicenter
                     string FileName = "Shipping_" + Session["selectSA"].ToString() + "_" +
                        Session["ShipDate"].ToString().Trim().Substring(2, 2) + Session["ShipDate"].ToString().Trim().Substring(5, 2) + Session["ShipDate"].ToString().Trim().Substring(8, 2) + "_" +
                        Session["ShipTime"].ToString().Trim().Replace(":", "") + "_" + Session["id_vender"].ToString() + ".zip";
-                    FTPDownload_ZIP(obj_new.VDI_FTPDir3 + @"\" + Session["selectSA"].ToString() + @"\" + Session["ULogin"].ToString().Trim(), FileName);
+                    FTPDownload_ZIP(obj_new.VDI_FTPDir3 + "/" + Session["selectSA"].ToString() + "/" + Session["ULogin"].ToString().Trim(), FileName);
                 }
                 else
                 {
@@ -1315,7 +1315,7 @@ namespace edicenter
                         string face_ = "BC_" + lblSANo.Text.Trim() + "_" + (string)confirm_[cntConfL] + (string)confirm_[cntConfL + 1] + "_" +
                             Session["ShipDate"].ToString().Trim().Substring(2, 2) + Session["ShipDate"].ToString().Trim().Substring(5, 2) + Session["ShipDate"].ToString().Trim().Substring(8, 2) + "_" +
                             Session["ShipTime"].ToString().Trim().Replace(":", "") + ".PDF";
-                        int ans_0 = FTPDownload_PDF(path_ + face_, obj_new.VDI_FTPDir3 + @"\" + Session["selectSA"].ToString() + @"\" + Session["ULogin"].ToString().Trim() + @"\" + face_);
+                        int ans_0 = FTPDownload_PDF(path_ + face_, obj_new.VDI_FTPDir3 + "/" + Session["selectSA"].ToString() + "/" + Session["ULogin"].ToString().Trim() + "/" + face_);
                         if (ans_0 != 0)
                             check_ = 1;
                     }
@@ -1331,7 +1331,7 @@ namespace edicenter
                     string FileName = "Label_" + Session["selectSA"].ToString() + "_" +
                        Session["ShipDate"].ToString().Trim().Substring(2, 2) + Session["ShipDate"].ToString().Trim().Substring(5, 2) + Session["ShipDate"].ToString().Trim().Substring(8, 2) + "_" +
                        Session["ShipTime"].ToString().Trim().Replace(":", "") + "_" + Session["id_vender"].ToString() + ".zip";
-                    FTPDownload_ZIP(obj_new.VDI_FTPDir3 + @"\" + Session["selectSA"].ToString() + @"\" + Session["ULogin"].ToString().Trim(), FileName);
+                    FTPDownload_ZIP(obj_new.VDI_FTPDir3 + "/" + Session["selectSA"].ToString() + "/" + Session["ULogin"].ToString().Trim(), FileName);
                 }
                 else
                 {
@@ -1389,8 +1389,8 @@ namespace edicenter
                             Session["ShipDate"].ToString().Trim().Substring(2, 2) + Session["ShipDate"].ToString().Trim().Substring(5, 2) + Session["ShipDate"].ToString().Trim().Substring(8, 2) + "_" +
                             Session["ShipTime"].ToString().Trim().Replace(":", "") + ".PDF";
 
-                            int ans_0 = FTPDownload_PDF(path_ + face0_, obj_new.VDI_FTPDir3 + @"\" + Session["selectSA"].ToString() + @"\" + Session["ULogin"].ToString().Trim() + @"\" + face0_);
-                            int ans_1 = FTPDownload_PDF(path0_ + face1_, obj_new.VDI_FTPDir3 + @"\" + Session["selectSA"].ToString() + @"\" + Session["ULogin"].ToString().Trim() + @"\" + face1_);
+                            int ans_0 = FTPDownload_PDF(path_ + face0_, obj_new.VDI_FTPDir3 + "/" + Session["selectSA"].ToString() + "/" + Session["ULogin"].ToString().Trim() + "/" + face0_);
+                            int ans_1 = FTPDownload_PDF(path0_ + face1_, obj_new.VDI_FTPDir3 + "/" + Session["selectSA"].ToString() + "/" + Session["ULogin"].ToString().Trim() + "/" + face1_);
                             if ((ans_0 != 0) && (ans_1 != 0))
                                 check_ = 1;
                     }
@@ -1406,7 +1406,7 @@ namespace edicenter
                     string FileName = "ShippingAndLabel_" + Session["selectSA"].ToString() + "_" +
                        Session["ShipDate"].ToString().Trim().Substring(2, 2) + Session["ShipDate"].ToString().Trim().Substring(5, 2) + Session["ShipDate"].ToString().Trim().Substring(8, 2) + "_" +
                        Session["ShipTime"].ToString().Trim().Replace(":", "") + "_" + Session["id_vender"].ToString() + ".zip";
-                    FTPDownload_ZIP(obj_new.VDI_FTPDir3 + @"\" + Session["selectSA"].ToString() + @"\" + Session["ULogin"].ToString().Trim(), FileName);
+                    FTPDownload_ZIP(obj_new.VDI_FTPDir3 + "/" + Session["selectSA"].ToString() + "/" + Session["ULogin"].ToString().Trim(), FileName);
                 }
                 else
                 {
@@ -1591,11 +1591,11 @@ namespace edicenter
                             Session["ShipDate"].ToString().Trim().Substring(2, 2) + Session["ShipDate"].ToString().Trim().Substring(5, 2) + Session["ShipDate"].ToString().Trim().Substring(8, 2) + "_" +
                             Session["ShipTime"].ToString().Trim().Replace(":", "") + ".PDF";
 
-                            int ans_0 = FTPDownload_PDF(path0_ + face_, obj_new.VDI_FTPDir3 + @"\" + Session["selectSA"].ToString() + @"\" + Session["ULogin"].ToString().Trim() + @"\" + face_);
+                            int ans_0 = FTPDownload_PDF(path0_ + face_, obj_new.VDI_FTPDir3 + "/" + Session["selectSA"].ToString() + "/" + Session["ULogin"].ToString().Trim() + "/" + face_);
                             if (ans_0 != 0)
                             {
                                 check_ = 1;
-                                path_ = obj_new.VDI_FTPDir3 + @"\" + Session["selectSA"].ToString() + @"\" + Session["ULogin"].ToString().Trim() + @"\" + face_;
+                                path_ = obj_new.VDI_FTPDir3 + "/" + Session["selectSA"].ToString() + "/" + Session["ULogin"].ToString().Trim() + "/" + face_;
                                 arrFile[cntConf] = path_;
                             }
                     }
@@ -1612,7 +1612,7 @@ namespace edicenter
                        Session["ShipDate"].ToString().Trim().Substring(2, 2) + Session["ShipDate"].ToString().Trim().Substring(5, 2) + Session["ShipDate"].ToString().Trim().Substring(8, 2) + "_" +
                        Session["ShipTime"].ToString().Trim().Replace(":", "") + "_" + Session["id_vender"].ToString() + ".PDF";
 
-                    String Path = obj_new.VDI_FTPDir3 + @"\" + Session["selectSA"].ToString() + @"\" + Session["ULogin"].ToString().Trim() + @"\" + FileName;
+                    String Path = obj_new.VDI_FTPDir3 + "/" + Session["selectSA"].ToString() + "/" + Session["ULogin"].ToString().Trim() + "/" + FileName;
 
                     MergePDFs(arrFile, Path);
 
@@ -1681,11 +1681,11 @@ namespace edicenter
 
                         face_ = face_ + "_" + newVersion + ".PDF";
 
-                        int ans_0 = FTPDownload_PDF(path0_ + face_, obj_new.VDI_FTPDir3 + @"\" + Session["selectSA"].ToString() + @"\" + Session["ULogin"].ToString().Trim() + @"\" + face_);
+                        int ans_0 = FTPDownload_PDF(path0_ + face_, obj_new.VDI_FTPDir3 + "/" + Session["selectSA"].ToString() + "/" + Session["ULogin"].ToString().Trim() + "/" + face_);
                         if (ans_0 != 0)
                         {
                             check_ = 1;
-                            path_ = obj_new.VDI_FTPDir3 + @"\" + Session["selectSA"].ToString() + @"\" + Session["ULogin"].ToString().Trim() + @"\" + face_;
+                            path_ = obj_new.VDI_FTPDir3 + "/" + Session["selectSA"].ToString() + "/" + Session["ULogin"].ToString().Trim() + "/" + face_;
                             arrFile[cntConf] = path_;
                         }
                     }
@@ -1702,7 +1702,7 @@ namespace edicenter
                        Session["ShipDate"].ToString().Trim().Substring(2, 2) + Session["ShipDate"].ToString().Trim().Substring(5, 2) + Session["ShipDate"].ToString().Trim().Substring(8, 2) + "_" +
                        Session["ShipTime"].ToString().Trim().Replace(":", "") + "_" + Session["id_vender"].ToString() + ".PDF";
 
-                    String Path = obj_new.VDI_FTPDir3 + @"\" + Session["selectSA"].ToString() + @"\" + Session["ULogin"].ToString().Trim() + @"\" + FileName;
+                    String Path = obj_new.VDI_FTPDir3 + "/" + Session["selectSA"].ToString() + "/" + Session["ULogin"].ToString().Trim() + "/" + FileName;
 
                     MergePDFs(arrFile, Path);
 

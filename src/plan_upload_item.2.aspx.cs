@@ -34,29 +34,29 @@ namespace edicenter
                 String str = Server.MapPath("~/Plan.xlsx");
                 String strSerA = "FormatA";
                 // ...\FormatA\
-                if (!Directory.Exists(Server.MapPath("~" + "\\" + strSerA + "\\")))
-                    Directory.CreateDirectory(Server.MapPath("~" + "\\" + strSerA + "\\"));
+                if (!Directory.Exists(Server.MapPath("~" + "/" + strSerA + "/")))
+                    Directory.CreateDirectory(Server.MapPath("~" + "/" + strSerA + "/"));
 
                 // ...\FormatA\username\
-                String strSerB = strSerA + "\\" + Session["ULogin"].ToString().Trim();
+                String strSerB = strSerA + "/" + Session["ULogin"].ToString().Trim();
                 String fileZIP = "Plan.xlsx";
-                if (!Directory.Exists(Server.MapPath("~" + "\\" + strSerB + "\\")))
-                    Directory.CreateDirectory(Server.MapPath("~" + "\\" + strSerB + "\\"));
+                if (!Directory.Exists(Server.MapPath("~" + "/" + strSerB + "/")))
+                    Directory.CreateDirectory(Server.MapPath("~" + "/" + strSerB + "/"));
 
                 // The per-user copy is always replaced with a fresh template, so cells written by
                 // an earlier run never carry over into this one. File.Copy without overwrite would
                 // throw if the file were still there, which is why an existing copy is deleted
                 // first.
-                if (!System.IO.File.Exists(Server.MapPath("~" + "\\" + strSerB + "\\" + fileZIP)))
-                    System.IO.File.Copy(str, Server.MapPath("~" + "\\" + strSerB + "\\" + fileZIP));
+                if (!System.IO.File.Exists(Server.MapPath("~" + "/" + strSerB + "/" + fileZIP)))
+                    System.IO.File.Copy(str, Server.MapPath("~" + "/" + strSerB + "/" + fileZIP));
                 else
                 {
-                    System.IO.File.Delete(Server.MapPath("~" + "\\" + strSerB + "\\" + fileZIP));
-                    System.IO.File.Copy(str, Server.MapPath("~" + "\\" + strSerB + "\\" + fileZIP));
+                    System.IO.File.Delete(Server.MapPath("~" + "/" + strSerB + "/" + fileZIP));
+                    System.IO.File.Copy(str, Server.MapPath("~" + "/" + strSerB + "/" + fileZIP));
                 }
 
                 // ...\FormatA\username\ 
-                string excel = Server.MapPath("~" + "\\" + strSerB + "\\" + fileZIP);
+                string excel = Server.MapPath("~" + "/" + strSerB + "/" + fileZIP);
                 string fileLogo = "";
                 string email_MRP = "";
                 SqlConnection conn = new SqlConnection(obj_new.str_con());
@@ -189,7 +189,7 @@ namespace edicenter
                 // Excel
                 string connectionString = ConfigurationManager.ConnectionStrings["Excel07ConString"].ConnectionString;
                 string path = Server.MapPath("~" +
-                    "\\" + strSerB + "\\" + "Plan.xlsx");
+                    "/" + strSerB + "/" + "Plan.xlsx");
                 connectionString = string.Format(connectionString, path, "No");
                 OleDbConnection oConn = new OleDbConnection(connectionString);
                 string[] colDetail = new string[40] { "C", "D", "E", "F", "G", "H", "I", "J", "K", "L", "M", "N", "O", "P", "Q", "R", "S", "T", "U", "V", "W", "X", "Y", "Z", "AA", "AB", "AC", "AD", "AE", "AF", "AG", "AH", "AI", "AJ", "AK", "AL", "AM", "AN", "AO", "AP" };
@@ -692,7 +692,7 @@ namespace edicenter
                 // Excel COM 
                 var excelApp = new Microsoft.Office.Interop.Excel.Application();
                 var excelWorkbookII = excelApp.Workbooks.Open(Server.MapPath("~" +
-                "\\" + strSerB + "\\" + "Plan.xlsx"));
+                "/" + strSerB + "/" + "Plan.xlsx"));
                 Microsoft.Office.Interop.Excel.Worksheet excelWorksheet = excelWorkbookII.ActiveSheet;
 
                 // Range
@@ -767,7 +767,7 @@ namespace edicenter
                 file2 = file2 + Session["dateStp"].ToString().Trim().Substring(3, 2) + "-";
                 file2 = file2 + Session["dateStp"].ToString().Trim().Substring(0, 2);
 
-                string localPath = Server.MapPath("~" + "\\" + strSerB + "\\" + fileZIP);
+                string localPath = Server.MapPath("~" + "/" + strSerB + "/" + fileZIP);
                 string retVal = excel;
                 return retVal;
             }

@@ -14,26 +14,26 @@ namespace edicenter
                 // throws and ends up in the catch.
                 string strPathMap = Server.MapPath("~/Plan.xlsx");
                 string strPath = "FormatA";
-                if (!System.IO.Directory.Exists(Server.MapPath(@"~\" + strPath + @"\")))
+                if (!System.IO.Directory.Exists(Server.MapPath("~/" + strPath + "/")))
                 {
-                    System.IO.Directory.CreateDirectory(Server.MapPath(@"~\" + strPath + @"\"));
+                    System.IO.Directory.CreateDirectory(Server.MapPath("~/" + strPath + "/"));
                 }
-                string strPath2 = strPath + @"\" + (Session["ULogin"].ToString()).Trim();
+                string strPath2 = strPath + "/" + (Session["ULogin"].ToString()).Trim();
                 string strFile = "Plan.xlsx";
-                if (!System.IO.Directory.Exists(Server.MapPath(@"~\" + strPath2 + @"\")))
+                if (!System.IO.Directory.Exists(Server.MapPath("~/" + strPath2 + "/")))
                 {
-                    System.IO.Directory.CreateDirectory(Server.MapPath(@"~\" + strPath2 + @"\"));
+                    System.IO.Directory.CreateDirectory(Server.MapPath("~/" + strPath2 + "/"));
                 }
-                if (!System.IO.File.Exists(Server.MapPath(@"~\" + strPath2 + @"\" + strFile)))
+                if (!System.IO.File.Exists(Server.MapPath("~/" + strPath2 + "/" + strFile)))
                 {
-                    System.IO.File.Copy(strPathMap, Server.MapPath(@"~\" + strPath2 + @"\" + strFile));
+                    System.IO.File.Copy(strPathMap, Server.MapPath("~/" + strPath2 + "/" + strFile));
                 }
                 else
                 {
-                    System.IO.File.Delete(Server.MapPath(@"~\" + strPath2 + @"\" + strFile));
-                    System.IO.File.Copy(strPathMap, Server.MapPath(@"~\" + strPath2 + @"\" + strFile));
+                    System.IO.File.Delete(Server.MapPath("~/" + strPath2 + "/" + strFile));
+                    System.IO.File.Copy(strPathMap, Server.MapPath("~/" + strPath2 + "/" + strFile));
                 }
-                string function_str = Server.MapPath(@"~\" + strPath2 + @"\" + strFile);
+                string function_str = Server.MapPath("~/" + strPath2 + "/" + strFile);
                 string strmobile = "";
                 string stremail = "";
                 System.Data.SqlClient.SqlConnection objConnM = new System.Data.SqlClient.SqlConnection(obj_new.str_con());
@@ -144,7 +144,7 @@ namespace edicenter
                     strvcTel1 = arrRead1AMM[0].ToString().Trim();
                 }
                 string connectionString = System.Configuration.ConfigurationManager.ConnectionStrings["Excel07ConString"].ConnectionString;
-                string FileName = Server.MapPath(@"~\" + strPath2 + @"\Plan.xlsx");
+                string FileName = Server.MapPath("~/" + strPath2 + @"\Plan.xlsx");
                 // The configured Excel connection string takes the file path as {0} and the header
                 // setting as {1}. Passing "No" means each single-cell range is read as column F1.
                 connectionString = string.Format(connectionString, FileName, "No");
@@ -1275,7 +1275,7 @@ namespace edicenter
                 excel = new Microsoft.Office.Interop.Excel.Application();
                 // Colouring is done through Excel Interop because the OLE DB updates can only set
                 // values. The active sheet is assumed to be the Plan sheet that was filled.
-                Microsoft.Office.Interop.Excel.Workbook workbook = excel.Workbooks.Open(Server.MapPath(@"~\" + strPath2 + @"\" + strFile));
+                Microsoft.Office.Interop.Excel.Workbook workbook = excel.Workbooks.Open(Server.MapPath("~/" + strPath2 + "/" + strFile));
                 Microsoft.Office.Interop.Excel.Worksheet excelWorksheet = (Microsoft.Office.Interop.Excel.Worksheet)workbook.ActiveSheet;
                 Microsoft.Office.Interop.Excel.Range UsedRange;
                 Microsoft.Office.Interop.Excel.Range range;
@@ -1337,7 +1337,7 @@ namespace edicenter
                 workbook.Save();
                 workbook.Close();
                 excel.Quit();
-                string filePath = Server.MapPath(@"~\" + strPath2 + @"\" + strFile);
+                string filePath = Server.MapPath("~/" + strPath2 + "/" + strFile);
                 string attFile = "";
                 // dd-MM-yyyy is turned into yyMMdd for the file name. For example, "12-05-2024"
                 // becomes "240512".

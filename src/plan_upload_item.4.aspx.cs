@@ -31,29 +31,29 @@ namespace edicenter
                 // copy of it.
                 string str_location = Server.MapPath("~/Plan.xlsx");
                 string str_path = "FormatA";
-                if (!Directory.Exists(Server.MapPath(@"~\" + str_path + @"\")))
-                    Directory.CreateDirectory(Server.MapPath(@"~\" + str_path + @"\"));
+                if (!Directory.Exists(Server.MapPath("~/" + str_path + "/")))
+                    Directory.CreateDirectory(Server.MapPath("~/" + str_path + "/"));
 
                 // Each login gets its own folder under FormatA, so two users filling plans at once
                 // do not write into the same file.
-                string str_path_user = str_path + "\\" + Session["ULogin"].ToString().Trim();
+                string str_path_user = str_path + "/" + Session["ULogin"].ToString().Trim();
                 string str_file_name = "Plan.xlsx";
 
-                if (!Directory.Exists(Server.MapPath(@"~\" + str_path_user + @"\")))
-                    Directory.CreateDirectory(Server.MapPath(@"~\" + str_path_user + @"\"));
+                if (!Directory.Exists(Server.MapPath("~/" + str_path_user + "/")))
+                    Directory.CreateDirectory(Server.MapPath("~/" + str_path_user + "/"));
                 // Any existing copy is deleted and recopied, so values left by a previous download
                 // never survive into this one.
-                if (!File.Exists(Server.MapPath(@"~\" + str_path_user + @"\" + str_file_name)))
-                    File.Copy(str_location, Server.MapPath(@"~\" + str_path_user + @"\" + str_file_name));
+                if (!File.Exists(Server.MapPath("~/" + str_path_user + "/" + str_file_name)))
+                    File.Copy(str_location, Server.MapPath("~/" + str_path_user + "/" + str_file_name));
                 else
                 {
-                    File.Delete(Server.MapPath(@"~\" + str_path_user + @"\" + str_file_name));
-                    File.Copy(str_location, Server.MapPath(@"~\" + str_path_user + @"\" + str_file_name));
+                    File.Delete(Server.MapPath("~/" + str_path_user + "/" + str_file_name));
+                    File.Copy(str_location, Server.MapPath("~/" + str_path_user + "/" + str_file_name));
                 }
 
                 // The same mapped path is rebuilt several more times below, and all of them must
                 // stay identical to this one.
-                string str_result = Server.MapPath(@"~\" + str_path_user + @"\" + str_file_name);
+                string str_result = Server.MapPath("~/" + str_path_user + "/" + str_file_name);
 
 
                 //---------------Address E-mail---------------
@@ -197,7 +197,7 @@ namespace edicenter
                 }
 
                 string cs = ConfigurationManager.ConnectionStrings["Excel07ConString"].ConnectionString;
-                string path = Server.MapPath(@"~\" + str_path_user + @"\" + str_file_name);
+                string path = Server.MapPath("~/" + str_path_user + "/" + str_file_name);
                 // The configured string takes {0} as the file path and {1} as the header setting.
                 // "No" means the first row is not a header, so Excel names the single column of
                 // each one-cell range F1, which is why every UPDATE below sets F1.
@@ -803,7 +803,7 @@ namespace edicenter
 
 
                 books = objExcel.Workbooks;
-                book = books.Open(Server.MapPath(@"~\" + str_path_user + @"\" + str_file_name)
+                book = books.Open(Server.MapPath("~/" + str_path_user + "/" + str_file_name)
                 , Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing, Type.Missing);
 
                 sheet = (Excel.Worksheet)(book.ActiveSheet);
@@ -876,7 +876,7 @@ namespace edicenter
                 // Excel is quit before the file is sent, so the process no longer holds it open.
                 objExcel.Quit();
 
-                String filepath = Server.MapPath(@"~\" + str_path_user + @"\" + str_file_name);
+                String filepath = Server.MapPath("~/" + str_path_user + "/" + str_file_name);
 
                 string file_type = "";
 

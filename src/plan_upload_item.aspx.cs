@@ -234,7 +234,7 @@ namespace edicenter
 
                         // The server is set on the static SmtpMail, so it applies to every send in
                         // the process.
-                        System.Web.Mail.SmtpMail.SmtpServer = "mail.northwind.example";
+                        System.Web.Mail.SmtpMail.SmtpServer = System.Configuration.ConfigurationManager.AppSettings["mail.northwind.example"];
                         msg.Attachments.Add(new System.Web.Mail.MailAttachment(filepath));
                         System.Web.Mail.SmtpMail.Send(msg);
                         msg = null;
@@ -266,7 +266,7 @@ namespace edicenter
                                     msg.Subject = "Northwind Plan Firm " + lblSANo.Text.Trim() + " " + dFrm + " to " + dTo + " " + lblMRP.Text.Trim() + "P" + lblPlant.Text.Trim() + " " + lblVender.Text.Trim() + " by " + Session["USNAME"].ToString().Trim();
                                 }
 
-                                System.Web.Mail.SmtpMail.SmtpServer = "mail.northwind.example";
+                                System.Web.Mail.SmtpMail.SmtpServer = System.Configuration.ConfigurationManager.AppSettings["mail.northwind.example"];
                                 msg.Attachments.Add(new System.Web.Mail.MailAttachment(filepath));
                                 System.Web.Mail.SmtpMail.Send(msg);
                                 msg = null;

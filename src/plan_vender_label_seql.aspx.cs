@@ -1286,16 +1286,16 @@ namespace edicenter
             if (!Directory.Exists(obj_new.VDI_FTPDir3))
                 Directory.CreateDirectory(obj_new.VDI_FTPDir3);
 
-            if (!Directory.Exists(obj_new.VDI_FTPDir3 + "\\" + id))
-                Directory.CreateDirectory(obj_new.VDI_FTPDir3 + "\\" + id);
+            if (!Directory.Exists(obj_new.VDI_FTPDir3 + "/" + id))
+                Directory.CreateDirectory(obj_new.VDI_FTPDir3 + "/" + id);
 
-            if (!Directory.Exists(obj_new.VDI_FTPDirShip + "\\" + id))
-                Directory.CreateDirectory(obj_new.VDI_FTPDirShip + "\\" + id);
+            if (!Directory.Exists(obj_new.VDI_FTPDirShip + "/" + id))
+                Directory.CreateDirectory(obj_new.VDI_FTPDirShip + "/" + id);
 
-            if (!Directory.Exists(obj_new.VDI_FTPDir3 + "\\" + id + "\\" + uid))
-                Directory.CreateDirectory(obj_new.VDI_FTPDir3 + "\\" + id + "\\" + uid);
+            if (!Directory.Exists(obj_new.VDI_FTPDir3 + "/" + id + "/" + uid))
+                Directory.CreateDirectory(obj_new.VDI_FTPDir3 + "/" + id + "/" + uid);
 
-            DirectoryInfo downloadedMessageInfo = new DirectoryInfo(obj_new.VDI_FTPDir3 + "\\" + id + "\\" + uid);
+            DirectoryInfo downloadedMessageInfo = new DirectoryInfo(obj_new.VDI_FTPDir3 + "/" + id + "/" + uid);
 
             foreach (FileInfo file in downloadedMessageInfo.GetFiles())
             {
@@ -1313,10 +1313,10 @@ namespace edicenter
                 subDirectory.Delete(true);
             }
 
-            if (!Directory.Exists(obj_new.VDI_FTPDirShip + "\\" + id + "\\" + uid))
-                Directory.CreateDirectory(obj_new.VDI_FTPDirShip + "\\" + id + "\\" + uid);
+            if (!Directory.Exists(obj_new.VDI_FTPDirShip + "/" + id + "/" + uid))
+                Directory.CreateDirectory(obj_new.VDI_FTPDirShip + "/" + id + "/" + uid);
 
-            DirectoryInfo downloadedMessageInfo_ship = new DirectoryInfo(obj_new.VDI_FTPDirShip + "\\" + id + "\\" + uid);
+            DirectoryInfo downloadedMessageInfo_ship = new DirectoryInfo(obj_new.VDI_FTPDirShip + "/" + id + "/" + uid);
 
             foreach (FileInfo file in downloadedMessageInfo_ship.GetFiles())
             {
@@ -1408,7 +1408,7 @@ namespace edicenter
 
                         try
                         {
-                            isSaveSucce = FTPDownload_PDF(OverAllPath_shipping + FileName_shipping, obj_new.VDI_FTPDir3 + "\\" + Session["selectSA"].ToString() + "\\" + Session["ULogin"].ToString().Trim() + "\\" + FileName_shipping);
+                            isSaveSucce = FTPDownload_PDF(OverAllPath_shipping + FileName_shipping, obj_new.VDI_FTPDir3 + "/" + Session["selectSA"].ToString() + "/" + Session["ULogin"].ToString().Trim() + "/" + FileName_shipping);
 
                             // A first failure leads to up to 10 more attempts. The loop stops at
                             // the first attempt that returns 1 and counts that file once.
@@ -1418,7 +1418,7 @@ namespace edicenter
                                 do
                                 {
                                     RepeatFile += 1;
-                                    int isSaveAgain = FTPDownload_PDF(OverAllPath_shipping + FileName_shipping, obj_new.VDI_FTPDir3 + "\\" + Session["selectSA"].ToString() + "\\" + Session["ULogin"].ToString().Trim() + "\\" + FileName_shipping);
+                                    int isSaveAgain = FTPDownload_PDF(OverAllPath_shipping + FileName_shipping, obj_new.VDI_FTPDir3 + "/" + Session["selectSA"].ToString() + "/" + Session["ULogin"].ToString().Trim() + "/" + FileName_shipping);
 
                                     if (isSaveAgain == 2)
                                     {
@@ -1453,7 +1453,7 @@ namespace edicenter
                 {
                     string file_Zip_Name_n3 = "Shipping_" + Session["selectSA"].ToString() + "_" + Session["ShipDate"].ToString().Trim().Substring(2, 2) + Session["ShipDate"].ToString().Trim().Substring(5, 2) + Session["ShipDate"].ToString().Trim().Substring(8, 2) + "_" + Session["ShipTime"].ToString().Trim().Replace(":", "") + "_" + Session["id_vender"].ToString() + ".zip";
 
-                    FTPDownload_ZIP(obj_new.VDI_FTPDir3 + "\\" + Session["selectSA"].ToString() + "\\" + Session["ULogin"].ToString().Trim(), file_Zip_Name_n3);
+                    FTPDownload_ZIP(obj_new.VDI_FTPDir3 + "/" + Session["selectSA"].ToString() + "/" + Session["ULogin"].ToString().Trim(), file_Zip_Name_n3);
                 }
                 else
                 {
@@ -1530,7 +1530,7 @@ namespace edicenter
 
                         try
                         {
-                            isSaveSucce = FTPDownload_PDF(OverAllPath_label + FileName_label, obj_new.VDI_FTPDir3 + "\\" + Session["selectSA"].ToString() + "\\" + Session["ULogin"].ToString().Trim() + "\\" + FileName_label);
+                            isSaveSucce = FTPDownload_PDF(OverAllPath_label + FileName_label, obj_new.VDI_FTPDir3 + "/" + Session["selectSA"].ToString() + "/" + Session["ULogin"].ToString().Trim() + "/" + FileName_label);
 
                             if (isSaveSucce == 0)
                             {
@@ -1538,7 +1538,7 @@ namespace edicenter
                                 do
                                 {
                                     RepeatFile += 1;
-                                    int isSaveAgain = FTPDownload_PDF(OverAllPath_label + FileName_label, obj_new.VDI_FTPDir3 + "\\" + Session["selectSA"].ToString() + "\\" + Session["ULogin"].ToString().Trim() + "\\" + FileName_label);
+                                    int isSaveAgain = FTPDownload_PDF(OverAllPath_label + FileName_label, obj_new.VDI_FTPDir3 + "/" + Session["selectSA"].ToString() + "/" + Session["ULogin"].ToString().Trim() + "/" + FileName_label);
 
                                     if (isSaveAgain == 2)
                                     {
@@ -1570,7 +1570,7 @@ namespace edicenter
                 {
                     string file_Zip_Name_n3 = "Label_" + Session["selectSA"].ToString() + "_" + Session["ShipDate"].ToString().Trim().Substring(2, 2) + Session["ShipDate"].ToString().Trim().Substring(5, 2) + Session["ShipDate"].ToString().Trim().Substring(8, 2) + "_" + Session["ShipTime"].ToString().Trim().Replace(":", "") + "_" + Session["id_vender"].ToString() + ".zip";
 
-                    FTPDownload_ZIP(obj_new.VDI_FTPDir3 + "\\" + Session["selectSA"].ToString() + "\\" + Session["ULogin"].ToString().Trim(), file_Zip_Name_n3);
+                    FTPDownload_ZIP(obj_new.VDI_FTPDir3 + "/" + Session["selectSA"].ToString() + "/" + Session["ULogin"].ToString().Trim(), file_Zip_Name_n3);
                 }
                 else
                 {
@@ -1663,7 +1663,7 @@ namespace edicenter
                         //try download shipping
                         try
                         {
-                            isSaveSucce = FTPDownload_PDF(OverAllPath_shipping + FileName_shipping, obj_new.VDI_FTPDir3 + "\\" + Session["selectSA"].ToString() + "\\" + Session["ULogin"].ToString().Trim() + "\\" + FileName_shipping);
+                            isSaveSucce = FTPDownload_PDF(OverAllPath_shipping + FileName_shipping, obj_new.VDI_FTPDir3 + "/" + Session["selectSA"].ToString() + "/" + Session["ULogin"].ToString().Trim() + "/" + FileName_shipping);
 
                             if (isSaveSucce == 0)
                             {
@@ -1671,7 +1671,7 @@ namespace edicenter
                                 do
                                 {
                                     RepeatFile += 1;
-                                    int isSaveAgain = FTPDownload_PDF(OverAllPath_shipping + FileName_shipping, obj_new.VDI_FTPDir3 + "\\" + Session["selectSA"].ToString() + "\\" + Session["ULogin"].ToString().Trim() + "\\" + FileName_shipping);
+                                    int isSaveAgain = FTPDownload_PDF(OverAllPath_shipping + FileName_shipping, obj_new.VDI_FTPDir3 + "/" + Session["selectSA"].ToString() + "/" + Session["ULogin"].ToString().Trim() + "/" + FileName_shipping);
 
                                     if (isSaveAgain == 2)
                                     {
@@ -1696,7 +1696,7 @@ namespace edicenter
                         //try download label
                         try
                         {
-                            isSaveSucce = FTPDownload_PDF(OverAllPath_label + FileName_label, obj_new.VDI_FTPDir3 + "\\" + Session["selectSA"].ToString() + "\\" + Session["ULogin"].ToString().Trim() + "\\" + FileName_label);
+                            isSaveSucce = FTPDownload_PDF(OverAllPath_label + FileName_label, obj_new.VDI_FTPDir3 + "/" + Session["selectSA"].ToString() + "/" + Session["ULogin"].ToString().Trim() + "/" + FileName_label);
 
                             if (isSaveSucce == 0)
                             {
@@ -1704,7 +1704,7 @@ namespace edicenter
                                 do
                                 {
                                     RepeatFile += 1;
-                                    int isSaveAgain = FTPDownload_PDF(OverAllPath_label + FileName_label, obj_new.VDI_FTPDir3 + "\\" + Session["selectSA"].ToString() + "\\" + Session["ULogin"].ToString().Trim() + "\\" + FileName_label);
+                                    int isSaveAgain = FTPDownload_PDF(OverAllPath_label + FileName_label, obj_new.VDI_FTPDir3 + "/" + Session["selectSA"].ToString() + "/" + Session["ULogin"].ToString().Trim() + "/" + FileName_label);
 
                                     if (isSaveAgain == 2)
                                     {
@@ -1747,7 +1747,7 @@ namespace edicenter
                     {
                         string file_Zip_Name_n1 = "ShippingAndLabel_" + Session["selectSA"].ToString() + "_" + Session["ShipDate"].ToString().Trim().Substring(2, 2) + Session["ShipDate"].ToString().Trim().Substring(5, 2) + Session["ShipDate"].ToString().Trim().Substring(8, 2) + "_" + Session["ShipTime"].ToString().Trim().Replace(":", "") + "_" + Session["id_vender"].ToString() + ".zip";
 
-                        FTPDownload_ZIP(obj_new.VDI_FTPDir3 + "\\" + Session["selectSA"].ToString() + "\\" + Session["ULogin"].ToString().Trim(), file_Zip_Name_n1);
+                        FTPDownload_ZIP(obj_new.VDI_FTPDir3 + "/" + Session["selectSA"].ToString() + "/" + Session["ULogin"].ToString().Trim(), file_Zip_Name_n1);
                     }
                     else
                         ShowMessage("ผิดพลาด จำนวนไฟล์ไม่สมบูรณ์ โปรดทำรายการใหม่อีกครั้ง", this.Page);
@@ -1994,12 +1994,12 @@ namespace edicenter
 
                         try
                         {
-                            isSaveSucce = FTPDownload_PDF(OverAllPath_shipping + FileName_shipping, obj_new.VDI_FTPDir3 + "\\" + Session["selectSA"].ToString() + "\\" + Session["ULogin"].ToString().Trim() + "\\" + FileName_shipping);
+                            isSaveSucce = FTPDownload_PDF(OverAllPath_shipping + FileName_shipping, obj_new.VDI_FTPDir3 + "/" + Session["selectSA"].ToString() + "/" + Session["ULogin"].ToString().Trim() + "/" + FileName_shipping);
 
                             if (isSaveSucce != 0) //กรณีโหลด สำเร็จ
                             {
                                 isLoad = 1;
-                                AfSv = (obj_new.VDI_FTPDir3 + "\\" + Session["selectSA"].ToString() + "\\" + Session["ULogin"].ToString().Trim() + "\\" + FileName_shipping);
+                                AfSv = (obj_new.VDI_FTPDir3 + "/" + Session["selectSA"].ToString() + "/" + Session["ULogin"].ToString().Trim() + "/" + FileName_shipping);
                                 concatF[f] = AfSv;
                             }
                         }
@@ -2018,7 +2018,7 @@ namespace edicenter
                     // start of the next request.
                     string file_Zip_Name_n3 = "Shipping_" + Session["selectSA"].ToString() + "_" + Session["ShipDate"].ToString().Trim().Substring(2, 2) + Session["ShipDate"].ToString().Trim().Substring(5, 2) + Session["ShipDate"].ToString().Trim().Substring(8, 2) + "_" + Session["ShipTime"].ToString().Trim().Replace(":", "") + "_" + Session["id_vender"].ToString() + ".PDF";
 
-                    string filesAll = obj_new.VDI_FTPDir3 + "\\" + Session["selectSA"].ToString() + "\\" + Session["ULogin"].ToString().Trim() + "\\" + file_Zip_Name_n3;
+                    string filesAll = obj_new.VDI_FTPDir3 + "/" + Session["selectSA"].ToString() + "/" + Session["ULogin"].ToString().Trim() + "/" + file_Zip_Name_n3;
 
                     //merge
                     MergePDFs(concatF, filesAll); //itextsharp
