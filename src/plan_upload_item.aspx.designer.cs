@@ -10,5 +10,10 @@ namespace edicenter
         protected global::System.Web.UI.WebControls.Label lblDateFrm;
         protected global::System.Web.UI.WebControls.Label lblDateTo;
         protected global::System.Web.UI.WebControls.Button btnMailA2;
+        protected global::System.Web.UI.WebControls.Label lblEvent;
+        protected global::System.Web.UI.WebControls.Label lblResultSearch;
+        protected global::System.Web.UI.WebControls.Repeater myRepeater;
+        protected global::System.Web.UI.WebControls.Button btnLoadA1;
+        protected global::System.Web.UI.WebControls.Button btnLoadA2;
     }
 }
