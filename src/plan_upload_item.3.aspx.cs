@@ -144,7 +144,7 @@ namespace edicenter
                     strvcTel1 = arrRead1AMM[0].ToString().Trim();
                 }
                 string connectionString = System.Configuration.ConfigurationManager.ConnectionStrings["Excel07ConString"].ConnectionString;
-                string FileName = Server.MapPath("~/" + strPath2 + @"\Plan.xlsx");
+                string FileName = Server.MapPath("~/" + strPath2 + "/Plan.xlsx");
                 // The configured Excel connection string takes the file path as {0} and the header
                 // setting as {1}. Passing "No" means each single-cell range is read as column F1.
                 connectionString = string.Format(connectionString, FileName, "No");
