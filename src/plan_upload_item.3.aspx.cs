@@ -230,7 +230,7 @@ namespace edicenter
                             arrMonth2.Add(arrOneN[sbx4 + 6].ToString());
                             arrMonth2.Add(arrOneN[sbx4 + 9].ToString()); // Unit
                         }
-                        else if (string.Compare(strMonth, (arrOneN[sbx4 + 6].ToString()).Substring(5, 2)) == 0)
+                        else if (string.Compare(strMonth, (arrOneN[sbx4 + 6].ToString()).PadRight(7).Substring(5, 2)) == 0)
                         {
                             if (string.Compare(chkMcode, arrOneN[sbx4].ToString()) != 0)
                             {
@@ -266,7 +266,7 @@ namespace edicenter
                             arrMonth2.Add(arrOneN[sbx4 + 6].ToString());
                             arrMonth2.Add(arrOneN[sbx4 + 9].ToString()); // Unit
                         }
-                        else if (string.Compare(strMonth1, (arrOneN[sbx4 + 6].ToString()).Substring(5, 2)) == 0)
+                        else if (string.Compare(strMonth1, (arrOneN[sbx4 + 6].ToString()).PadRight(7).Substring(5, 2)) == 0)
                         {
                             if (string.Compare(chkMcode, arrOneN[sbx4].ToString()) != 0)
                             {
@@ -302,7 +302,7 @@ namespace edicenter
                             arrMonth2.Add(arrOneN[sbx4 + 6].ToString());
                             arrMonth2.Add(arrOneN[sbx4 + 9].ToString()); // Unit
                         }
-                        else if (string.Compare(strMonth2, (arrOneN[sbx4 + 6].ToString()).Substring(5, 2)) == 0)
+                        else if (string.Compare(strMonth2, (arrOneN[sbx4 + 6].ToString()).PadRight(7).Substring(5, 2)) == 0)
                         {
                             if (string.Compare(chkMcode, arrOneN[sbx4].ToString()) != 0)
                             {
@@ -338,7 +338,7 @@ namespace edicenter
                             arrMonth2.Add(arrOneN[sbx4 + 6].ToString());
                             arrMonth2.Add(arrOneN[sbx4 + 9].ToString()); // Unit
                         }
-                        else if (string.Compare(strMonth3, (arrOneN[sbx4 + 6].ToString()).Substring(5, 2)) == 0)
+                        else if (string.Compare(strMonth3, (arrOneN[sbx4 + 6].ToString()).PadRight(7).Substring(5, 2)) == 0)
                         {
                             if (string.Compare(chkMcode, arrOneN[sbx4].ToString()) != 0)
                             {
