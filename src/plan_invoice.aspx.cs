@@ -1225,7 +1225,7 @@ namespace edicenter
 
                 int forJ = 18; // column set Invoice_ save on DB
 
-                String getValCol = GridView1.Rows[forI].Cells[forJ].Text.Trim();
+                String getValCol = HttpUtility.HtmlDecode(GridView1.Rows[forI].Cells[forJ].Text.Trim());
 
                 if (!string.IsNullOrEmpty(getValCol))
                 {

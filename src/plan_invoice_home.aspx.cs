@@ -59,6 +59,7 @@ namespace edicenter
 				ClearToPage();
 
 			Session["session_flow"] = "plan_invoice_home";
+			Session["BackofVdSeq"] = "0";
 
 			try
 			{
@@ -1000,7 +1001,7 @@ namespace edicenter
 			{
 				Int32 vRow = index / cellFirm;
 				Int32 vCell = cellFirm - 1;
-				string vData = GridView1.Rows[vRow].Cells[vCell].Text.Trim();
+				string vData = HttpUtility.HtmlDecode(GridView1.Rows[vRow].Cells[vCell].Text.Trim());
 
 				if (!string.IsNullOrEmpty(vData))
 				{
