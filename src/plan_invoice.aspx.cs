@@ -1078,7 +1078,7 @@ namespace edicenter
                                                 // Cells are compared as trimmed text, so a stored
                                                 // value must format the same way ClosedXML wrote it
                                                 // and EPPlus read it back, or the row is rejected.
-                                                if (string.Compare(GridView1.Rows[i].Cells[j].Text.Trim(), valueBF[(i * cellFirm) + j].ToString().Trim()) != 0)
+                                                if (string.Compare(HttpUtility.HtmlDecode(GridView1.Rows[i].Cells[j].Text.Trim()), valueBF[(i * cellFirm) + j].ToString().Trim()) != 0)
                                                 {
                                                     ErrorValue.Add(i * cellFirm); //เก็บ indexes_
                                                     j = cellFirm;

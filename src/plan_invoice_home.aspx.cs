@@ -844,7 +844,7 @@ namespace edicenter
 										{
 											if ((string.Compare(GridView1.Rows[i].Cells[j].Text.Trim(), "&nbsp;") != 0))
 											{
-												if ((string.Compare(GridView1.Rows[i].Cells[j].Text.Trim(), valueBF[(i * cellFirm) + j].ToString().Trim())) != 0)
+												if ((string.Compare(HttpUtility.HtmlDecode(GridView1.Rows[i].Cells[j].Text.Trim()), valueBF[(i * cellFirm) + j].ToString().Trim())) != 0)
 												{
 													valueError.Add(i * cellFirm);
 													j = cellFirm;

@@ -101,6 +101,7 @@ public class InvoiceTests
     public void DownloadAllUninvoicedLinesAndUploadInvoices()
     {
         Line("0000160002", "5516000011", "00010", "1", "K16-11", "100.000");
+        Db.Exec(Db.Edi, "UPDATE tb_planing_status SET Description_ = 'Nuts & Bolts' WHERE SAKey_ = 'K16-11'");
         Line("0000160002", "5516000011", "00020", "2", "K16-12", "20.000");
         Line("0000160002", "5516000012", "00010", "3", "K16-13", "7.000");
         var b = Searched("0000160002");
