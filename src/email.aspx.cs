@@ -56,6 +56,7 @@ namespace edicenter
                                 BindData_Re();
                             else
                                 BindData_All();
+                            Session["email_update_page"] = "0";
 
                             try
                             {
@@ -459,7 +460,7 @@ namespace edicenter
         {
             myRepeater.Visible = true;
 
-            if (!String.IsNullOrEmpty(Session["email_vender_txtmail"].ToString()))
+            if (!String.IsNullOrEmpty(Session["email_vender"].ToString()))
                 txtVender.Text = Session["email_vender"].ToString();
             else
                 txtVender.Text = "";
