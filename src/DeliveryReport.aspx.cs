@@ -634,7 +634,8 @@ namespace edicenter
                 {
                     ArrayList arrText6 = new ArrayList();
                     // Takes the company name from any one planning row for the vendor. With no
-                    // row, the item shows the vendor ID alone.
+                    // row, the item shows the vendor ID with an empty name, keeping the " : " the
+                    // handlers cut the ID at.
                     strSql = "SELECT TOP(1) Company_ FROM tb_planing_status WHERE VenderID_ = @vender ";
                     objCm = new SqlCommand(strSql, objConn);
                     objCm.Parameters.AddWithValue("@vender", vender_dis[idx].ToString().Trim());
@@ -647,7 +648,7 @@ namespace edicenter
                     if (arrText6.Count > 0)
                         ddlVender.Items.Add(VenderID_DISTINC_Zero(vender_dis[idx].ToString().Trim())+ " : " + arrText6[0].ToString().Trim());
                     else
-                        ddlVender.Items.Add(VenderID_DISTINC_Zero(vender_dis[idx].ToString().Trim()));
+                        ddlVender.Items.Add(VenderID_DISTINC_Zero(vender_dis[idx].ToString().Trim()) + " : ");
                     //จบ ddlVender 
                 }
 
@@ -684,8 +685,7 @@ namespace edicenter
                         else
                             strSql = strSql + " OR VenderID_ = @vender" + i;
                         // Each listed vendor is cut at the first space and padded back to 10
-                        // digits. An item without a space, such as an ID shown with no company
-                        // name, makes IndexOf return -1 and Substring throw.
+                        // digits.
                         objCm.Parameters.AddWithValue("@vender" + i, VenderID_ADD_Zero(ddlVender.Items[i].ToString().Trim().Substring(0, ddlVender.Items[i].ToString().Trim().IndexOf(" "))));
                     }
                 }

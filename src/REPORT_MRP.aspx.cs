@@ -55,18 +55,18 @@ namespace edicenter
             }
 
 
-            // Coming from any page other than the main page or this one resets the shared session
-            // keys. That reset sets swPlanOrder to "1", which makes the first-visit branch below
-            // run.
-            if (Session["session_flow"] != "main" && Session["session_flow"] != "report_invoice_mrp")
-                ClearToPage();
-
-            // Recorded before the checks below, so a later postback to this page is not treated as
-            // arriving from another page.
-            Session["session_flow"] = "report_invoice_mrp";
-
             try
             {
+                // Coming from any page other than the main page or this one resets the shared
+                // session keys. That reset sets swPlanOrder to "1", which makes the first-visit
+                // branch below run.
+                if (Session["session_flow"] != "main" && Session["session_flow"] != "report_invoice_mrp")
+                    ClearToPage();
+
+                // Recorded before the checks below, so a later postback to this page is not
+                // treated as arriving from another page.
+                Session["session_flow"] = "report_invoice_mrp";
+
                 // First visit after a reset: both dates default to today, the single "Invoice
                 // Complete" filter entry is added, and the supplier box is cleared. The flag is
                 // then set to "0" so postbacks do not add the entry again.

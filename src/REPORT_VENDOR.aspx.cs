@@ -36,15 +36,15 @@ namespace edicenter
             Calendar2.Visible = false;
             txtVender.ReadOnly = true;
             txtVender.BackColor = System.Drawing.Color.LightGray;
-            // Coming from any page other than the main page or this one resets the shared session
-            // keys, and swPlanOrder becomes "1" so the first-visit branch below runs.
-            if (Session["session_flow"] != "main" && Session["session_flow"] != "report_invoice_vender")
-                ClearToPage();
-
-            Session["session_flow"] = "report_invoice_vender";
-
             try
             {
+                // Coming from any page other than the main page or this one resets the shared
+                // session keys, and swPlanOrder becomes "1" so the first-visit branch below runs.
+                if (Session["session_flow"] != "main" && Session["session_flow"] != "report_invoice_vender")
+                    ClearToPage();
+
+                Session["session_flow"] = "report_invoice_vender";
+
                 // First visit: one "Invoice Complete" entry is added, the supplier box shows the
                 // login, and both dates default to today. The flag is then set to "0" so postbacks
                 // do not add the entry again.

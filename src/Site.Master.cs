@@ -113,7 +113,7 @@ namespace edicenter
                                     strMenu += "<li><a href='plan_upload_home.aspx'><span class='glyphicon glyphicon-list-alt' aria-hidden='true'></span> Plan Release</a></li>";
                                     strMenu += "<li><a href='report_plan_mrp.aspx'><span class='glyphicon glyphicon-export' aria-hidden='true'></span> Plan Report</a></li>";
                                     strMenu += "<li><a href='report_invoice_mrp.aspx'><span class='glyphicon glyphicon-export' aria-hidden='true'></span> Invoice Report</a></li>";
-                                    strMenu += "<li><a href='#'><span class='glyphicon glyphicon-export' aria-hidden='true'></span> Delivery Report</a></li>";
+                                    strMenu += "<li><a href='DeliveryReport.aspx'><span class='glyphicon glyphicon-export' aria-hidden='true'></span> Delivery Report</a></li>";
                                     strMenu += "<li><a href='download_sa.aspx'><span class='glyphicon glyphicon-download-alt' aria-hidden='true'></span> Download SA Order</a></li>";
                                     strMenu += "<li><a href='email.aspx'><span class='glyphicon glyphicon-send' aria-hidden='true'></span> Email</a></li>";
                                     strMenu += "<li><a href='Contact.aspx'><span class='glyphicon glyphicon-envelope' aria-hidden='true'></span> Contact</a></li>";
@@ -143,7 +143,7 @@ namespace edicenter
                                     strMenu += "<li><a href='plan_upload_home.aspx'><span class='glyphicon glyphicon-list-alt' aria-hidden='true'></span> Plan Release</a></li>";
                                     strMenu += "<li><a href='report_plan_mrp.aspx'><span class='glyphicon glyphicon-export' aria-hidden='true'></span> Plan Report</a></li>";
                                     strMenu += "<li><a href='report_invoice_mrp.aspx'><span class='glyphicon glyphicon-export' aria-hidden='true'></span> Invoice Report</a></li>";
-                                    strMenu += "<li><a href='#'><span class='glyphicon glyphicon-export' aria-hidden='true'></span> Delivery Report</a></li>";
+                                    strMenu += "<li><a href='DeliveryReport.aspx'><span class='glyphicon glyphicon-export' aria-hidden='true'></span> Delivery Report</a></li>";
                                     strMenu += "<li><a href='download_sa.aspx'><span class='glyphicon glyphicon-download-alt' aria-hidden='true'></span> Download SA Order</a></li>";
                                     strMenu += "<li><a href='manageUser.aspx'><span class='glyphicon glyphicon-book' aria-hidden='true'></span> Manage Login</a></li>";
                                     strMenu += "<li><a href='email.aspx'><span class='glyphicon glyphicon-send' aria-hidden='true'></span> Email</a></li>";
@@ -176,7 +176,7 @@ namespace edicenter
                                 strMenu += "<li><a href='plan_approve_home.aspx'><span class='glyphicon glyphicon-list-alt' aria-hidden='true'></span> Plan Approve</a></li>";
                                 strMenu += "<li><a href='report_plan_mrp.aspx'><span class='glyphicon glyphicon-export' aria-hidden='true'></span> Plan Report</a></li>";
                                 strMenu += "<li><a href='report_invoice_mrp.aspx'><span class='glyphicon glyphicon-export' aria-hidden='true'></span> Invoice Report</a></li>";
-                                strMenu += "<li><a href='#'><span class='glyphicon glyphicon-export' aria-hidden='true'></span> Delivery Report</a></li>";
+                                strMenu += "<li><a href='DeliveryReport.aspx'><span class='glyphicon glyphicon-export' aria-hidden='true'></span> Delivery Report</a></li>";
                                 strMenu += "<li><a href='download_sa.aspx'><span class='glyphicon glyphicon-download-alt' aria-hidden='true'></span> Download SA Order</a></li>";
                                 strMenu += "<li><a href='Contact.aspx'><span class='glyphicon glyphicon-envelope' aria-hidden='true'></span> Contact</a></li>";
                                 strMenu += "<li><a href='Logout.aspx'><span class='glyphicon glyphicon-log-out' aria-hidden='true'></span> Log out</a></li>";
@@ -207,7 +207,7 @@ namespace edicenter
                                     strMenu += "<li><a href='plan_buyer_home.aspx'><span class='glyphicon glyphicon-list-alt' aria-hidden='true'></span> Plan Approve</a></li>";
                                     strMenu += "<li><a href='report_plan_mrp.aspx'><span class='glyphicon glyphicon-export' aria-hidden='true'></span> Plan Report</a></li>";
                                     strMenu += "<li><a href='report_invoice_mrp.aspx'><span class='glyphicon glyphicon-export' aria-hidden='true'></span> Invoice Report</a></li>";
-                                    strMenu += "<li><a href='#'><span class='glyphicon glyphicon-export' aria-hidden='true'></span> Delivery Report</a></li>";
+                                    strMenu += "<li><a href='DeliveryReport.aspx'><span class='glyphicon glyphicon-export' aria-hidden='true'></span> Delivery Report</a></li>";
                                     strMenu += "<li><a href='download_sa.aspx'><span class='glyphicon glyphicon-download-alt' aria-hidden='true'></span> Download SA Order</a></li>";
                                     strMenu += "<li><a href='Contact.aspx'><span class='glyphicon glyphicon-envelope' aria-hidden='true'></span> Contact</a></li>";
                                     strMenu += "<li><a href='Logout.aspx'><span class='glyphicon glyphicon-log-out' aria-hidden='true'></span> Log out</a></li>";

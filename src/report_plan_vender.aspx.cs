@@ -306,6 +306,7 @@ namespace edicenter
                     if (ddlF.SelectedIndex == 0)
                     {
                         txtSearchDate.Text = "01" + txtSearchDate.Text.Substring(2);
+                        Session["dateStr"] = txtSearchDate.Text;
 
                         /////////////condition start
                         int monthFM = 0;
