@@ -163,7 +163,9 @@ namespace edicenter
                         }
                         else
                         {
-                            Response.Redirect("plan_upload_seq.aspx?DC=" + Session["refresh_plan_upload"].ToString());
+                            // false: no ThreadAbortException, which the catch below would turn into
+                            // a redirect to the login page.
+                            Response.Redirect("plan_upload_seq.aspx?DC=" + Session["refresh_plan_upload"].ToString(), false);
                         }
                     }
                 }

@@ -89,7 +89,6 @@ namespace edicenter
                         myDALog.InsertCommand.Parameters.AddWithValue("@datesend", Day_);
                         myDALog.InsertCommand.Parameters.AddWithValue("@datefrom", Session["dateStr"].ToString());
                         myDALog.InsertCommand.Parameters.AddWithValue("@dateto", Session["dateStp"].ToString());
-                        myDALog.InsertCommand.ExecuteNonQuery();
 
                         String strSql = "Select user_name,email_new From dbo.tb_useracess WHERE vender_id = @vender_id";
                         SqlCommand myCommandSql = new SqlCommand(strSql, objConn);
@@ -101,6 +100,7 @@ namespace edicenter
                             Session["name_user"] = myReaderSql[0].ToString();
                             Session["email_user"] = myReaderSql[1];
                         }
+                        myReaderSql.Close();
 
                         String LinkGen = "mgrtest_" + Session["event_f"] + "_";
                         // The user id is left-padded with zeros to 10 characters, e.g. "123"
@@ -135,10 +135,11 @@ namespace edicenter
                         string body2 = "โปรดอนุมัติรายการ " + NameStatus + " ของ Vender ID:" + Session["id_vender"] + "   " + Session["dateStr"].ToString() + "-" + Session["dateStp"].ToString() + "\n \r\nhttp://planning.example/pageLogIn_MNGR.aspx?DC=" + LinkGen;
                         int SendMail_output = obj_new.SendMailForecastTo_MGRMP("", Session["event_f"].ToString(), subject, Session["UEmail"].ToString().Replace(" ", ""), body2);
 
-                        // After a new mail, the plan is marked uploaded only when the send reports
-                        // a non-zero result. The log row stays in either case.
+                        // After a new mail, the send is logged and the plan marked uploaded only
+                        // when the send reports a non-zero result, so a retry mails again.
                         if (SendMail_output != 0)
                         {
+                            myDALog.InsertCommand.ExecuteNonQuery();
                             objConn = new SqlConnection(obj_new.str_con());
                             objConn.Open();
 

@@ -193,8 +193,8 @@ namespace edicenter
                 }
                 read_data.Close();
 
-                // First release today for this range: record the send, mail the manager, and mark
-                // the lines only when the mail call returns non-zero.
+                // First release today for this range: mail the manager, and only when the mail call
+                // returns non-zero record the send and mark the lines.
                 if (check_log.Count == 0)
                 {
                     string cmd1 = "INSERT INTO dbo.tb_planing_logsendmail (id_user,id_vender,datesend,datefrom,dateto) VALUES (@id_user,@id_vender,@datesend,@datefrom,@dateto)";
@@ -205,19 +205,19 @@ namespace edicenter
                     ad.InsertCommand.Parameters.AddWithValue("@datesend", dat_day);
                     ad.InsertCommand.Parameters.AddWithValue("@datefrom", Session["dateStr"].ToString());
                     ad.InsertCommand.Parameters.AddWithValue("@dateto", Session["dateStp"].ToString());
-                    ad.InsertCommand.ExecuteNonQuery();
 
                     string _cmd1 = "Select user_name,email_new From dbo.tb_useracess WHERE vender_id = @vender_id";
                     SqlCommand objCmd2 = new SqlCommand(_cmd1, objConn);
                     objCmd2.Parameters.AddWithValue("@vender_id", Convert.ToString(Session["id_user"]));
                     SqlDataReader read_data1 = objCmd2.ExecuteReader();
-                    // If several rows match, the last row read wins. The reader is not closed
-                    // here, and the update below opens a new connection before it runs a command.
+                    // If several rows match, the last row read wins. The reader is closed so the
+                    // send can be logged on this connection after the mail.
                     while (read_data1.Read())
                     {
                         Session["name_user"] = read_data1[0].ToString();
                         Session["email_user"] = read_data1[1];
                     }
+                    read_data1.Close();
 
                     string myText_Head_Email = "mgrtest_" + Session["event_f"] + "_";
                     myText_Head_Email += Session["ULogin"].ToString().Trim() + "_";
@@ -235,10 +235,12 @@ namespace edicenter
                     string detail_mail = "โปรดอนุมัติรายการ " + type_ev + " ของ Vender ID:" + Session["id_vender"] + "   " + Session["dateStr"].ToString() + "-" + Session["dateStp"].ToString() + "\n \r\n" + "http://edi-portal.example/pageLogIn_MNGR.aspx?DC=" + myText_Head_Email;
 
                     int reS = obj_new.SendMailForecastTo_MGRMP(Session["ULogin"].ToString().Trim(), Session["event_f"].ToString(), sub_mail, Session["UEmail"].ToString().Replace(" ", ""), detail_mail);
-                    // A zero result from the mail call leaves the lines unmarked and
-                    // CheckMP_Confirm at "0", so the next Page_Load shows the failure alert.
+                    // A zero result from the mail call leaves the send unlogged (a retry mails
+                    // again), the lines unmarked and CheckMP_Confirm at "0", so the next
+                    // Page_Load shows the failure alert.
                     if (reS != 0)
                     {
+                        ad.InsertCommand.ExecuteNonQuery();
                         #region Update Planing
 
                         // An empty MRP skips the update and leaves CheckMP_Confirm at "0".
@@ -1350,8 +1352,8 @@ namespace edicenter
         #endregion End ID
 
         /// <summary>
-        /// Plan rows stay black only when F1Upload holds the text F1 or F0. Status rows are black
-        /// unless cancelled (FC).
+        /// Plan rows stay black only when StatusAck holds F1 or F0, so cancelled (FCMP/FCMG) rows
+        /// are red. Status rows are black unless cancelled (FC).
         /// </summary>
         protected static string Text_Color(object dataItem)
         {
@@ -1360,7 +1362,7 @@ namespace edicenter
             string YesNo = "";
             try
             {
-                YesNo = Convert.ToString(DataBinder.Eval(dataItem, "F1Upload")).Trim();
+                YesNo = Convert.ToString(DataBinder.Eval(dataItem, "StatusAck")).Trim();
                 if (YesNo.Contains("F1")
                     || YesNo.Contains("F0"))
                 {

@@ -5,6 +5,8 @@
 # Mono's SmtpClient offers) and then any AUTH LOGIN/PLAIN credentials. Every message is saved as
 # one .eml file (the raw message, preceded by X-MailFrom/X-RcptTo lines with the envelope) in
 # <mail folder>, named <timestamp>-<counter>.eml, written under a temporary name, then renamed.
+# While the file smtp/refuse exists beside the mail folder (run/smtp/refuse for run/mail),
+# every message is refused (554), as a mail server that is down or rejects the mail would.
 import asyncio
 import datetime
 import itertools
@@ -26,6 +28,8 @@ class SaveHandler:
         self.folder = folder
 
     async def handle_DATA(self, server, session, envelope):
+        if os.path.exists(os.path.join(os.path.dirname(os.path.abspath(self.folder)), "smtp", "refuse")):
+            return "554 Transaction failed (refused by run/smtp/refuse)"
         stamp = datetime.datetime.now().strftime("%Y%m%d-%H%M%S-%f")
         name = "%s-%04d.eml" % (stamp, next(counter))
         head = "X-MailFrom: %s\r\nX-RcptTo: %s\r\n" % (envelope.mail_from, ", ".join(envelope.rcpt_tos))
