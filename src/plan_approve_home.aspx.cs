@@ -748,12 +748,12 @@ namespace edicenter
                             if(!String.IsNullOrEmpty(test_arr[count_k + 5].ToString().Trim()))
                             {
                                 x_value += System.Convert.ToDouble(test_arr[count_k + 5].ToString().Trim());
-                                valueTB[x_value_col] = x_value.ToString(); 
+                                if (valueTB[x_value_col].ToString() != "Unknown") valueTB[x_value_col] = x_value.ToString(); 
                             }
                             else
                             {
-                                // Once any row of a group has no price, the group shows "Unknown".
-                                // Later rows with a price can overwrite it with a partial sum.
+                                // Once any row of a group has no price, the group shows "Unknown",
+                                // whatever the order of its rows.
                                 valueTB[x_value_col] = "Unknown"; 
                             }                            
                         }                       
