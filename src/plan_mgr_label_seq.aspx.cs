@@ -2092,8 +2092,8 @@ namespace edicenter
 
         /// <summary>
         /// Appends every page of each listed PDF, in list order, to targetPdf, which is created or
-        /// overwritten. Returns false if any file cannot be read or copied, and pages copied before
-        /// the failure are kept.
+        /// overwritten. Empty slots (pairs whose fetch failed) are skipped. Returns false if any
+        /// file cannot be read or copied, and pages copied before the failure are kept.
         /// </summary>
         public bool MergePDFs(IEnumerable<string> fileNames, string targetPdf)
         {
@@ -2111,6 +2111,7 @@ namespace edicenter
 
                     foreach (string file in fileNames)
                     {
+                        if (file == null) continue;
                         reader = new PdfReader(file);
                         pdf.AddDocument(reader);
                         reader.Close();

@@ -1704,6 +1704,7 @@ namespace edicenter
                     document.Open();
                     foreach (string file in fileNames)
                     {
+                        if (file == null) continue;
                         reader = new PdfReader(file);
                         pdf.AddDocument(reader);
                         reader.Close();
