@@ -214,6 +214,10 @@ namespace edicenter
                                         adp21.UpdateCommand.ExecuteNonQuery();
                                         Session["CheckMP_Confirm"] = "Y";
                                     }
+                                    else
+                                    {
+                                        Session["CheckMP_Confirm"] = "L";
+                                    }
                                 }
                             }
                         }

@@ -1487,7 +1487,7 @@ namespace edicenter
                                 GetScheduleShipTable.SetValue("SA_KEY", AftU[0].ToString());
                                 GetScheduleShipTable.SetValue("STATUS", "F2*");
                                 GetScheduleShipTable.SetValue("VERSION", "2");
-                                GetScheduleShipTable.SetValue("QUANTITY", valueBF[index + 11].ToString().Trim());
+                                GetScheduleShipTable.SetValue("QUANTITY", valueBF[index + 13].ToString().Trim());
                                 GetScheduleShipTable.SetValue("UPDATE_DELIVERY_DATE_4_F2_STAR", valueBF[index + 10].ToString().Trim());
                                 GetScheduleShipTable.SetValue("UPDATE_TIME_4_F2_STAR", valueBF[index + 9].ToString().Trim());
                                 GetScheduleShipTable.SetValue("SCHEDULING_LINE", AftU[7].ToString());
@@ -1503,7 +1503,7 @@ namespace edicenter
                                     String checker = "UPDATE dbo.tb_planing_status SET Status_ = 'F2*',Vender_Firm_Qty_ = @qty,Status_Ack_ = @statusAck,Vender_Firm_Date_ = @firmDate,Vender_Firm_Time_ = @firmTime  WHERE indexes_ = @indexes";
                                     SqlDataAdapter updateCmdF = new SqlDataAdapter();
                                     updateCmdF.UpdateCommand = new SqlCommand(checker, objConn);
-                                    updateCmdF.UpdateCommand.Parameters.AddWithValue("@qty", valueBF[index + 11].ToString().Trim());
+                                    updateCmdF.UpdateCommand.Parameters.AddWithValue("@qty", valueBF[index + 13].ToString().Trim());
                                     updateCmdF.UpdateCommand.Parameters.AddWithValue("@statusAck", AftU[5].ToString() + "F2*");
                                     updateCmdF.UpdateCommand.Parameters.AddWithValue("@firmDate", valueBF[index + 10].ToString().Trim());
                                     updateCmdF.UpdateCommand.Parameters.AddWithValue("@firmTime", valueBF[index + 9].ToString().Trim());

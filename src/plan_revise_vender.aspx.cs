@@ -391,7 +391,7 @@ public partial class plan_revise_vender : System.Web.UI.Page
                     res = Convert.ToString(DataBinder.Eval(dataItem, "MRP_Control_")).Trim();
                     break;
                 case 16:
-                    res = Convert.ToString(DataBinder.Eval(dataItem, "MRP_Control_")).Trim();
+                    res = Convert.ToString(DataBinder.Eval(dataItem, "MRP_Name_")).Trim();
                     break;
                 case 17:
                     res = Convert.ToString(DataBinder.Eval(dataItem, "WorkDate_")).Trim();
@@ -535,7 +535,7 @@ public partial class plan_revise_vender : System.Web.UI.Page
                     res = Convert.ToString(DataBinder.Eval(dataItem, "MRP_Control_")).Trim();
                     break;
                 case 16:
-                    res = Convert.ToString(DataBinder.Eval(dataItem, "MRP_Control_")).Trim();
+                    res = Convert.ToString(DataBinder.Eval(dataItem, "MRP_Name_")).Trim();
                     break;
                 case 17:
                     res = Convert.ToString(DataBinder.Eval(dataItem, "WorkDate_")).Trim();
