@@ -1781,7 +1781,8 @@ namespace edicenter
                     document.Open();
                     foreach (string file in fileNames)
                     {
-
+                        if (String.IsNullOrEmpty(file))
+                            continue;
                         reader = new PdfReader(file);
                         pdf.AddDocument(reader);
                         reader.Close();
