@@ -56,6 +56,13 @@ public class PlanUploadItemTests
         Assert.Contains("plan_upload_seq.aspx?DC=00010", b.Html);
         Assert.DoesNotContain("plan_upload_seq.aspx?DC=00020", b.Html);
 
+        // An item's lines, then the Back link (no DC) returns to the same SA.
+        b.Get("plan_upload_seq.aspx?DC=00010");
+        Assert.Contains("plan_upload_item.aspx", b.Html);
+        b.Get("plan_upload_item.aspx");
+        Assert.Equal("5581000001", b.Text("lblSANo"));
+        Assert.Contains("plan_upload_seq.aspx?DC=00010", b.Html);
+
         // An SA with no items for the search.
         b.Get("plan_upload_item.aspx?DC=5581999999");
         Assert.Equal("พบ 0 ข้อมูล", b.Text("lblResultSearch"));
