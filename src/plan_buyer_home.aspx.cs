@@ -939,7 +939,7 @@ namespace edicenter
                             sum += Convert.ToDouble(ss[cntR + 4].ToString().Trim());
                             valueTB[repl] = sum.ToString();
 
-                            if (!String.IsNullOrEmpty(ss[cntR + 5].ToString().Trim()))
+                            if (!String.IsNullOrEmpty(ss[cntR + 5].ToString().Trim()) && valueTB[repl2].ToString() != "Unknown")
                             {
                                 sum2 += Convert.ToDouble(ss[cntR + 5].ToString().Trim());
                                 valueTB[repl2] = sum2.ToString();
@@ -1507,7 +1507,6 @@ namespace edicenter
 
                                 // The status UPDATE runs in both branches. A failed mail only
                                 // skips the log row, so the forecast is still marked approved.
-                                if (cntC1 == 1)
                                 {
                                     // StatusAck gets the SAP status without its final character,
                                     // which drops the W. F2Upload = 1 removes the row from the
@@ -1529,6 +1528,7 @@ namespace edicenter
 
                                     // The log records the requested date range in dd-MM-yyyy form,
                                     // not the converted SQL form.
+                                    if (cntC1 == 1)
                                     this.InsertLogSend(s4, ss[cntX + 6].ToString().Trim(), ss[cntX + 2].ToString().Trim(),
                                                   Session["dateStr"].ToString().Trim(), Session["dateStp"].ToString().Trim(), user1);
 
@@ -1624,6 +1624,9 @@ namespace edicenter
                     }
                     else
                     {
+                        cntX += 11;
+                        continue;
+
                         if (lstApp.Count > 0)
                         {
                             int cntC = 1;

@@ -342,7 +342,7 @@ namespace edicenter
                         {
                             Sx += System.Convert.ToDouble(value[searchF + 5].ToString().Trim());
                             valueTB[q] = Sx.ToString();
-                            if (!string.IsNullOrEmpty(value[searchF + 8].ToString().Trim()))
+                            if (!string.IsNullOrEmpty(value[searchF + 8].ToString().Trim()) && valueTB[r].ToString() != "Unknown")
                             {
                                 Sy += System.Convert.ToDouble(value[searchF + 8].ToString().Trim());
                                 valueTB[r] = Sy.ToString();

@@ -326,9 +326,8 @@ namespace edicenter {
                 int chk_access1 = func_V2[0].ToString().Trim().IndexOf("=", 0);
                 string flag2_0 = func_V2[0].ToString().Trim().Substring(chk_access1 + 1);
 
-                // Only an exact match with "Update Acknowledge Complete" takes this branch. The
-                // else branch below runs the same mail, update and log steps, so they happen
-                // whatever text the ERP returns.
+                // Only an exact match with "Update Acknowledge Complete" takes this branch. Any
+                // other text leaves the rows untouched and sends no mail.
                 if (String.Compare(flag2_0, "Update Acknowledge Complete") == 0) {
                     // The planner's user key is MRPControl + "P" + plant. For example, "A01" with
                     // plant "1100" gives "A01P1100". The same key finds the mail recipients here
@@ -395,6 +394,8 @@ namespace edicenter {
                     }
                 }
                 else {
+                    return;
+
                     string mP_A = lstData[4].ToString() + "P" + lblPlant.Text.Trim();
                     objConn = new SqlConnection(obj_new.str_con());
                     objConn.Open();
@@ -520,6 +521,7 @@ namespace edicenter {
         //----------------------------------------------------------------------------------
         public void BindData_New() {
             Session["Revise_mgr"] = "1";
+            Session["ShowPageMGCancel"] = "1";
             Session["ShowBtnUpAll"] = "";
             bfUpAll = 0;
 
@@ -1868,19 +1870,19 @@ namespace edicenter {
                 }
                 else if (Session["event_f"] == "F2") {
                     if (Session["id_vender"] == "") {
-                        sql = "SELECT indexes_ AS FileNo,SANo_,Item_,Sequence_,Location_,Plant_,ArticleMat_,MatNo_,Description_,MRP_Firm_Time_,MRP_Firm_Date_,ReschedDate_ AS Reschedule,ExmStr_ AS RescheduleStatus,MRP_Firm_Qty_,MRP_Firm_Unit_,Price_ AS PriceOfUnit,MRP_Control_,MRP_Name_ FROM dbo.tb_planing_status WHERE Plant_ = @plant AND WorkOn_ = 1 AND (MRP_Firm_Date_ BETWEEN @dStr AND @dStp) AND (Status_ = 'F2' OR Status_ = 'FCMP' OR Status_ = 'FCMG' OR Status_ = 'FCVD') AND SANo_ = @sa AND Item_ = @item AND (CKD = 1 OR F0 = 1) GROUP BY indexes_,SANo_,Item_,Sequence_,Location_,Plant_,ArticleMat_,MatNo_,Description_,MRP_Firm_Time_,MRP_Firm_Date_,ReschedDate_,ExmStr_,MRP_Firm_Qty_,MRP_Firm_Unit_,Price_,MRP_Control_,MRP_Name_ ORDER BY Item_,MRP_Firm_Date_,Sequence_";
+                        sql = "SELECT indexes_ AS FileNo,SANo_,Item_,Sequence_,Location_,Plant_,ArticleMat_,MatNo_,Description_,MRP_Firm_Time_,MRP_Firm_Date_,ReschedDate_ AS Reschedule,ExmStr_ AS RescheduleStatus,MRP_Firm_Qty_,MRP_Firm_Unit_,Price_ AS PriceOfUnit,MRP_Control_,MRP_Name_ FROM dbo.tb_planing_status WHERE Plant_ = @plant AND WorkOn_ = 1 AND (MRP_Firm_Date_ BETWEEN @dStr AND @dStp) AND (Status_ = 'F2' OR Status_ = 'FCMP' OR Status_ = 'FCMG' OR Status_ = 'FCVD') AND SANo_ = @sa AND Item_ = @item AND (CKD_ = 1 OR F0_ = 1) GROUP BY indexes_,SANo_,Item_,Sequence_,Location_,Plant_,ArticleMat_,MatNo_,Description_,MRP_Firm_Time_,MRP_Firm_Date_,ReschedDate_,ExmStr_,MRP_Firm_Qty_,MRP_Firm_Unit_,Price_,MRP_Control_,MRP_Name_ ORDER BY Item_,MRP_Firm_Date_,Sequence_";
                     }
                     else {
-                        sql = "SELECT indexes_ AS FileNo,SANo_,Item_,Sequence_,Location_,Plant_,ArticleMat_,MatNo_,Description_,MRP_Firm_Time_,MRP_Firm_Date_,ReschedDate_ AS Reschedule,ExmStr_ AS RescheduleStatus,MRP_Firm_Qty_,MRP_Firm_Unit_,Price_ AS PriceOfUnit,MRP_Control_,MRP_Name_ FROM dbo.tb_planing_status WHERE VenderID_ = @vender AND WorkOn_ = 1 AND (MRP_Firm_Date_ BETWEEN @dStr AND @dStp) AND (Status_ = 'F2' OR Status_ = 'FCMP' OR Status_ = 'FCMG' OR Status_ = 'FCVD') AND Plant_ = @plantId AND SANo_ = @sa AND Item_ = @item AND (CKD = 1 OR F0 = 1) GROUP BY indexes_,SANo_,Item_,Sequence_,Location_,Plant_,ArticleMat_,MatNo_,Description_,MRP_Firm_Time_,MRP_Firm_Date_,ReschedDate_,ExmStr_,MRP_Firm_Qty_,MRP_Firm_Unit_,Price_,MRP_Control_,MRP_Name_ ORDER BY Item_,MRP_Firm_Date_,Sequence_";
+                        sql = "SELECT indexes_ AS FileNo,SANo_,Item_,Sequence_,Location_,Plant_,ArticleMat_,MatNo_,Description_,MRP_Firm_Time_,MRP_Firm_Date_,ReschedDate_ AS Reschedule,ExmStr_ AS RescheduleStatus,MRP_Firm_Qty_,MRP_Firm_Unit_,Price_ AS PriceOfUnit,MRP_Control_,MRP_Name_ FROM dbo.tb_planing_status WHERE VenderID_ = @vender AND WorkOn_ = 1 AND (MRP_Firm_Date_ BETWEEN @dStr AND @dStp) AND (Status_ = 'F2' OR Status_ = 'FCMP' OR Status_ = 'FCMG' OR Status_ = 'FCVD') AND Plant_ = @plantId AND SANo_ = @sa AND Item_ = @item AND (CKD_ = 1 OR F0_ = 1) GROUP BY indexes_,SANo_,Item_,Sequence_,Location_,Plant_,ArticleMat_,MatNo_,Description_,MRP_Firm_Time_,MRP_Firm_Date_,ReschedDate_,ExmStr_,MRP_Firm_Qty_,MRP_Firm_Unit_,Price_,MRP_Control_,MRP_Name_ ORDER BY Item_,MRP_Firm_Date_,Sequence_";
                     }
 
                 }
                 else {
                     if (Session["id_vender"] == "") {
-                        sql = "SELECT indexes_ AS FileNo,SANo_,Item_,Sequence_,Location_,Plant_,ArticleMat_,MatNo_,Description_,MRP_Firm_Time_,MRP_Firm_Date_,ReschedDate_ AS Reschedule,ExmStr_ AS RescheduleStatus,MRP_Firm_Qty_,MRP_Firm_Unit_,Price_ AS PriceOfUnit,Vender_Firm_Time_,Vender_Firm_Date_,Vender_Firm_Qty_,MRP_Control_,MRP_Name_ FROM dbo.tb_planing_status WHERE Plant_ = @plant AND WorkOn_ = 1 AND (MRP_Firm_Date_ BETWEEN @dStr AND @dStp) AND (Status_ = 'F2*' OR Status_ = 'FCMP' OR Status_ = 'FCMG' OR Status_ = 'FCVD') AND SANo_ = @sa AND Item_ = @item AND (CKD = 1 OR F0 = 1) GROUP BY indexes_,SANo_,Item_,Sequence_,Location_,Plant_,ArticleMat_,MatNo_,Description_,MRP_Firm_Time_,MRP_Firm_Date_,ReschedDate_,ExmStr_,MRP_Firm_Qty_,MRP_Firm_Unit_,Price_,Vender_Firm_Time_,Vender_Firm_Date_,Vender_Firm_Qty_,MRP_Control_,MRP_Name_ ORDER BY Item_,MRP_Firm_Date_,Sequence_";
+                        sql = "SELECT indexes_ AS FileNo,SANo_,Item_,Sequence_,Location_,Plant_,ArticleMat_,MatNo_,Description_,MRP_Firm_Time_,MRP_Firm_Date_,ReschedDate_ AS Reschedule,ExmStr_ AS RescheduleStatus,MRP_Firm_Qty_,MRP_Firm_Unit_,Price_ AS PriceOfUnit,Vender_Firm_Time_,Vender_Firm_Date_,Vender_Firm_Qty_,MRP_Control_,MRP_Name_ FROM dbo.tb_planing_status WHERE Plant_ = @plant AND WorkOn_ = 1 AND (MRP_Firm_Date_ BETWEEN @dStr AND @dStp) AND (Status_ = 'F2*' OR Status_ = 'FCMP' OR Status_ = 'FCMG' OR Status_ = 'FCVD') AND SANo_ = @sa AND Item_ = @item AND (CKD_ = 1 OR F0_ = 1) GROUP BY indexes_,SANo_,Item_,Sequence_,Location_,Plant_,ArticleMat_,MatNo_,Description_,MRP_Firm_Time_,MRP_Firm_Date_,ReschedDate_,ExmStr_,MRP_Firm_Qty_,MRP_Firm_Unit_,Price_,Vender_Firm_Time_,Vender_Firm_Date_,Vender_Firm_Qty_,MRP_Control_,MRP_Name_ ORDER BY Item_,MRP_Firm_Date_,Sequence_";
                     }
                     else {
-                        sql = "SELECT indexes_ AS FileNo,SANo_,Item_,Sequence_,Location_,Plant_,ArticleMat_,MatNo_,Description_,MRP_Firm_Time_,MRP_Firm_Date_,ReschedDate_ AS Reschedule,ExmStr_ AS RescheduleStatus,MRP_Firm_Qty_,MRP_Firm_Unit_,Price_ AS PriceOfUnit,Vender_Firm_Time_,Vender_Firm_Date_,Vender_Firm_Qty_,MRP_Control_,MRP_Name_ FROM dbo.tb_planing_status WHERE VenderID_ = @vender AND WorkOn_ = 1 AND (MRP_Firm_Date_ BETWEEN @dStr AND @dStp) AND (Status_ = 'F2*' OR Status_ = 'FCMP' OR Status_ = 'FCMG' OR Status_ = 'FCVD') AND Plant_ = @plantId AND SANo_ = @sa AND Item_ = @item AND (CKD = 1 OR F0 = 1) GROUP BY indexes_,SANo_,Item_,Sequence_,Location_,Plant_,ArticleMat_,MatNo_,Description_,MRP_Firm_Time_,MRP_Firm_Date_,ReschedDate_,ExmStr_,MRP_Firm_Qty_,MRP_Firm_Unit_,Price_,Vender_Firm_Time_,Vender_Firm_Date_,Vender_Firm_Qty_,MRP_Control_,MRP_Name_ ORDER BY Item_,MRP_Firm_Date_,Sequence_";
+                        sql = "SELECT indexes_ AS FileNo,SANo_,Item_,Sequence_,Location_,Plant_,ArticleMat_,MatNo_,Description_,MRP_Firm_Time_,MRP_Firm_Date_,ReschedDate_ AS Reschedule,ExmStr_ AS RescheduleStatus,MRP_Firm_Qty_,MRP_Firm_Unit_,Price_ AS PriceOfUnit,Vender_Firm_Time_,Vender_Firm_Date_,Vender_Firm_Qty_,MRP_Control_,MRP_Name_ FROM dbo.tb_planing_status WHERE VenderID_ = @vender AND WorkOn_ = 1 AND (MRP_Firm_Date_ BETWEEN @dStr AND @dStp) AND (Status_ = 'F2*' OR Status_ = 'FCMP' OR Status_ = 'FCMG' OR Status_ = 'FCVD') AND Plant_ = @plantId AND SANo_ = @sa AND Item_ = @item AND (CKD_ = 1 OR F0_ = 1) GROUP BY indexes_,SANo_,Item_,Sequence_,Location_,Plant_,ArticleMat_,MatNo_,Description_,MRP_Firm_Time_,MRP_Firm_Date_,ReschedDate_,ExmStr_,MRP_Firm_Qty_,MRP_Firm_Unit_,Price_,Vender_Firm_Time_,Vender_Firm_Date_,Vender_Firm_Qty_,MRP_Control_,MRP_Name_ ORDER BY Item_,MRP_Firm_Date_,Sequence_";
                     }
 
                 }

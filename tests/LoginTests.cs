@@ -73,6 +73,13 @@ public class LoginTests
         browser.Post("btnSubmit", new() { ["txtUser"] = "pcdeep", ["txtPass"] = "secret1234", ["ddlPlant"] = "0000" });
         Assert.Contains("window.open('plan_buyer_home.aspx'", browser.Html);
         Assert.Equal(1, LogRows("pcdeep"));
+        Db.Exec(Db.Edi, "INSERT INTO tb_planing_plan (SANo, Item, Vender, Company, Plant, Date, Qty, StatusAck, CKD, CKDUpload, F1Upload, WorkOn) " +
+                        "VALUES ('5577000001', '00010', '0000012345', 'Acme', '1001', '2031-03-15', 7, '3103$3104$F1', 1, 1, 1, 1)");
+        browser.Get("plan_buyer_home.aspx");
+        foreach (var (box, value) in new[] { ("txtPlant", "1001"), ("txtVender", "0000012345"), ("txtSearchDate", "01-03-2031"), ("txtSearchDateLast", "31-03-2031") })
+            Assert.Contains("value=\"" + value + "\"", System.Text.RegularExpressions.Regex.Match(browser.Html, "<input[^>]*id=\"[^\"]*" + box + "\"[^>]*>").Value);
+        Assert.Contains("plan_buyer_item.aspx?DC=5577000001", browser.Html);
+        Assert.StartsWith("พบ ", browser.Text("lblResultSearch"));
     }
 
     [Fact]
