@@ -432,7 +432,7 @@ namespace edicenter
                                         && string.Compare(valueSC[sm2 + 2].ToString().Trim(), arrayTp2[ir4].Substring(arrayTp2[ir4].IndexOf("_") + 1)) == 0)
                                     {
                                         cnt3 += Convert.ToInt32(Convert.ToDouble(valueSC[sm2 + 3].ToString().Trim()));
-                                        amt3 += Convert.ToInt32(Convert.ToDouble(valueSC[sm2 + 7].ToString().Trim()))*Convert.ToInt32(Convert.ToDouble(valueSC[sm2 + 3].ToString().Trim()));
+                                        amt3 += Convert.ToInt32(Convert.ToDouble(valueSC[sm2 + 7].ToString().Trim()) * Convert.ToDouble(valueSC[sm2 + 3].ToString().Trim()));
                                     }
                                     sm2 += 8;
                                 }
@@ -962,14 +962,14 @@ namespace edicenter
 
                         FTPFileName += "_" + Zwww115v2 + ".PDF";
 
-                        Int32 chk_file = FTPDownload_PDF(FTPDir + FTPFileName, obj_new.MGR_FTPDir3 + '\\' + Session["selectSA"].ToString() + '\\' + Session["ULogin"].ToString().Trim() + '\\' + FTPFileName);
+                        Int32 chk_file = FTPDownload_PDF(FTPDir + FTPFileName, obj_new.MGR_FTPDir3 + '/' + Session["selectSA"].ToString() + '/' + Session["ULogin"].ToString().Trim() + '/' + FTPFileName);
 
 
                         if (chk_file == 0)
                         {
                             for (int k = 0; k < 10; k++)
                             {
-                                Int32 chk_file2 = FTPDownload_PDF(FTPDir + FTPFileName, obj_new.MGR_FTPDir3 + '\\' + Session["selectSA"].ToString() + '\\' + Session["ULogin"].ToString().Trim() + '\\' + FTPFileName);
+                                Int32 chk_file2 = FTPDownload_PDF(FTPDir + FTPFileName, obj_new.MGR_FTPDir3 + '/' + Session["selectSA"].ToString() + '/' + Session["ULogin"].ToString().Trim() + '/' + FTPFileName);
 
                                 if (chk_file2 == 2)
                                 {
@@ -1003,7 +1003,7 @@ namespace edicenter
                 if (cnt2 > 0)
                 {
                     String zipFileName = "Shipping_" + Session["selectSA"].ToString() + "_" + selectDateStr + "_to_" + selectDateStp + "_" + Session["id_vender"].ToString() + ".zip";
-                    FTPDownload_ZIP(obj_new.MGR_FTPDir3 + '\\' + Session["selectSA"].ToString() + '\\' + Session["ULogin"].ToString().Trim(), zipFileName);
+                    FTPDownload_ZIP(obj_new.MGR_FTPDir3 + '/' + Session["selectSA"].ToString() + '/' + Session["ULogin"].ToString().Trim(), zipFileName);
                 }
                 else
                 {
@@ -1139,14 +1139,14 @@ namespace edicenter
                         String Zwww115v2 = obj_new.CheckVersion(Zwww115v_N, rfc);
                         FTPFileName += "_" + Zwww115v2 + ".PDF";
 
-                        Int32 chk_file = FTPDownload_PDF(FTPDir + FTPFileName, obj_new.MGR_FTPDir3 + '\\' + Session["selectSA"].ToString() + '\\' + Session["ULogin"].ToString().Trim() + '\\' + FTPFileName);
+                        Int32 chk_file = FTPDownload_PDF(FTPDir + FTPFileName, obj_new.MGR_FTPDir3 + '/' + Session["selectSA"].ToString() + '/' + Session["ULogin"].ToString().Trim() + '/' + FTPFileName);
 
 
                         if (chk_file == 0)
                         {
                             for (int k = 0; k < 10; k++)
                             {
-                                Int32 chk_file2 = FTPDownload_PDF(FTPDir + FTPFileName, obj_new.MGR_FTPDir3 + '\\' + Session["selectSA"].ToString() + '\\' + Session["ULogin"].ToString().Trim() + '\\' + FTPFileName);
+                                Int32 chk_file2 = FTPDownload_PDF(FTPDir + FTPFileName, obj_new.MGR_FTPDir3 + '/' + Session["selectSA"].ToString() + '/' + Session["ULogin"].ToString().Trim() + '/' + FTPFileName);
 
                                 if (chk_file2 == 2)
                                 {
@@ -1179,7 +1179,7 @@ namespace edicenter
                 if (cnt2 > 0)
                 {
                     String zipFileName = "Label_" + Session["selectSA"].ToString() + "_" + selectDateStr + "_to_" + selectDateStp + "_" + Session["id_vender"].ToString() + ".zip";
-                    FTPDownload_ZIP(obj_new.MGR_FTPDir3 + '\\' + Session["selectSA"].ToString() + '\\' + Session["ULogin"].ToString().Trim(), zipFileName);
+                    FTPDownload_ZIP(obj_new.MGR_FTPDir3 + '/' + Session["selectSA"].ToString() + '/' + Session["ULogin"].ToString().Trim(), zipFileName);
                 }
                 else
                 {
@@ -1320,14 +1320,14 @@ namespace edicenter
 
                         Int32 oldc1 = cnt2; Int32 oldc2 = cnt4;
 
-                        Int32 chk_file = FTPDownload_PDF(FTPDir + FTPFileName, obj_new.MGR_FTPDir3 + '\\' + Session["selectSA"].ToString() + '\\' + Session["ULogin"].ToString().Trim() + '\\' + FTPFileName);
+                        Int32 chk_file = FTPDownload_PDF(FTPDir + FTPFileName, obj_new.MGR_FTPDir3 + '/' + Session["selectSA"].ToString() + '/' + Session["ULogin"].ToString().Trim() + '/' + FTPFileName);
 
 
                         if (chk_file == 0)
                         {
                             for (int k = 0; k < 10; k++)
                             {
-                                Int32 chk_file2 = FTPDownload_PDF(FTPDir + FTPFileName, obj_new.MGR_FTPDir3 + '\\' + Session["selectSA"].ToString() + '\\' + Session["ULogin"].ToString().Trim() + '\\' + FTPFileName);
+                                Int32 chk_file2 = FTPDownload_PDF(FTPDir + FTPFileName, obj_new.MGR_FTPDir3 + '/' + Session["selectSA"].ToString() + '/' + Session["ULogin"].ToString().Trim() + '/' + FTPFileName);
 
                                 if (chk_file2 == 2)
                                 {
@@ -1348,14 +1348,14 @@ namespace edicenter
 
 
 
-                        Int32 chk_file3 = FTPDownload_PDF(FTPDir2 + FTPFileName2, obj_new.MGR_FTPDir3 + '\\' + Session["selectSA"].ToString() + '\\' + Session["ULogin"].ToString().Trim() + '\\' + FTPFileName2);
+                        Int32 chk_file3 = FTPDownload_PDF(FTPDir2 + FTPFileName2, obj_new.MGR_FTPDir3 + '/' + Session["selectSA"].ToString() + '/' + Session["ULogin"].ToString().Trim() + '/' + FTPFileName2);
 
 
                         if (chk_file3 == 0)
                         {
                             for (int k = 0; k < 10; k++)
                             {
-                                Int32 chk_file4 = FTPDownload_PDF(FTPDir2 + FTPFileName2, obj_new.MGR_FTPDir3 + '\\' + Session["selectSA"].ToString() + '\\' + Session["ULogin"].ToString().Trim() + '\\' + FTPFileName2);
+                                Int32 chk_file4 = FTPDownload_PDF(FTPDir2 + FTPFileName2, obj_new.MGR_FTPDir3 + '/' + Session["selectSA"].ToString() + '/' + Session["ULogin"].ToString().Trim() + '/' + FTPFileName2);
 
                                 if (chk_file4 == 2)
                                 {
@@ -1401,7 +1401,7 @@ namespace edicenter
                     if (cnt2 == cnt4 && cnt6 == cnt5)
                     {
                         String zipFileName = "ShippingAndLabel_" + Session["selectSA"].ToString() + "_" + selectDateStr + "_to_" + selectDateStp + "_" + Session["id_vender"].ToString() + ".zip";
-                        FTPDownload_ZIP(obj_new.MGR_FTPDir3 + '\\' + Session["selectSA"].ToString() + '\\' + Session["ULogin"].ToString().Trim(), zipFileName);
+                        FTPDownload_ZIP(obj_new.MGR_FTPDir3 + '/' + Session["selectSA"].ToString() + '/' + Session["ULogin"].ToString().Trim(), zipFileName);
                     }
                     else
                         ShowMessage("ผิดพลาด จำนวนไฟล์ไม่สมบูรณ์ โปรดทำรายการใหม่อีกครั้ง", Page);

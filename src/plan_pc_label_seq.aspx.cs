@@ -284,9 +284,9 @@ namespace edicenter
             {
                 view1 = "SELECT indexes_,SANo_,Item_,Sequence_,MRP_Firm_Date_,MatNo_,Description_,MRP_Firm_Qty_,Plant_,MRP_Firm_Unit_,Status_,Status_Modify_,F1Upload_,F2Upload_,MRP_Control_,MRP_Name_,ArticleMat_,QtyLk_,QtyLk_,MRP_Firm_Time_,Vender_Firm_Time_,Vender_Firm_Date_,Vender_Firm_Qty_,UnForecast_,Location_,F0_,CKD_,CKD_Upload_,ReschedDate_,ExmStr_,Price_ FROM dbo.tb_planing_status " +
                 " WHERE VenderID_ = @VenderID" +
-                " AND WorkOn_ = 1 AND MRP_Firm_Date_ = @ShipDate" +
+                " AND WorkOn_ = 1 AND Vender_Firm_Date_ = @ShipDate" +
                 " AND Status_ = 'F2*' " +
-                " AND MRP_Firm_Time_ like @ShipTime " +
+                " AND Vender_Firm_Time_ like @ShipTime " +
                 " AND Plant_ = @Plant" +
                 " AND SANo_ = @SANo" +
                 " AND (CKD_ = 1 OR F0_ = 1) " +
@@ -2072,6 +2072,8 @@ namespace edicenter
                     document.Open();
                     foreach (string file in fileNames)
                     {
+                        if (string.IsNullOrEmpty(file))
+                            continue;
                         reader = new iTextSharp.text.pdf.PdfReader(file);
                         pdf.AddDocument(reader);
                         reader.Close();

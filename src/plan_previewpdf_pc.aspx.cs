@@ -314,9 +314,9 @@ namespace edicenter
                        "Price_ " +
                        "FROM dbo.tb_planing_status WHERE " +
                        "VenderID_ = @VenderID " +
-                       "AND WorkOn_ = 1 AND MRP_Firm_Date_ = @ShipDate " +
+                       "AND WorkOn_ = 1 AND Vender_Firm_Date_ = @ShipDate " +
                        "AND Status_ = 'F2*' " +
-                       "AND MRP_Firm_Time_ like @ShipTime + '%' " +
+                       "AND Vender_Firm_Time_ like @ShipTime + '%' " +
                        "AND Plant_ = @Plant " +
                        "AND SANo_ = @SANo " +
                        "AND (CKD_ = 1 OR F0_ = 1) " +
