@@ -727,9 +727,9 @@ namespace edicenter
 
         private static void CheckPathSegment(string baseDir, string segment)
         {
-            string root = Path.GetFullPath(baseDir + "/").TrimEnd('\\');
+            string root = Path.GetFullPath(baseDir + "/").TrimEnd('\\', '/');
             string parent = Path.GetDirectoryName(Path.GetFullPath(baseDir + "/" + segment));
-            if (parent == null || !string.Equals(parent.TrimEnd('\\'), root, StringComparison.OrdinalIgnoreCase))
+            if (parent == null || !string.Equals(parent.TrimEnd('\\', '/'), root, StringComparison.OrdinalIgnoreCase))
                 throw new ArgumentException("Invalid folder name: " + segment);
         }
 
