@@ -161,7 +161,7 @@ private const bool USE_SYSTEM_CREDENTIALS = true;
                         Session["bf_Event"] = Session["event_f"].ToString();
 
                         // The call must come after BindData_New, because it reads dataLocat and
-                        // the labels filled there. On success, readPDF ends the response inside
+                        // the labels filled there. On success, readPDF sends the PDF and completes the request inside
                         // this call.
                         runFilePDF();
                     }
@@ -1798,7 +1798,9 @@ private const bool USE_SYSTEM_CREDENTIALS = true;
         }
         /// <summary>
         /// The path is a local file path. WebClient reads it as a file URI, and the bytes go out
-        /// inline so the browser displays the PDF. Response.End stops the rest of the page.
+        /// inline so the browser displays the PDF. The response is sent and the rest of the page
+        /// suppressed without Response.End, whose abort the catch blocks above swallow on Mono (the
+        /// not-found PDF was then appended).
         /// </summary>
         private void readPDF(string path, string filename)
         {
@@ -1808,7 +1810,9 @@ private const bool USE_SYSTEM_CREDENTIALS = true;
             Response.AddHeader("content-length", Content.Length.ToString());
             Response.AddHeader("Content-Disposition", "inline;filename=" + filename);
             Response.BinaryWrite(Content);
-            Response.End();
+            Response.Flush();
+            Response.SuppressContent = true;
+            Context.ApplicationInstance.CompleteRequest();
         }
         /// <summary>
         /// Sends the not-found PDF in place of the page, with no file name, and ends the response.
