@@ -387,17 +387,17 @@ namespace edicenter
                                     this.valueTB.Add(dtConvert);
                                     this.valueTB.Add(al_DateTime[k].Substring(al_DateTime[k].IndexOf("_") + 1, 8));
                                     this.valueTB.Add(cntDtTime);
-                                    int sumQTY = 0;
+                                    double sumQTY = 0;
                                     int initE = 0;
                                     for (int j = 0; j < (al_chkDate.Count / 5); j++)
                                     {
                                         if ((string.Compare(al_chkDate[initE + 1].ToString(), al_Date[i].ToString().Trim()) == 0) && (string.Compare(al_chkDate[initE + 2].ToString().Trim(), al_DateTime[k].Substring(al_DateTime[k].IndexOf("_") + 1)) == 0))
                                         {
-                                            sumQTY += Convert.ToInt32(Convert.ToDouble(al_chkDate[initE + 3].ToString().Trim()));
+                                            sumQTY += Convert.ToDouble(al_chkDate[initE + 3].ToString().Trim());
                                         }
                                         initE += 5;
                                     }
-                                    this.valueTB.Add(sumQTY.ToString());
+                                    this.valueTB.Add(Convert.ToInt32(sumQTY).ToString());
                                 }
                             }
                         }
@@ -1863,6 +1863,7 @@ namespace edicenter
                     {
                         savefile.Add(file.Name.ToString().Trim());
                     }
+                    savefile.Sort(); //the BC_ half first: GetFiles has no order on Linux
                     ArrayList savefile2 = new ArrayList();
                     for (int i = 0; i < (savefile.Count / 2); i++) //division by 2 cause filebase
                     {
