@@ -193,8 +193,8 @@ namespace edicenter
             {
                 String strQuery = "";
                 // F2 exports the MRP firm date, time, quantity and unit. Every other event exports
-                // the vendor firm columns for rows whose Status_ is 'F2*'. The grid filter in
-                // BindData_New is not the same, so the sheet and the grid can show different rows.
+                // the vendor firm columns for rows whose Status_ is 'F2*', as the grid in
+                // BindData_New does.
                 if (Session["event_f"] == "F2")
                 {
                     strQuery = "SELECT indexes_ AS FileNo,SANo_,Item_,Sequence_,Location_,Plant_,ArticleMat_,MatNo_,Description_,MRP_Firm_Time_,MRP_Firm_Date_,MRP_Firm_Qty_,MRP_Firm_Unit_,MRP_Control_,MRP_Name_ FROM dbo.tb_planing_status WHERE VenderID_ = @VenderID AND SANo_ = @SANo AND WorkOn_ = 1 AND MRP_Firm_Date_ = @ShipDate AND MRP_Firm_Time_ like @ShipTime + '%' AND Status_ = 'F2' AND NOT (Status_ Like '%W%') AND MRP_Control_ = @MRPControl AND Plant_ = @Plant GROUP BY indexes_,SANo_,Item_,Sequence_,Location_,Plant_,ArticleMat_,MatNo_,Description_,MRP_Firm_Time_,MRP_Firm_Date_,MRP_Firm_Qty_,MRP_Firm_Unit_,MRP_Control_,MRP_Name_ ORDER BY MRP_Firm_Date_,Item_,Sequence_";
@@ -255,9 +255,9 @@ namespace edicenter
 
                 objConn.Open();
 
-                // Both branches keep only rows whose Status_ is exactly 'F2'. The event only
-                // chooses whether the shipping date and time are matched against the MRP firm
-                // fields or the vendor firm fields.
+                // The F2 branch keeps rows whose Status_ is exactly 'F2', the other branch 'F2*'.
+                // The event also chooses whether the shipping date and time are matched against
+                // the MRP firm fields or the vendor firm fields.
                 if (Session["event_f"] == "F2")
                 {
                     // Time is matched with LIKE @ShipTime + '%', so a stored time with extra
@@ -266,7 +266,7 @@ namespace edicenter
                 }
                 else
                 {
-                    strQuery = "SELECT indexes_,SANo_,Item_,Sequence_,MRP_Firm_Date_,MatNo_,Description_,MRP_Firm_Qty_,Plant_,MRP_Firm_Unit_,Status_,Status_Modify_,F1Upload_,F2Upload_,MRP_Control_,MRP_Name_,ArticleMat_,QtyLk_,QtyLk_,MRP_Firm_Time_,Vender_Firm_Time_,Vender_Firm_Date_,Vender_Firm_Qty_,UnForecast_,Location_,F0_,CKD_,CKD_Upload_,ReschedDate_,ExmStr_ FROM dbo.tb_planing_status WHERE VenderID_ = @VenderID AND SANo_ = @SANo AND WorkOn_ = 1 AND Vender_Firm_Date_ = @ShipDate AND Vender_Firm_Time_ like @ShipTime + '%' AND Status_ = 'F2' AND NOT (Status_ Like '%FC%') AND NOT (Status_ Like '%W%') AND MRP_Control_ = @MRPControl AND Plant_ = @Plant GROUP BY indexes_,SANo_,Item_,Sequence_,MRP_Firm_Date_,MatNo_,Description_,MRP_Firm_Qty_,Plant_,MRP_Firm_Unit_,Status_,Status_Modify_,F1Upload_,F2Upload_,MRP_Control_,MRP_Name_,ArticleMat_,QtyLk_,QtyLk_,MRP_Firm_Time_,Vender_Firm_Time_,Vender_Firm_Date_,Vender_Firm_Qty_,UnForecast_,Location_,F0_,CKD_,CKD_Upload_,ReschedDate_,ExmStr_ ORDER BY Item_,MRP_Firm_Date_,Sequence_";
+                    strQuery = "SELECT indexes_,SANo_,Item_,Sequence_,MRP_Firm_Date_,MatNo_,Description_,MRP_Firm_Qty_,Plant_,MRP_Firm_Unit_,Status_,Status_Modify_,F1Upload_,F2Upload_,MRP_Control_,MRP_Name_,ArticleMat_,QtyLk_,QtyLk_,MRP_Firm_Time_,Vender_Firm_Time_,Vender_Firm_Date_,Vender_Firm_Qty_,UnForecast_,Location_,F0_,CKD_,CKD_Upload_,ReschedDate_,ExmStr_ FROM dbo.tb_planing_status WHERE VenderID_ = @VenderID AND SANo_ = @SANo AND WorkOn_ = 1 AND Vender_Firm_Date_ = @ShipDate AND Vender_Firm_Time_ like @ShipTime + '%' AND Status_ = 'F2*' AND NOT (Status_ Like '%FC%') AND NOT (Status_ Like '%W%') AND MRP_Control_ = @MRPControl AND Plant_ = @Plant GROUP BY indexes_,SANo_,Item_,Sequence_,MRP_Firm_Date_,MatNo_,Description_,MRP_Firm_Qty_,Plant_,MRP_Firm_Unit_,Status_,Status_Modify_,F1Upload_,F2Upload_,MRP_Control_,MRP_Name_,ArticleMat_,QtyLk_,QtyLk_,MRP_Firm_Time_,Vender_Firm_Time_,Vender_Firm_Date_,Vender_Firm_Qty_,UnForecast_,Location_,F0_,CKD_,CKD_Upload_,ReschedDate_,ExmStr_ ORDER BY Item_,MRP_Firm_Date_,Sequence_";
                 }
 
                 dataLocat.Clear();
@@ -1986,10 +1986,10 @@ namespace edicenter
                         string vs = obj_new.CheckVersion(filename,rfc);
                         filedown += "_" + vs + ".PDF";
                         int re = FTPDownload_PDF(_FTPDir + filedown, obj_new.MRP_FTPDir3 + "/" + Session["selectSA"].ToString() + "/" + Session["ULogin"].ToString().Trim() + "/" + filedown);
-                        // Both 1 (downloaded) and 2 (not found) count here, because only a 0 is
-                        // treated as a failure. Preview makes one attempt per file, with no
+                        // Only 1 (downloaded) counts here; 2 (not found) and 0 leave a null
+                        // slot, which MergePDFs skips. Preview makes one attempt per file, with no
                         // retries.
-                        if (re != 0)
+                        if (re == 1)
                         {
                             flagFile = 1;
                             fileshow = obj_new.MRP_FTPDir3 + "/" + Session["selectSA"].ToString() + "/" + Session["ULogin"].ToString().Trim() + "/" + filedown;
@@ -2044,6 +2044,7 @@ namespace edicenter
                     {
                         // Each reader is closed right after its pages are copied, so the source
                         // files are not kept open while the merge goes on.
+                        if (string.IsNullOrEmpty(file)) continue;
                         reader = new PdfReader(file);
                         pdf.AddDocument(reader);
                         reader.Close();

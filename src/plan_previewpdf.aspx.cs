@@ -309,8 +309,8 @@ private const bool USE_SYSTEM_CREDENTIALS = true;
             {
                 conn.Open();
                 // For event F2 the rows match on the MRP firm date and time, and otherwise on the
-                // vendor firm date and time. Both queries keep only rows whose status is exactly
-                // F2, not cancelled (FC) and not W-marked.
+                // vendor firm date and time. The queries keep only rows whose status is exactly
+                // F2 (vendor firm: F2*), not cancelled (FC) and not W-marked.
                 if (Session["event_f"] == "F2")
                 {
                     sql = "SELECT indexes_,SANo_,Item_,Sequence_,MRP_Firm_Date_,MatNo_,Description_,MRP_Firm_Qty_,Plant_,MRP_Firm_Unit_,Status_,Status_Modify_,F1Upload_,F2Upload_,MRP_Control_,MRP_Name_,ArticleMat_,QtyLk_,MRP_Firm_Time_,Vender_Firm_Time_,Vender_Firm_Date_,Vender_Firm_Qty_,UnForecast_,Location_,F0_,CKD_,CKD_Upload_,ReschedDate_,ExmStr_ " +
@@ -325,7 +325,7 @@ private const bool USE_SYSTEM_CREDENTIALS = true;
                     sql = "SELECT indexes_,SANo_,Item_,Sequence_,MRP_Firm_Date_,MatNo_,Description_,MRP_Firm_Qty_,Plant_,MRP_Firm_Unit_,Status_,Status_Modify_,F1Upload_,F2Upload_,MRP_Control_,MRP_Name_,ArticleMat_,QtyLk_,QtyLk_,MRP_Firm_Time_,Vender_Firm_Time_,Vender_Firm_Date_,Vender_Firm_Qty_,UnForecast_,Location_,F0_,CKD_,CKD_Upload_,ReschedDate_,ExmStr_ " +
                           "FROM dbo.tb_planing_status WHERE VenderID_ = @vender AND SANo_ = @sa " +
                           "AND WorkOn_ = 1 AND Vender_Firm_Date_ = @shipDate AND Vender_Firm_Time_ like @shipTime + '%' " +
-                          "AND Status_ = 'F2' AND NOT (Status_ Like '%FC%') AND NOT (Status_ Like '%W%') AND MRP_Control_ = @mrp AND Plant_ = @plant " +
+                          "AND Status_ = 'F2*' AND NOT (Status_ Like '%FC%') AND NOT (Status_ Like '%W%') AND MRP_Control_ = @mrp AND Plant_ = @plant " +
                           "GROUP BY indexes_,SANo_,Item_,Sequence_,MRP_Firm_Date_,MatNo_,Description_,MRP_Firm_Qty_,Plant_,MRP_Firm_Unit_,Status_,Status_Modify_,F1Upload_,F2Upload_,MRP_Control_,MRP_Name_,ArticleMat_,QtyLk_,QtyLk_,MRP_Firm_Time_,Vender_Firm_Time_,Vender_Firm_Date_,Vender_Firm_Qty_,UnForecast_,Location_,F0_,CKD_,CKD_Upload_,ReschedDate_,ExmStr_ " +
                           "ORDER BY Item_,MRP_Firm_Date_,Sequence_";
                 }
