@@ -97,8 +97,8 @@ public class Browser
         Regex.Matches(Html, "<(input|select|textarea|a)[^>]*>", RegexOptions.IgnoreCase)
              .Select(m => Attr(m.Value, "name") ?? Attr(m.Value, "id")?.Replace('_', '$')).Where(n => n != null);
 
-    static string NameOf(string id, IEnumerable<string> names) =>
-        names.FirstOrDefault(n => n == id || n.EndsWith("$" + id)) ?? throw new KeyNotFoundException(id);
+    string NameOf(string id, IEnumerable<string> names) =>
+        names.FirstOrDefault(n => n == id || n.EndsWith("$" + id)) ?? throw new KeyNotFoundException(id + " not on " + Url);
 
     static string Attr(string tag, string name)
     {
