@@ -41,11 +41,10 @@ namespace edicenter
             }
 
             Session["session_flow"] = "plan_home";
-            // Keys the item, label and line pages read: the list comes from this page, the SA is
-            // taken from their DC again, and the label page's send is armed.
+            // Keys the item, label and line pages read: the list comes from this page and the SA
+            // is taken from their DC again.
             Session["PagePlanUpload"] = "1";
             Session["BackofUpSeq"] = "0";
-            Session["lockSendMailAll"] = "0";
             lblMRP.Text = Session["SearchMRP"].ToString();
             lblPlant.Text = Session["SearchPlant"].ToString();
 

@@ -306,10 +306,12 @@ public class MrpLabelTests
                      J(Db.Rows(Db.Edi, "SELECT dateFrm, dateTo, time, mrp_user, eventF, mail FROM tb_mrp_sendshiplabel_vender WHERE sa_no = @p0", sa).Single()));
         Assert.Equal(J(["05-03-2024 08:30:00", "05-03-2024 14:00:00"]), Sent(sa));
         Assert.All(Rows(b, "tblRounds"), r => Assert.Matches(@"^\d\d:\d\d \d\d/\d\d/\d{4}$", r[5]));
-        b.Post("btnSendMail");
-        Assert.Equal([Locked], b.Alerts());
 
-        // one round from its own page
+        // the list's send holds the one lock of both pages until the list is opened again
+        b.Get("plan_mrp_label_seq.aspx?DC=202403051400002");
+        b.Post("btnSendMailSB");
+        Assert.Equal([Locked], b.Alerts());
+        b.Get("plan_mrp_label.aspx?DC=" + sa);
         b.Get("plan_mrp_label_seq.aspx?DC=202403051400002");
         b.Post("btnSendMailSB");
         Assert.Equal(["ส่งถึง  sales@v70.example  ship@v70.example   ถึงเมลล์ผู้ขายเสร็จเรียบร้อย"], b.Alerts());
