@@ -169,11 +169,6 @@ namespace edicenter
                 }
         }
 
-        public static void ShowMessage(String MessageText, System.Web.UI.Page MyPage)
-        {
-            MyPage.ClientScript.RegisterStartupScript(MyPage.GetType(), "MessageBox", "alert('" + MessageText.Replace("'", "\\'") + "');", true);
-        }
-
         public void BindData_New()
         {
             Session["ShowBtnUpAll"] = "";
