@@ -1974,7 +1974,7 @@ namespace edicenter
 					Qty = Convert.ToString(DataBinder.Eval(dataItem, "MRP_Firm_Qty_")).Trim();
 				}
 
-				if (!String.IsNullOrEmpty(Price))
+				if (!String.IsNullOrEmpty(Price) && !String.IsNullOrEmpty(Qty))
 				{
 					double Price_d = Convert.ToDouble(Price);
 					double Qty_d = Convert.ToDouble(Qty);

@@ -1281,7 +1281,8 @@ namespace edicenter {
                     case 15:    //"Date"
                         if (eventF == "F2*") {
                             string vendChkDate = Convert.ToString(DataBinder.Eval(dataItem, "Vender_Firm_Date_")).Trim();
-                            CheckDat = vendChkDate.Substring(vendChkDate.Length - 2) + "-" + vendChkDate.Substring(5, 2) + "-" + vendChkDate.Substring(0, 4);
+                            if (!string.IsNullOrEmpty(vendChkDate))
+                                CheckDat = vendChkDate.Substring(vendChkDate.Length - 2) + "-" + vendChkDate.Substring(5, 2) + "-" + vendChkDate.Substring(0, 4);
                         }
                         break;
                     case 16:    //"Time"
@@ -1731,7 +1732,7 @@ namespace edicenter {
                     chkQty = Convert.ToString(DataBinder.Eval(dataItem, "MRP_Firm_Qty_")).Trim();
                 }
 
-                if (!string.IsNullOrEmpty(chkPrice)) {
+                if (!string.IsNullOrEmpty(chkPrice) && !string.IsNullOrEmpty(chkQty)) {
                     double dPrice = Convert.ToDouble(chkPrice);
                     double dQty = Convert.ToDouble(chkQty);
                     string sPricex = Convert.ToString(dPrice * dQty);

@@ -1403,9 +1403,9 @@ namespace edicenter
         {
             try
             {
-                if (String.Compare(Session["lockSendMailSeq"].ToString(), "0") == 0)
+                if (String.Compare(Session["lockSendMailAll"].ToString(), "0") == 0)
                 {
-                    Session["lockSendMailSeq"] = "1";
+                    Session["lockSendMailAll"] = "1";
                     string swDtDL = Session["dateStr"].ToString().Trim().Substring(8);
                     swDtDL += Session["dateStr"].ToString().Trim().Substring(3, 2);
                     swDtDL += Session["dateStr"].ToString().Trim().Substring(0, 2);

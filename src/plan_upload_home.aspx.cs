@@ -41,10 +41,11 @@ namespace edicenter
             }
 
             Session["session_flow"] = "plan_home";
-            // Keys the item, label and line pages read: the list comes from this page and the SA
-            // is taken from their DC again.
+            // Keys the item, label and line pages read: the list comes from this page, the SA is
+            // taken from their DC again, and the label page's send is armed.
             Session["PagePlanUpload"] = "1";
             Session["BackofUpSeq"] = "0";
+            Session["lockSendMailAll"] = "0";
             lblMRP.Text = Session["SearchMRP"].ToString();
             lblPlant.Text = Session["SearchPlant"].ToString();
 
@@ -145,6 +146,11 @@ namespace edicenter
                 ClearRepeater();
                 ShowMessage("กรุณาใส่ข้อมูลที่ต้องการค้นหา", this.Page);
             }
+            else if (!IsDate(txtSearchDate.Text.Trim()) || !IsDate(txtSearchDateLast.Text.Trim()))
+            {
+                ClearRepeater();
+                ShowMessage("โปรดใส่ข้อมูลวันเดือนปีให้ถูกต้อง", this.Page);
+            }
             else if (CheckCalandar_FromTxtbox(txtSearchDate.Text.Trim(), txtSearchDateLast.Text.Trim()) == 0)
             {
                 ClearRepeater();
@@ -160,6 +166,12 @@ namespace edicenter
             {
                 BindData_New();
             }
+        }
+
+        private static bool IsDate(string date)
+        {
+            DateTime parsed;
+            return DateTime.TryParseExact(date, "dd-MM-yyyy", null, System.Globalization.DateTimeStyles.None, out parsed);
         }
 
         private static bool WholeMonth(string dateFrm, string dateTo)

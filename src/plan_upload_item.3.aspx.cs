@@ -560,6 +560,7 @@ namespace edicenter
                             ssbx4 = 0;
                             System.Collections.ArrayList arrReadX = new System.Collections.ArrayList();
                             System.Collections.ArrayList arrInsertXxx = new System.Collections.ArrayList();
+                            int[] dayQty = new int[32];
                             for (int m = 0; m < (arrMonth2.Count / 5); m++)
                             {
                                 if (string.Compare(arrMonth1[sbx4].ToString(), arrMonth2[ssbx4].ToString()) == 0)
@@ -1043,7 +1044,9 @@ namespace edicenter
                                             if (string.Compare(chkM, strMonth) == 0)
                                             {
                                                 string cD11 = arrMonth2[ssbx4 + 2].ToString().Substring(8, 2);
-                                                strsql1 = "UPDATE [Plan$" + arrField[4 + System.Convert.ToInt32(cD11)] + System.Convert.ToString((i + 11)) + ":" + arrField[4 + System.Convert.ToInt32(cD11)] + System.Convert.ToString((i + 11)) + "] SET F1 = '" + System.Convert.ToString(System.Convert.ToInt32(System.Convert.ToDouble(arrMonth2[ssbx4 + 1]))) + "'";
+                                                // Lines on the same day are summed, as the reschedule branch sums them in xx4.
+                                                dayQty[System.Convert.ToInt32(cD11)] += System.Convert.ToInt32(System.Convert.ToDouble(arrMonth2[ssbx4 + 1]));
+                                                strsql1 = "UPDATE [Plan$" + arrField[4 + System.Convert.ToInt32(cD11)] + System.Convert.ToString((i + 11)) + ":" + arrField[4 + System.Convert.ToInt32(cD11)] + System.Convert.ToString((i + 11)) + "] SET F1 = '" + dayQty[System.Convert.ToInt32(cD11)] + "'";
                                                 oCmd1 = new OleDbCommand(strsql1, objAccessConn);
                                                 oCmd1.ExecuteNonQuery();
                                                 if (string.Compare(arrMonth2[ssbx4 + 4].ToString(), "U1") == 0 || string.Compare(arrMonth2[ssbx4 + 4].ToString(), "U2") == 0 || string.Compare(arrMonth2[ssbx4 + 4].ToString(), "U3") == 0)
@@ -1072,13 +1075,13 @@ namespace edicenter
                                                     arrLegend4.Add((i + 11));
                                                     arrLegend4.Add((6 + System.Convert.ToInt32((arrMonth2[ssbx4 + 2].ToString()).Substring(8, 2))));
                                                 }
+                                                else
+                                                {
+                                                    wk1 = wk1 + System.Convert.ToInt32(System.Convert.ToDouble(arrMonth2[ssbx4 + 1]));
+                                                }
                                             }
                                             else if (string.Compare(chkM, strMonth1) == 0)
                                             {
-                                                string cD11 = arrMonth2[ssbx4 + 2].ToString().Substring(8, 2);
-                                                strsql1 = "UPDATE [Plan$" + arrField[4 + System.Convert.ToInt32(cD11)] + System.Convert.ToString((i + 11)) + ":" + arrField[4 + System.Convert.ToInt32(cD11)] + System.Convert.ToString((i + 11)) + "] SET F1 = '0'";
-                                                oCmd1 = new OleDbCommand(strsql1, objAccessConn);
-                                                oCmd1.ExecuteNonQuery();
                                                 if (string.Compare(arrMonth2[ssbx4 + 4].ToString(), "U1") == 0 || string.Compare(arrMonth2[ssbx4 + 4].ToString(), "U2") == 0 || string.Compare(arrMonth2[ssbx4 + 4].ToString(), "U3") == 0)
                                                 {
                                                     if (string.Compare(arrMonth2[ssbx4 + 4].ToString(), "U1") == 0)
@@ -1105,13 +1108,13 @@ namespace edicenter
                                                     arrLegend4.Add((i + 11));
                                                     arrLegend4.Add((6 + System.Convert.ToInt32((arrMonth2[ssbx4 + 2].ToString()).Substring(8, 2))));
                                                 }
+                                                else
+                                                {
+                                                    sbx1 = sbx1 + System.Convert.ToInt32(System.Convert.ToDouble(arrMonth2[ssbx4 + 1]));
+                                                }
                                             }
                                             else if (string.Compare(chkM, strMonth2) == 0)
                                             {
-                                                string cD11 = arrMonth2[ssbx4 + 2].ToString().Substring(8, 2);
-                                                strsql1 = "UPDATE [Plan$" + arrField[4 + System.Convert.ToInt32(cD11)] + System.Convert.ToString((i + 11)) + ":" + arrField[4 + System.Convert.ToInt32(cD11)] + System.Convert.ToString((i + 11)) + "] SET F1 = '0'";
-                                                oCmd1 = new OleDbCommand(strsql1, objAccessConn);
-                                                oCmd1.ExecuteNonQuery();
                                                 if (string.Compare(arrMonth2[ssbx4 + 4].ToString(), "U1") == 0 || string.Compare(arrMonth2[ssbx4 + 4].ToString(), "U2") == 0 || string.Compare(arrMonth2[ssbx4 + 4].ToString(), "U3") == 0)
                                                 {
                                                     if (string.Compare(arrMonth2[ssbx4 + 4].ToString(), "U1") == 0)
@@ -1138,13 +1141,13 @@ namespace edicenter
                                                     arrLegend4.Add((i + 11));
                                                     arrLegend4.Add((6 + System.Convert.ToInt32((arrMonth2[ssbx4 + 2].ToString()).Substring(8, 2))));
                                                 }
+                                                else
+                                                {
+                                                    sbx2 = sbx2 + System.Convert.ToInt32(System.Convert.ToDouble(arrMonth2[ssbx4 + 1]));
+                                                }
                                             }
                                             else if (string.Compare(chkM, strMonth3) == 0)
                                             {
-                                                string cD11 = arrMonth2[ssbx4 + 2].ToString().Substring(8, 2);
-                                                strsql1 = "UPDATE [Plan$" + arrField[4 + System.Convert.ToInt32(cD11)] + System.Convert.ToString((i + 11)) + ":" + arrField[4 + System.Convert.ToInt32(cD11)] + System.Convert.ToString((i + 11)) + "] SET F1 = '0'";
-                                                oCmd1 = new OleDbCommand(strsql1, objAccessConn);
-                                                oCmd1.ExecuteNonQuery();
                                                 if (string.Compare(arrMonth2[ssbx4 + 4].ToString(), "U1") == 0 || string.Compare(arrMonth2[ssbx4 + 4].ToString(), "U2") == 0 || string.Compare(arrMonth2[ssbx4 + 4].ToString(), "U3") == 0)
                                                 {
                                                     if (string.Compare(arrMonth2[ssbx4 + 4].ToString(), "U1") == 0)
@@ -1170,6 +1173,10 @@ namespace edicenter
                                                     sbx3 = sbx3 + System.Convert.ToInt32(System.Convert.ToDouble(arrMonth2[ssbx4 + 1]));
                                                     arrLegend4.Add((i + 11));
                                                     arrLegend4.Add((6 + System.Convert.ToInt32((arrMonth2[ssbx4 + 2].ToString()).Substring(8, 2))));
+                                                }
+                                                else
+                                                {
+                                                    sbx3 = sbx3 + System.Convert.ToInt32(System.Convert.ToDouble(arrMonth2[ssbx4 + 1]));
                                                 }
                                             }
                                             else

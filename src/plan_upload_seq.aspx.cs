@@ -1216,7 +1216,8 @@ namespace edicenter
                         if (eventF == "F2*")
                         {
                             tmpy1 = Convert.ToString(DataBinder.Eval(dataItem, "Vender_Firm_Date_")).Trim();
-                            columeText = tmpy1.Substring(tmpy1.Length - 2) + "-" + tmpy1.Substring(5, 2) + "-" + tmpy1.Substring(0, 4);
+                            if (!String.IsNullOrEmpty(tmpy1))
+                                columeText = tmpy1.Substring(tmpy1.Length - 2) + "-" + tmpy1.Substring(5, 2) + "-" + tmpy1.Substring(0, 4);
                         }
                         break;
                     case 16:

@@ -43,14 +43,14 @@ public class BuyerTests
     /// <summary>A firm line (F2 or F2*).</summary>
     public static void Firm(string sa, string item, string vender, string date, string time, string status = "F2", decimal price = 2,
                             string qty = "100.000", string plant = "1001", string location = "L001", string mrp = "A71",
-                            string venderDate = null, string venderTime = null)
+                            string venderDate = null, string venderTime = null, string venderQty = null)
     {
         Db.Exec(Db.Edi, "INSERT INTO tb_planing_status (SANo_, Item_, Sequence_, VenderID_, Company_, Plant_, Location_, MRP_Control_, MRP_Name_, MatNo_, " +
                         "ArticleMat_, Description_, MRP_Firm_Date_, MRP_Firm_Time_, MRP_Firm_Qty_, MRP_Firm_Unit_, Vender_Firm_Date_, Vender_Firm_Time_, " +
                         "Vender_Firm_Qty_, Vender_Firm_Unit_, Price_, Status_, Status_Modify_, QtyLk_, F0_, CKD_, F0_Upload_, CKD_Upload_, F1Upload_, F2Upload_, WorkOn_) " +
                         "VALUES (@p0, @p1, '1', @p2, 'Acme Parts', @p3, @p4, @p5, 'Planner', 'MAT-' + @p1, 'ART', 'Bolt', @p6, @p7, @p8, 'PC', @p9, @p10, " +
-                        "@p8, 'PC', @p11, @p12, 0, 0, 0, 1, 0, 1, 1, 1, 1)",
-                sa, item, vender, plant, location, mrp, date, time, qty, venderDate ?? date, venderTime ?? time, price, status);
+                        "@p13, 'PC', @p11, @p12, 0, 0, 0, 1, 0, 1, 1, 1, 1)",
+                sa, item, vender, plant, location, mrp, date, time, qty, venderDate ?? date, venderTime ?? time, price, status, venderQty ?? qty);
     }
 
     /// <summary>The decoded Subject header of a saved mail.</summary>
@@ -217,6 +217,19 @@ public class BuyerTests
             b.Get("plan_buyer_item.aspx");
             b.Get("plan_buyer_home.aspx");
         }
+    }
+
+    [Fact]
+    public void VenderFirmLinesShowALineCancelledBeforeTheVendorConfirmed()
+    {
+        // MP_Cancel made the MP Firm line FCMP before the vendor confirmed it: no vendor date, time or quantity
+        Firm("5575000009", "00010", "0000075009", "2031-03-07", "10:00:00", "FCMP", venderDate: "", venderTime: "", venderQty: "");
+        var b = Buyer("pccancelled");
+        Search(b, "1001", "75009", "Vender Firm", "01-03-2031", "31-03-2031");
+        b.Get("plan_buyer_item.aspx?DC=5575000009");
+        b.Get("plan_buyer_seq.aspx?DC=00010");
+        Assert.EndsWith("plan_buyer_seq.aspx?DC=00010", b.Url);   // the empty vendor date was cut and sent the buyer to the login
+        Assert.Equal("พบ 1 ข้อมูล", b.Text("lblResultSearch"));
     }
 
     [Fact]

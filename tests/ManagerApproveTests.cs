@@ -150,6 +150,18 @@ public class ManagerApproveTests
     }
 
     [Fact]
+    public void VenderFirmLinesShowALineCancelledBeforeTheVendorConfirmed()
+    {
+        // MP_Cancel made the MP Firm line FCMP before the vendor confirmed it: no vendor date, time or quantity
+        BuyerTests.Firm("5581000051", "00010", "0000081006", "2030-07-07", "10:00:00", "FCMP", venderDate: "", venderTime: "", venderQty: "");
+        var browser = Search("MGR1001v", "81006", "01-07-2030", "31-07-2030", "Vender Firm");
+        browser.Get("plan_approve_item.aspx?DC=5581000051");
+        browser.Get("plan_approve_seq.aspx?DC=10");
+        Assert.EndsWith("plan_approve_seq.aspx?DC=10", browser.Url);   // the empty vendor date was cut and sent the manager to the login
+        Assert.Contains("07-07-2030", Assert.Single(Rows(browser, "line")));
+    }
+
+    [Fact]
     public void ExportAnItemsLinesToExcel()
     {
         PlanLine("0000081004", "5581000031", "00010", "2030-07-11", 40, 2.5m);

@@ -307,11 +307,19 @@ public class MrpLabelTests
         Assert.Equal(J(["05-03-2024 08:30:00", "05-03-2024 14:00:00"]), Sent(sa));
         Assert.All(Rows(b, "tblRounds"), r => Assert.Matches(@"^\d\d:\d\d \d\d/\d\d/\d{4}$", r[5]));
 
-        // the list's send holds the one lock of both pages until the list is opened again
-        b.Get("plan_mrp_label_seq.aspx?DC=202403051400002");
-        b.Post("btnSendMailSB");
+        // a second press sends nothing until the list is opened again from plan_upload_home
+        var mails = Directory.GetFiles(Path.Combine(SiteFixture.RunDir, "mail")).Length;
+        b.Post("btnSendMail");
         Assert.Equal([Locked], b.Alerts());
+        Assert.Equal((mails, 1), (Directory.GetFiles(Path.Combine(SiteFixture.RunDir, "mail")).Length,
+                                 Db.Rows(Db.Edi, "SELECT 1 FROM tb_mrp_sendshiplabel_vender WHERE sa_no = @p0", sa).Count));
+        b.Get("plan_upload_home.aspx");
         b.Get("plan_mrp_label.aspx?DC=" + sa);
+        b.Post("btnSendMail");
+        Assert.Equal(["ส่งถึง  sales@v70.example  ship@v70.example   ถึงเมลล์ผู้ขายเสร็จเรียบร้อย"], b.Alerts());
+        Assert.Equal(2, Db.Rows(Db.Edi, "SELECT 1 FROM tb_mrp_sendshiplabel_vender WHERE sa_no = @p0", sa).Count);
+
+        // one round from its own page
         b.Get("plan_mrp_label_seq.aspx?DC=202403051400002");
         b.Post("btnSendMailSB");
         Assert.Equal(["ส่งถึง  sales@v70.example  ship@v70.example   ถึงเมลล์ผู้ขายเสร็จเรียบร้อย"], b.Alerts());
@@ -319,7 +327,7 @@ public class MrpLabelTests
         Assert.Equal($"ShippingAndLabel_{sa}_240305_140000_M97P1001_{v}.zip: " + J(files.Where(f => f.Contains("140000"))), mail.attachment);
         Assert.Equal(J(["05-03-2024", "05-03-2024", "14:00:00"]),
                      J(Db.Rows(Db.Edi, "SELECT dateFrm, dateTo, time FROM tb_mrp_sendshiplabel_vender WHERE sa_no = @p0 AND time <> 'All'", sa).Single()));
-        Assert.Equal(J(["05-03-2024 08:30:00", "05-03-2024 14:00:00", "05-03-2024 14:00:00"]), Sent(sa));
+        Assert.Equal(J(["05-03-2024 08:30:00", "05-03-2024 08:30:00", "05-03-2024 14:00:00", "05-03-2024 14:00:00", "05-03-2024 14:00:00"]), Sent(sa));
         Assert.Matches(@"^Sent : \d\d:\d\d \d\d/\d\d/\d{4}$", b.Text("lblSend"));
         b.Post("btnSendMailSB");
         Assert.Equal([Locked], b.Alerts());

@@ -21,11 +21,12 @@ public class PlanReleaseTests
     }
 
     /// <summary>A tb_planing_status firm line (Status_ F2 or F2*) of MRP controller mrp at plant 1001; returns its indexes_.</summary>
-    static int FirmLine(string mrp, string vender, string sa, string item, string status)
+    static int FirmLine(string mrp, string vender, string sa, string item, string status, bool venderConfirmed = true)
     {
         Db.Exec(Db.Edi, "INSERT INTO tb_planing_status (SAKey_,SANo_,Item_,Sequence_,VenderID_,Company_,Plant_,Location_,MRP_Control_,MRP_Name_,MatNo_,ArticleMat_,Description_,MRP_Firm_Date_,MRP_Firm_Time_,MRP_Firm_Qty_,MRP_Firm_Unit_,Vender_Firm_Date_,Vender_Firm_Time_,Vender_Firm_Qty_,Status_,Status_Ack_,Status_Modify_,QtyLk_,WorkOn_) " +
-                        "VALUES (@p0,@p1,@p2,'0001',@p3,'Company ' + @p3,'1001','L1',@p4,'Planner','MAT1','ART1','Washer','2031-03-10','08:30:00','1200','PC','2031-03-11','09:00:00','1150',@p5,'2403$2405$' + @p5,1,0,1)",
-                "K" + sa + item + status, sa, item, vender, mrp, status);
+                        "VALUES (@p0,@p1,@p2,'0001',@p3,'Company ' + @p3,'1001','L1',@p4,'Planner','MAT1','ART1','Washer','2031-03-10','08:30:00','1200','PC',@p6,@p7,@p8,@p5,'2403$2405$' + @p5,1,0,1)",
+                "K" + sa + item + status, sa, item, vender, mrp, status,
+                venderConfirmed ? "2031-03-11" : null, venderConfirmed ? "09:00:00" : null, venderConfirmed ? "1150" : null);
         return Convert.ToInt32(Db.Scalar(Db.Edi, "SELECT MAX(indexes_) FROM tb_planing_status"));
     }
 
@@ -94,6 +95,9 @@ public class PlanReleaseTests
         Assert.Equal("Q71", browser.Text("lblMRP"));
         browser.Post("btnSearch", new() { ["txtVender"] = "", ["txtSearchDate"] = From, ["txtSearchDateLast"] = To });
         Assert.Contains("กรุณาใส่ข้อมูลที่ต้องการค้นหา", browser.Alerts());
+        browser.Post("btnSearch", new() { ["txtVender"] = "71001", ["txtSearchDate"] = "", ["txtSearchDateLast"] = To });
+        Assert.Equal(["โปรดใส่ข้อมูลวันเดือนปีให้ถูกต้อง"], browser.Alerts());   // was HTTP 500
+        Assert.DoesNotContain("plan_upload_item.aspx?DC=", browser.Html);
         browser.Post("btnSearch", new() { ["txtVender"] = "71999", ["txtSearchDate"] = From, ["txtSearchDateLast"] = To });
         Assert.Equal("พบ 0 ข้อมูล", browser.Text("lblResultSearch"));
         browser.Post("btnSearch", new() { ["txtVender"] = "71001", ["txtSearchDate"] = "05-03-2031", ["txtSearchDateLast"] = To });
@@ -255,6 +259,22 @@ public class PlanReleaseTests
         FollowScript(browser);
         Assert.Equal("F2*", Db.Scalar(Db.Edi, "SELECT Status_ FROM tb_planing_status WHERE indexes_ = @p0", kept));
         Assert.Contains("ทำรายการไม่สำเร็จ", browser.Alerts());
+    }
+
+    [Fact]
+    public void VendorFirmLinesShowAFirmLineCancelledBeforeTheVendorConfirmed()
+    {
+        var line = FirmLine("Q66", "0000066001", "5660000001", "00010", "F2", venderConfirmed: false);
+        var browser = Lines("Q66", "66001", "5660000001", "10", "MP Firm");
+        browser.Get(Button(browser, "Cancel"));
+        Assert.Equal("FCMP", Db.Scalar(Db.Edi, "SELECT Status_ FROM tb_planing_status WHERE indexes_ = @p0", line));
+        Lines("Q66", "66001", "5660000001", "10", "Vender Firm", browser);
+        // slip: the empty vendor date was cut with Substring and the page sent the planner to the login
+        Assert.EndsWith("plan_upload_seq.aspx?DC=10", browser.Url);
+        Assert.Equal("พบ 1 ข้อมูล", browser.Text("lblResultSearch"));
+        Assert.Equal(["red"], Regex.Matches(browser.Html, "<tr style='color:(\\w+)'>").Select(m => m.Groups[1].Value));
+        Assert.Contains("<td>10-03-2031</td>", browser.Html);
+        Assert.DoesNotContain("<td>11-03-2031</td>", browser.Html);
     }
 
     [Fact]

@@ -117,26 +117,34 @@ public class PlanUploadItemTests
     [Fact]
     public void DownloadThePlanWithAndWithoutColours()
     {
-        Line("Q83", "0000083001", "5583000001", "00010", "MAT-83", Month.AddDays(11), 5, "U1");
-        Line("Q83", "0000083001", "5583000001", "00010", "MAT-83", Month.AddDays(19), 4, "U3");
+        // The coloured download used to keep only the last of a day's lines, leave lines without an
+        // exception code out of the totals and write 0 over day 12 for the next month's day-12 line.
+        Line("Q83", "0000083001", "5583000001", "00010", "MAT-83A", Month.AddDays(11), 5);
+        Line("Q83", "0000083001", "5583000001", "00010", "MAT-83A", Month.AddDays(11), 3);
+        Line("Q83", "0000083001", "5583000001", "00010", "MAT-83A", Month.AddDays(19), 4, "U1");
+        Line("Q83", "0000083001", "5583000001", "00010", "MAT-83A", Month.AddMonths(1).AddDays(11), 7);
+        Line("Q83", "0000083001", "5583000001", "00020", "MAT-83B", Month.AddDays(4), 10, "U3");
         var b = ItemPage("Q83", "0000083001", "5583000001");
 
         b.Post("btnLoadA1");
         Assert.Equal("application/ms-excel", b.ContentType);
         Assert.Contains("Northwind_Plan_Forecast_5583000001_", b.Disposition);
-        var s = Sheet(b.Body);
-        Assert.Equal("5", Day(s, 11, 12));
-        Assert.Equal(Color.Yellow.ToArgb(), s.Cell(11, 7 + 12).Style.Fill.BackgroundColor.Color.ToArgb());
-        Assert.Equal("4", Day(s, 11, 20));
-        Assert.Equal(Color.Red.ToArgb(), s.Cell(11, 7 + 20).Style.Fill.BackgroundColor.Color.ToArgb());
-
+        var coloured = Sheet(b.Body);
         b.Get("plan_upload_item.aspx?DC=5583000001");
         b.Post("btnLoadA2");
         Assert.Contains("Example_Plan_Forecast_5583000001_", b.Disposition);
-        s = Sheet(b.Body);
-        Assert.Equal("9", s.Cell("AM11").GetString());
-        Assert.Equal("5", Day(s, 11, 12));
-        Assert.Equal(XLFillPatternValues.None, s.Cell(11, 7 + 12).Style.Fill.PatternType);
+        var plain = Sheet(b.Body);
+
+        static string[] Numbers(IXLWorksheet s, int row) =>
+            Enumerable.Range(1, 31).Select(d => Day(s, row, d)).Concat(new[] { "AM", "AN", "AO", "AP" }.Select(c => s.Cell(c + row).GetString())).ToArray();
+        Assert.Equal(("MAT-83A:1001", "MAT-83B:1001"), (coloured.Cell("C11").GetString(), coloured.Cell("C12").GetString()));
+        Assert.Equal(("8", "4", "12", "7"), (Day(plain, 11, 12), Day(plain, 11, 20), plain.Cell("AM11").GetString(), plain.Cell("AN11").GetString()));
+        Assert.Equal(Numbers(plain, 11), Numbers(coloured, 11));
+        Assert.Equal(("10", "10"), (Day(plain, 12, 5), Day(coloured, 12, 5)));
+        Assert.Equal(Color.Yellow.ToArgb(), coloured.Cell(11, 7 + 20).Style.Fill.BackgroundColor.Color.ToArgb());
+        Assert.Equal(Color.Red.ToArgb(), coloured.Cell(12, 7 + 5).Style.Fill.BackgroundColor.Color.ToArgb());
+        Assert.Equal(XLFillPatternValues.None, coloured.Cell(11, 7 + 12).Style.Fill.PatternType);
+        Assert.Equal(XLFillPatternValues.None, plain.Cell(11, 7 + 20).Style.Fill.PatternType);
     }
 
     [Fact]
