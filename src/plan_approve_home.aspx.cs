@@ -1521,9 +1521,9 @@ namespace edicenter
                         string checkSAP = RfcFunction2[0].ToString().Trim().Substring(k1 + 1);
                         if (String.Compare(checkSAP, "Update Acknowledge Complete") == 0)
                         {
-                            // Both outcomes of the SAP call run the same update: F2Upload = 1,
-                            // Version '1' and the new StatusAck. So a row leaves the pending set
-                            // whether or not SAP replied with the completion text.
+                            // Only the completion text approves: F2Upload = 1, Version '1' and the
+                            // new StatusAck take the row out of the pending set. Any other reply
+                            // leaves it pending.
                             string q_InsertF2 = "UPDATE dbo.tb_planing_plan";
                             q_InsertF2 += " SET Version='1',F2Upload = 1,StatusAck = @StatusAck";
                             q_InsertF2 += " WHERE Vender = @Vender";
@@ -1542,25 +1542,6 @@ namespace edicenter
                             AddItemParameters(cmdF2.UpdateCommand, test_arr[test_i + 6].ToString().Trim(), test_arr[test_i + 2].ToString().Trim(), test_arr[test_i + 3].ToString().Trim(), dfSearch, dlSearch);
                             cmdF2.UpdateCommand.ExecuteNonQuery();
 
-
-
-                            Session["CheckMP_Confirm"] = "1";
-                        }
-                        else
-                        {
-                            string q_InsertF2 = "UPDATE dbo.tb_planing_plan";
-                            q_InsertF2 += " SET Version='1',F2Upload = 1,StatusAck = @StatusAck";
-                            q_InsertF2 += " WHERE Vender = @Vender";
-                            q_InsertF2 += " AND SANo = @SANo";
-                            q_InsertF2 += " AND Item = @Item";
-                            q_InsertF2 += " AND WorkOn = 1 ";
-                            q_InsertF2 += " AND (Date BETWEEN @DateFrom AND @DateTo) ";
-
-                            SqlDataAdapter cmdF2 = new SqlDataAdapter();
-                            cmdF2.UpdateCommand = new SqlCommand(q_InsertF2, objConn);
-                            cmdF2.UpdateCommand.Parameters.AddWithValue("@StatusAck", _now.Substring(0, _now.Length - 1));
-                            AddItemParameters(cmdF2.UpdateCommand, test_arr[test_i + 6].ToString().Trim(), test_arr[test_i + 2].ToString().Trim(), test_arr[test_i + 3].ToString().Trim(), dfSearch, dlSearch);
-                            cmdF2.UpdateCommand.ExecuteNonQuery();
 
 
                             Session["CheckMP_Confirm"] = "1";

@@ -458,24 +458,13 @@ namespace edicenter
 						int checkStr2_ = myZrfc[0].ToString().Trim().IndexOf("=", 0);
 						string checkStr3_ = myZrfc[0].ToString().Trim().Substring(checkStr2_ + 1);
 
-						// Both outcomes of the ERP reply run the same update: version 1, F2Upload
-						// = 1, and StatusAck set to the status string without its trailing 'W'.
-						// The reply text therefore does not change what is stored.
+						// Only "Update Acknowledge Complete" approves: version 1, F2Upload = 1, and
+						// StatusAck set to the status string without its trailing 'W'. Any other
+						// reply leaves the lines unapproved.
 						if (string.Compare(checkStr3_, "Update Acknowledge Complete") == 0)
 						{
 							// The status value is concatenated into the SQL text, not bound. It is
 							// built only from digits, '$' and the fixed suffix above.
-							stQry = "UPDATE dbo.tb_planing_plan SET Version='1',F2Upload = 1,StatusAck = '" + send_edi_YRM.Substring(0, send_edi_YRM.Length - 1) + "' WHERE  Vender = @vender AND SANo = @sa AND Item = @item AND WorkOn = 1 AND (Date BETWEEN @dateFrm AND @dateTo) ";
-							SqlDataAdapter da = new SqlDataAdapter();
-							da.UpdateCommand = new SqlCommand(stQry, objConn);
-							AddPlanParameters(da.UpdateCommand, dirPath, dirPath2);
-							da.UpdateCommand.ExecuteNonQuery();
-							Session["CheckMP_Confirm"] = "1";
-							BindData_New();
-						}
-						else 
-						{
-							//ส่งไม่สำเร็จ SAP ไม่ได้ตอบ E หรือ R
 							stQry = "UPDATE dbo.tb_planing_plan SET Version='1',F2Upload = 1,StatusAck = '" + send_edi_YRM.Substring(0, send_edi_YRM.Length - 1) + "' WHERE  Vender = @vender AND SANo = @sa AND Item = @item AND WorkOn = 1 AND (Date BETWEEN @dateFrm AND @dateTo) ";
 							SqlDataAdapter da = new SqlDataAdapter();
 							da.UpdateCommand = new SqlCommand(stQry, objConn);

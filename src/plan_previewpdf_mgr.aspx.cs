@@ -1741,7 +1741,10 @@ namespace edicenter
                 Response.AddHeader("content-length", FileBuffer.Length.ToString());
                 Response.AddHeader("Content-Disposition", "inline;filename=" + filename);
                 Response.BinaryWrite(FileBuffer);
-                Response.End();
+                // Not Response.End: its abort is swallowed by the callers' catch on Mono, which then appended Not_found.pdf.
+                Response.Flush();
+                Response.SuppressContent = true;
+                Context.ApplicationInstance.CompleteRequest();
             }
         }
 

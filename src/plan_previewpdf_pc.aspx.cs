@@ -1784,7 +1784,10 @@ namespace edicenter
             Response.AddHeader("content-length", buffer.Length.ToString());
             Response.AddHeader("Content-Disposition", "inline;filename=" + filename);
             Response.BinaryWrite(buffer);
-            Response.End();
+            // Not Response.End: its abort is swallowed by the callers' catch on Mono, which then appended Not_found.pdf.
+            Response.Flush();
+            Response.SuppressContent = true;
+            Context.ApplicationInstance.CompleteRequest();
         }
 
         private void readPDF_Notfound(string path)

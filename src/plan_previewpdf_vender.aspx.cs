@@ -1817,7 +1817,10 @@ namespace edicenter
             Response.AddHeader("Content-Disposition", "inline;filename=" + filename);
             Response.BinaryWrite(FileBuffer);
 
-            Response.End();
+            // Not Response.End: its abort is swallowed by the callers' catch on Mono, which then appended Not_found.pdf.
+            Response.Flush();
+            Response.SuppressContent = true;
+            Context.ApplicationInstance.CompleteRequest();
         }
 
         private void readPDF_Notfound(string path)

@@ -492,7 +492,8 @@ public partial class plan_revise_vender : System.Web.UI.Page
                     break;
                 case 13:
                     string bbb = Convert.ToString(DataBinder.Eval(dataItem, "Vender_Firm_Date_")).Trim();
-                    res = bbb.Substring(bbb.Length - 2) + "-" + bbb.Substring(5, 2) + "-" + bbb.Substring(0, 4);
+                    if (!String.IsNullOrEmpty(bbb))
+                        res = bbb.Substring(bbb.Length - 2) + "-" + bbb.Substring(5, 2) + "-" + bbb.Substring(0, 4);
                     break;
                 case 14:
                     res = Convert.ToString(DataBinder.Eval(dataItem, "Vender_Firm_Qty_")).Trim();

@@ -86,6 +86,14 @@ public class ManagerApproveTests
         PlanLine("0000081002", "5581000013", "00010", "2030-06-12", 10, 2m, ckd: 1);
         var browser = Search("MGR1001a", "81002", "01-06-2030", "30-06-2030");
         Assert.Equal(3, Rows(browser, "sa").Count);
+        // slip: a refusal was saved as an approval
+        BuyerTests.SapAnswer("ZMMI009_8", "{\"E_MESSAGE\": \"SA 5581000011 is locked\"}");
+        browser.Post("btnApproveAll");
+        Assert.Contains("SA_NO=5581000011", SapCalls());
+        Assert.Equal([null, "3006$3006$F1"], Db.Rows(Db.Edi, "SELECT F2Upload, StatusAck FROM tb_planing_plan WHERE SANo = '5581000011'")[0].Select(v => v as string));
+        Assert.Equal("5581000011", Assert.Single(Rows(browser, "sa"))[0]);
+
+        BuyerTests.SapAnswer("ZMMI009_8", "{\"E_MESSAGE\": \"Update Acknowledge Complete\"}");
         browser.Post("btnApproveAll");
 
         Assert.Contains("ZMMI009_8 INSERT_OR_UPDATE=U SA_NO=5581000011 SA_ITEM=00010 STATUS=" + ApprovedStatus("F1*W") + " VERSION=1 MONTH=06 YEAR=2030", SapCalls());
@@ -141,6 +149,12 @@ public class ManagerApproveTests
         Assert.Equal("00010", browser.Text("lblItem"));
         Assert.Equal(["10-07-2030", "20-07-2030"], Rows(browser, "line").Select(r => r[8]));
         Assert.Contains("btnApproveAll", browser.Html);
+        BuyerTests.SapAnswer("ZMMI009_8", "{\"E_MESSAGE\": \"SA 5581000021 is locked\"}");
+        browser.Post("btnApproveAll");
+        Assert.Equal(["10-07-2030", "20-07-2030"], Rows(browser, "line").Select(r => r[8]));
+        Assert.Empty(Db.Rows(Db.Edi, "SELECT 1 FROM tb_planing_plan WHERE SANo = '5581000021' AND F2Upload = 1"));
+
+        BuyerTests.SapAnswer("ZMMI009_8", "{\"E_MESSAGE\": \"Update Acknowledge Complete\"}");
         browser.Post("btnApproveAll");
         Assert.Contains("ZMMI009_8 INSERT_OR_UPDATE=U SA_NO=5581000021 SA_ITEM=00010 STATUS=" + ApprovedStatus("F1*W") + " VERSION=1 MONTH=07 YEAR=2030", SapCalls());
         Assert.Equal([ApprovedStatus("F1*"), ApprovedStatus("F1*")],

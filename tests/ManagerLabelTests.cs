@@ -17,39 +17,12 @@ public class ManagerLabelTests
                         "(@p0,@p1,@p2,'1',@p3,'Company ' + @p3,'1001',@p4,@p5,'Planner','MAT' + @p2,'ART','Part',@p6,@p7,@p8,'PC',2,'F2',0,0,0,1)",
                 sa + item, sa, item, vender, location, mrp, date, time, qty.ToString());
 
-    /// <summary>A one-page PDF showing marker, as iTextSharp reads it.</summary>
-    static byte[] Pdf(string marker)
-    {
-        var content = "BT /F1 12 Tf 72 712 Td (" + marker + ") Tj ET";
-        string[] objects =
-        [
-            "<< /Type /Catalog /Pages 2 0 R >>",
-            "<< /Type /Pages /Kids [3 0 R] /Count 1 >>",
-            "<< /Type /Page /Parent 2 0 R /MediaBox [0 0 612 792] /Contents 4 0 R /Resources << /Font << /F1 5 0 R >> >> >>",
-            "<< /Length " + content.Length + " >>\nstream\n" + content + "\nendstream",
-            "<< /Type /Font /Subtype /Type1 /BaseFont /Helvetica >>",
-        ];
-        var pdf = new StringBuilder("%PDF-1.4\n");
-        var offsets = new List<int>();
-        for (int i = 0; i < objects.Length; i++)
-        {
-            offsets.Add(pdf.Length);
-            pdf.Append(i + 1).Append(" 0 obj\n").Append(objects[i]).Append("\nendobj\n");
-        }
-        var xref = pdf.Length;
-        pdf.Append("xref\n0 ").Append(objects.Length + 1).Append("\n0000000000 65535 f \n");
-        foreach (var offset in offsets)
-            pdf.Append(offset.ToString("D10")).Append(" 00000 n \n");
-        pdf.Append("trailer\n<< /Size ").Append(objects.Length + 1).Append(" /Root 1 0 R >>\nstartxref\n").Append(xref).Append("\n%%EOF\n");
-        return Encoding.ASCII.GetBytes(pdf.ToString());
-    }
-
     /// <summary>Puts SL_ or BC_ file of vendor 12345-style id (no leading zeros) on the FTP stand-in.</summary>
-    static void FtpFile(string kind, string vender, string name)
+    static void FtpFile(string kind, string vender, string name, int pages = 1)
     {
         var dir = Path.Combine(SiteFixture.RunDir, "ftp", kind + "_Document", "Client_900", vender.TrimStart('0'), "2030", "08");
         Directory.CreateDirectory(dir);
-        File.WriteAllBytes(Path.Combine(dir, kind + "_" + name + "_0003.PDF"), Pdf(kind + "-" + name));
+        File.WriteAllBytes(Path.Combine(dir, kind + "_" + name + "_0003.PDF"), PdfFile.Make(kind + "-" + name, pages));
     }
 
     static void SapVersion() =>
@@ -146,9 +119,9 @@ public class ManagerLabelTests
         FirmLine("0000082003", "5582000003", "00020", "2030-08-22", "10:00:00", "A02", "L002", 10);
         FirmLine("0000082003", "5582000003", "00030", "2030-08-22", "10:00:00", "A03", "L003", 10);
         FirmLine("0000082003", "5582000003", "00010", "2030-08-23", "10:00:00", "A01", "L001", 10);
-        // The first pair's shipping list is missing.
+        // The first pair's shipping list is missing; the others have 1 and 2 pages.
         FtpFile("SL", "0000082003", "5582000003_A02L002_300822_100000");
-        FtpFile("SL", "0000082003", "5582000003_A03L003_300822_100000");
+        FtpFile("SL", "0000082003", "5582000003_A03L003_300822_100000", pages: 2);
         var browser = Rounds("MGR1001p", "82003", "5582000003");
 
         browser.Get("plan_mgr_label_seq.aspx?DC=203008221000001");
@@ -159,9 +132,13 @@ public class ManagerLabelTests
         Assert.Contains("SL-5582000003_A02L002_300822_100000", merged);
         Assert.Contains("SL-5582000003_A03L003_300822_100000", merged);
 
+        Assert.Equal(3, PdfFile.Pages(browser.Body));
+
+        // slip: the preview page came cut to Not_found.pdf's length
         browser.Get("plan_previewpdf_mgr.aspx?DC=203008221000001");
         Assert.Equal("application/pdf", browser.ContentType);
         Assert.Contains("Shipping_5582000003_300822_100000_0000082003.PDF", browser.Disposition);
+        Assert.Equal(3, PdfFile.Pages(browser.Body));
         merged = Encoding.Latin1.GetString(browser.Body);
         Assert.Contains("SL-5582000003_A02L002_300822_100000", merged);
         Assert.Contains("SL-5582000003_A03L003_300822_100000", merged);

@@ -28,27 +28,6 @@ public class MrpLabelTests
                 sakey == null ? 0 : 1, workOn, workDate);
     }
 
-    /// <summary>A one-page PDF showing text.</summary>
-    static byte[] Pdf(string text)
-    {
-        var content = $"BT /F1 12 Tf 72 760 Td ({text}) Tj ET";
-        string[] objects = ["<< /Type /Catalog /Pages 2 0 R >>", "<< /Type /Pages /Kids [3 0 R] /Count 1 >>",
-            "<< /Type /Page /Parent 2 0 R /MediaBox [0 0 595 842] /Contents 4 0 R /Resources << /Font << /F1 5 0 R >> >> >>",
-            $"<< /Length {content.Length} >>\nstream\n{content}\nendstream", "<< /Type /Font /Subtype /Type1 /BaseFont /Helvetica >>"];
-        var pdf = new StringBuilder("%PDF-1.4\n");
-        var offsets = new List<int>();
-        for (int i = 0; i < objects.Length; i++)
-        {
-            offsets.Add(pdf.Length);
-            pdf.Append($"{i + 1} 0 obj\n{objects[i]}\nendobj\n");
-        }
-        var xref = pdf.Length;
-        pdf.Append("xref\n0 6\n0000000000 65535 f \n");
-        offsets.ForEach(o => pdf.Append($"{o:D10} 00000 n \n"));
-        pdf.Append($"trailer\n<< /Size 6 /Root 1 0 R >>\nstartxref\n{xref}\n%%EOF\n");
-        return Encoding.ASCII.GetBytes(pdf.ToString());
-    }
-
     /// <summary>Puts SL_ (shipping list) or BC_ (labels) of version 07 on the FTP server where the pages look;
     /// SAP's ZMMF011VER answers version 07.</summary>
     static string Ftp(string kind, string vender, string sa, string mrpLoc, string yyMMdd, string hhmmss)
@@ -57,7 +36,7 @@ public class MrpLabelTests
                                "20" + yyMMdd[..2], yyMMdd.Substring(2, 2));
         Directory.CreateDirectory(dir);
         var name = $"{kind}_{sa}_{mrpLoc}_{yyMMdd}_{hhmmss}_07.PDF";
-        File.WriteAllBytes(Path.Combine(dir, name), Pdf(name));
+        File.WriteAllBytes(Path.Combine(dir, name), PdfFile.Make(name));
         File.WriteAllText(Path.Combine(SiteFixture.RunDir, "sap", "ZMMF011VER.json"), "{\"GT_RESULT\": [[\"SL\", \"x\", \"07\"]]}");
         if (Convert.ToInt32(Db.Scalar(Db.Edi, "SELECT COUNT(*) FROM tb_connect_sap")) == 0)
             Db.Exec(Db.Edi, "INSERT INTO tb_connect_sap VALUES (1, 'PRD', 'PRD', 'sap.example', '900', 'rfc', 'pw', 'EN', '5', '10')");
@@ -252,7 +231,7 @@ public class MrpLabelTests
 
         b.Get("plan_previewpdf.aspx?DC=202403051400002");
         Assert.Equal(("application/pdf", "inline; filename=" + sl3), (b.ContentType, b.Disposition));
-        Assert.Equal(Pdf(sl3), b.Body);
+        Assert.Equal(PdfFile.Make(sl3), b.Body);
 
         b.Get("plan_previewpdf.aspx?DC=202403060830001");
         Assert.Equal(File.ReadAllBytes(Path.Combine(SiteFixture.Root, "src", "Not_found.pdf")), b.Body);
@@ -263,7 +242,7 @@ public class MrpLabelTests
         Search(b, "0000190051", "Vender Firm");
         b.Get("plan_mrp_label.aspx?DC=5519000052");
         b.Get("plan_previewpdf.aspx?DC=202403071015001");
-        Assert.Equal(Pdf(sl4), b.Body);
+        Assert.Equal(PdfFile.Make(sl4), b.Body);
     }
 
     [Fact]

@@ -12,12 +12,12 @@ public class PcLabelTests
     const string NoFile = "ไม่พบไฟล์ โปรดตรวจสอบว่า MRP ได้มีการเซ็ตให้ออกไฟล์ Shipping ที่ระบบ SAP แล้ว";
 
     /// <summary>A shipping list (SL) or label (BC) PDF of a round on the FTP server, version 0001.</summary>
-    static void Pdf(string kind, string vender, string sa, string mrpLoc, string date, string time)
+    static void Pdf(string kind, string vender, string sa, string mrpLoc, string date, string time, int pages = 1)
     {
         var dir = Path.Combine(SiteFixture.RunDir, "ftp", kind + "_Document", "Client_900", vender.TrimStart('0'), date[..4], date[5..7]);
         Directory.CreateDirectory(dir);
-        File.Copy(Path.Combine(SiteFixture.Root, "src", "Not_found.pdf"),
-                  Path.Combine(dir, $"{kind}_{sa}_{mrpLoc}_{date[2..4]}{date[5..7]}{date[8..]}_{time.Replace(":", "")}_0001.PDF"), true);
+        File.WriteAllBytes(Path.Combine(dir, $"{kind}_{sa}_{mrpLoc}_{date[2..4]}{date[5..7]}{date[8..]}_{time.Replace(":", "")}_0001.PDF"),
+                           PdfFile.Make(kind + "-" + mrpLoc, pages));
     }
 
     /// <summary>Rounds of SA 558x000001 (vendor 0000058x01): 05-03 08:30 (L001, L002), 05-03 14:00, 06-03 08:30 (L001, L002).</summary>
@@ -127,14 +127,14 @@ public class PcLabelTests
     public void PreviewMergesTheRoundsShippingLists()
     {
         Pdf("SL", "0000084001", "5584000001", "A81L001", "2031-03-05", "08:30:00");
-        Pdf("SL", "0000084001", "5584000001", "A81L002", "2031-03-05", "08:30:00");
+        Pdf("SL", "0000084001", "5584000001", "A81L002", "2031-03-05", "08:30:00", pages: 2);
         Pdf("SL", "0000084001", "5584000001", "A81L002", "2031-03-06", "08:30:00");
         var b = Rounds("4", "pclabel4");
         b.Get("plan_previewpdf_pc.aspx?DC=203103050830001");
         Assert.Equal("application/pdf", b.ContentType);
         Assert.Contains("inline", b.Disposition);
         Assert.Contains("Shipping_5584000001_310305_083000_0000084001.PDF", b.Disposition);
-        Assert.Contains("/Count 2", System.Text.Encoding.Latin1.GetString(b.Body));
+        Assert.Equal(3, PdfFile.Pages(b.Body));   // slip: cut to Not_found.pdf's length
 
         b.Get("plan_previewpdf_pc.aspx?DC=203103051400002");
         Assert.Equal("application/pdf", b.ContentType);
@@ -145,6 +145,6 @@ public class PcLabelTests
         b.Get("plan_pc_label_seq.aspx?DC=203103060830001");
         b.Post("btnPreview");
         Assert.Contains("Shipping_5584000001_310306_083000_0000084001.PDF", b.Disposition);
-        Assert.Contains("/Count 1", System.Text.Encoding.Latin1.GetString(b.Body));
+        Assert.Equal(1, PdfFile.Pages(b.Body));
     }
 }

@@ -10,39 +10,12 @@ namespace EdiCenter.Tests;
 [Collection("site")]
 public class VendorLabelTests
 {
-    /// <summary>A one-page PDF whose page shows the text.</summary>
-    static byte[] Pdf(string text)
-    {
-        var content = "BT /F1 12 Tf 72 720 Td (" + text + ") Tj ET";
-        var objects = new[]
-        {
-            "<< /Type /Catalog /Pages 2 0 R >>",
-            "<< /Type /Pages /Kids [3 0 R] /Count 1 >>",
-            "<< /Type /Page /Parent 2 0 R /MediaBox [0 0 612 792] /Contents 4 0 R /Resources << /Font << /F1 5 0 R >> >> >>",
-            "<< /Length " + content.Length + " >>\nstream\n" + content + "\nendstream",
-            "<< /Type /Font /Subtype /Type1 /BaseFont /Helvetica >>",
-        };
-        var pdf = new StringBuilder("%PDF-1.4\n");
-        var offsets = new List<int>();
-        for (int i = 0; i < objects.Length; i++)
-        {
-            offsets.Add(pdf.Length);
-            pdf.Append($"{i + 1} 0 obj\n{objects[i]}\nendobj\n");
-        }
-        var xref = pdf.Length;
-        pdf.Append($"xref\n0 {objects.Length + 1}\n0000000000 65535 f \n");
-        foreach (var o in offsets)
-            pdf.Append($"{o:D10} 00000 n \n");
-        pdf.Append($"trailer\n<< /Size {objects.Length + 1} /Root 1 0 R >>\nstartxref\n{xref}\n%%EOF\n");
-        return Encoding.ASCII.GetBytes(pdf.ToString());
-    }
-
     /// <summary>Puts a shipping list (SL) or label (BC) PDF of version 0003 on the FTP stand-in.</summary>
-    static void FtpFile(string kind, string vendor, string sa, string pair)
+    static void FtpFile(string kind, string vendor, string sa, string pair, int pages = 1)
     {
         var dir = Path.Combine(SiteFixture.RunDir, "ftp", kind + "_Document", "Client_900", vendor.TrimStart('0'), "2031", "01");
         Directory.CreateDirectory(dir);
-        File.WriteAllBytes(Path.Combine(dir, $"{kind}_{sa}_{pair}_310115_080000_0003.PDF"), Pdf(kind + "-" + pair));
+        File.WriteAllBytes(Path.Combine(dir, $"{kind}_{sa}_{pair}_310115_080000_0003.PDF"), PdfFile.Make(kind + "-" + pair, pages));
     }
 
     static void Version() =>
@@ -58,8 +31,6 @@ public class VendorLabelTests
         b.Get("plan_vender_label.aspx?DC=" + sa);
         return b;
     }
-
-    static int Pages(byte[] pdf) => Regex.Matches(Encoding.Latin1.GetString(pdf), @"/Type\s*/Page\b(?!s)").Count;
 
     [Fact]
     public void RoundsOfAnSaAndTheLinesOfARound()
@@ -125,13 +96,13 @@ public class VendorLabelTests
     {
         Version();
         FtpFile("SL", "0000151004", "5515100004", "M01L001");
-        FtpFile("SL", "0000151004", "5515100004", "M02L002");
+        FtpFile("SL", "0000151004", "5515100004", "M02L002", pages: 2);
         var b = Round("0000151004", "5515100004");
         Assert.Contains("plan_previewpdf_vender.aspx?DC=203101150800001", b.Html);
         b.Get("plan_previewpdf_vender.aspx?DC=203101150800001");
         Assert.Equal("application/pdf", b.ContentType);
         Assert.StartsWith("inline", b.Disposition);
-        Assert.Equal(2, Pages(b.Body));
+        Assert.Equal(3, PdfFile.Pages(b.Body));   // slip: now and then cut to Not_found.pdf's length
         var text = Encoding.Latin1.GetString(b.Body);
         Assert.True(text.IndexOf("SL-M01L001") < text.IndexOf("SL-M02L002") && text.Contains("SL-M01L001"));
 
@@ -146,7 +117,7 @@ public class VendorLabelTests
         FtpFile("SL", "0000151005", "5515100005", "M02L002");
         var b = Round("0000151005", "5515100005");
         b.Get("plan_previewpdf_vender.aspx?DC=203101150800001");
-        Assert.Equal(1, Pages(b.Body));
+        Assert.Equal(1, PdfFile.Pages(b.Body));
         Assert.Contains("SL-M02L002", Encoding.Latin1.GetString(b.Body));
     }
 }

@@ -247,6 +247,20 @@ public class VendorPlanTests
     }
 
     [Fact]
+    public void VenderFirmRevisionHistoryOfMrpRevisionsTheVendorNeverConfirmed()
+    {
+        var idx = Status("0000141010", "5514100012", "00010", "0001", "SK141o", "2031-01-15", "100.000", "F2*", vfDate: "2031-01-16", vfTime: "09:00:00");
+        Status("0000141010", "5514100012", "00010", "0001", "SK141o", "2031-01-10", "90.000", "F2", workOn: 0, workDate: "2030-12-05 10:00:00");
+        var b = Search("0000141010", "Vender Firm");
+        b.Get("plan_order.aspx?DC=551410001210");
+        Assert.Contains("plan_revise_vender.aspx?DC=" + idx, b.Html);
+        b.Get("plan_revise_vender.aspx?DC=" + idx);
+        Assert.EndsWith("plan_revise_vender.aspx?DC=" + idx, b.Url);   // slip: the empty vendor date sent the vendor to the login
+        Assert.Equal("พบ 1 ข้อมูล", b.Text("lblResultSearch"));
+        Assert.Contains("10-01-2031", b.Html);
+    }
+
+    [Fact]
     public void ExportOnePlanFileOfEachEvent()
     {
         Plan("0000141010", "5514100012", "00010", "PK141o", "2031-01-15");
