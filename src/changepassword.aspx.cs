@@ -33,11 +33,11 @@ namespace edicenter
         {
             btnUpdate.Attributes.Add("onclick", "javascript:return confirm('Press Button Yes to Update?');");
 
-            if (Session["session_flow"] != "main" && Session["session_flow"] != "plan_editor_changepassword")
-                this.ClearToPage();
-            Session["session_flow"] = "plan_editor_changepassword";
             try
             {
+                if (Session["session_flow"] != "main" && Session["session_flow"] != "plan_editor_changepassword")
+                    this.ClearToPage();
+                Session["session_flow"] = "plan_editor_changepassword";
                 String name = Session["USNAME"].ToString();
 
                 if (Session["LEVELS"].ToString() == "1" && Session["TYPES"].ToString() == "P")

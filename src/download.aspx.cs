@@ -42,11 +42,11 @@ namespace edicenter
 
         protected void Page_Load(object sender, EventArgs e)
         {
-            if (Session["session_flow"] != "main" && Session["session_flow"] != "download_sa")
-                this.ClearToPage();
-            Session["session_flow"] = "download_sa";
             try
             {
+                if (Session["session_flow"] != "main" && Session["session_flow"] != "download_sa")
+                    this.ClearToPage();
+                Session["session_flow"] = "download_sa";
                 String name = Session["USNAME"].ToString();
 
                 if (Session["LEVELS"].ToString() == "0" && Session["TYPES"].ToString() == "P")

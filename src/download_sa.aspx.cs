@@ -26,11 +26,11 @@ namespace edicenter
         RfcConfigParameters rfc = new RfcConfigParameters();
         protected void Page_Load(object sender, EventArgs e)
         {
-            if (Session["session_flow"] != "main" && Session["session_flow"] != "download_sa")
-                ClearToPage();
-            Session["session_flow"] = "download_sa";
             try
             {
+                if (Session["session_flow"] != "main" && Session["session_flow"] != "download_sa")
+                    ClearToPage();
+                Session["session_flow"] = "download_sa";
                 string user_name = Session["USNAME"].ToString();
                 if (Session["LEVELS"].ToString() == "3" && Session["TYPES"].ToString() == "P")//Vender
                 {

@@ -55,6 +55,8 @@ namespace edicenter
 
                         txtUser.Text = "";
                         txtPass.Text = "";
+                        // The page is requested again, so that the fresh session reads the link's DC.
+                        Response.Redirect(Request.RawUrl, false);
                     }
                     else
                     {

@@ -44,13 +44,13 @@ namespace edicenter
 
             // Any flow other than this page or its sibling pages resets the page's session state.
             // ClearToPage reads Session["VENDER"] and throws if it is missing.
-            if (Session["session_flow"] != "main" && Session["session_flow"] != "approve_home" && Session["session_flow"] != "approve_item" && Session["session_flow"] != "approve_seq" && Session["session_flow"] != "plan_mgr_label" && Session["session_flow"] != "plan_mgr_label_seq")
-            {
-                ClearToPage();
-            }
-
             try
             {
+                if (Session["session_flow"] != "main" && Session["session_flow"] != "approve_home" && Session["session_flow"] != "approve_item" && Session["session_flow"] != "approve_seq" && Session["session_flow"] != "plan_mgr_label" && Session["session_flow"] != "plan_mgr_label_seq")
+                {
+                    ClearToPage();
+                }
+
                 Session["session_flow"] = "approve_home";
                 
                 // swPlanOrder "1" marks a first visit after a reset. It is cleared straight away,

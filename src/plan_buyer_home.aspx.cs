@@ -52,13 +52,13 @@ namespace edicenter
             // Arriving from any page outside this flow resets the page's session keys through
             // ClearToPage. That reset also sets swPlanOrder to "1", so the first-visit branch
             // below runs.
-            if ((Session["session_flow"] != "main") && (Session["session_flow"] != "plan_buyer_home") && (Session["session_flow"] != "plan_buyer_item") && (Session["session_flow"] != "plan_buyer_seq") && (Session["session_flow"] != "plan_pc_label") && (Session["session_flow"] != "plan_pc_label_seq"))
-            {
-                ClearToPage();
-            }
-
             try
             {
+                if ((Session["session_flow"] != "main") && (Session["session_flow"] != "plan_buyer_home") && (Session["session_flow"] != "plan_buyer_item") && (Session["session_flow"] != "plan_buyer_seq") && (Session["session_flow"] != "plan_pc_label") && (Session["session_flow"] != "plan_pc_label_seq"))
+                {
+                    ClearToPage();
+                }
+
                 Session["session_flow"] = "plan_buyer_home";
 
                 // swPlanOrder "1" marks the first load after entry. It is cleared here so later

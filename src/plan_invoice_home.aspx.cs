@@ -55,14 +55,14 @@ namespace edicenter
 			txtVender.ReadOnly = true;
 			txtVender.BackColor = Color.LightGray;
 
-			if (Session["session_flow"] != "main" && Session["session_flow"] != "plan_invoice_home" && Session["session_flow"] != "plan_invoice_item")
-				ClearToPage();
-
-			Session["session_flow"] = "plan_invoice_home";
-			Session["BackofVdSeq"] = "0";
-
 			try
 			{
+				if (Session["session_flow"] != "main" && Session["session_flow"] != "plan_invoice_home" && Session["session_flow"] != "plan_invoice_item")
+					ClearToPage();
+
+				Session["session_flow"] = "plan_invoice_home";
+				Session["BackofVdSeq"] = "0";
+
 				if (Session["swPlanOrder"].ToString() == "1")
 				{
 					Session["swPlanOrder"] = "0";

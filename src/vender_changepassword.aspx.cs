@@ -19,14 +19,14 @@ namespace edicenter
         {
             btnUpdate.Attributes.Add("onclick", "javascript:return " + "confirm('Press Button Yes to Update?');");
             
-            if (Session["session_flow"] != "main" && Session["session_flow"] != "plan_vender_changepassword")
-            {
-                ClearToPage();
-            }
-            Session["session_flow"] = "plan_vender_changepassword";
             
                 try
                 {
+                    if (Session["session_flow"] != "main" && Session["session_flow"] != "plan_vender_changepassword")
+                    {
+                        ClearToPage();
+                    }
+                    Session["session_flow"] = "plan_vender_changepassword";
                     string stLogin = Session["USNAME"].ToString();
                     if (Session["LEVELS"].ToString() == "0" && Session["TYPES"].ToString() == "P")
                     {

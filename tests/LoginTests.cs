@@ -64,32 +64,47 @@ public class LoginTests
         Assert.Equal(0, LogRows("wrongpw"));
     }
 
-    [Fact]
-    public void DeepLinkLoginOpensTheBuyersSearch()
+    /// <summary>Opens the approval mail's link for the buyer and logs in on it: plan_buyer_home opens searched.</summary>
+    static void BuyerLinkLogin(Browser browser, string user, string vender, string sa)
     {
-        Seed.User("pcdeep", "secret1234", "2");
-        var browser = new Browser();
-        browser.Get("page_login_pc.aspx?DC=0000012345_1001_01032031_31032031");
-        browser.Post("btnSubmit", new() { ["txtUser"] = "pcdeep", ["txtPass"] = "secret1234", ["ddlPlant"] = "0000" });
-        Assert.Contains("window.open('plan_buyer_home.aspx'", browser.Html);
-        Assert.Equal(1, LogRows("pcdeep"));
         Db.Exec(Db.Edi, "INSERT INTO tb_planing_plan (SANo, Item, Vender, Company, Plant, Date, Qty, StatusAck, CKD, CKDUpload, F1Upload, WorkOn) " +
-                        "VALUES ('5577000001', '00010', '0000012345', 'Acme', '1001', '2031-03-15', 7, '3103$3104$F1', 1, 1, 1, 1)");
+                        "VALUES (@p0, '00010', @p1, 'Acme', '1001', '2031-03-15', 7, '3103$3104$F1', 1, 1, 1, 1)", sa, vender);
+        browser.Get($"page_login_pc.aspx?DC={vender}_1001_01032031_31032031");
+        browser.Post("btnSubmit", new() { ["txtUser"] = user, ["txtPass"] = "secret1234", ["ddlPlant"] = "0000" });
+        Assert.Contains("window.open('plan_buyer_home.aspx'", browser.Html);
         browser.Get("plan_buyer_home.aspx");
-        foreach (var (box, value) in new[] { ("txtPlant", "1001"), ("txtVender", "0000012345"), ("txtSearchDate", "01-03-2031"), ("txtSearchDateLast", "31-03-2031") })
+        foreach (var (box, value) in new[] { ("txtPlant", "1001"), ("txtVender", vender), ("txtSearchDate", "01-03-2031"), ("txtSearchDateLast", "31-03-2031") })
             Assert.Contains("value=\"" + value + "\"", System.Text.RegularExpressions.Regex.Match(browser.Html, "<input[^>]*id=\"[^\"]*" + box + "\"[^>]*>").Value);
-        Assert.Contains("plan_buyer_item.aspx?DC=5577000001", browser.Html);
+        Assert.Contains("plan_buyer_item.aspx?DC=" + sa, browser.Html);
         Assert.StartsWith("พบ ", browser.Text("lblResultSearch"));
     }
 
     [Fact]
-    public void DeepLinkWhileLoggedInLogsTheOldSessionOut()
+    public void DeepLinkLoginOpensTheBuyersSearch()
     {
-        var browser = Seed.LoggedIn("mpdeep", "3");
-        browser.Get("page_login_mp.aspx?DC=0000012345_1001_01032031_31032031");
-        Assert.Equal(2, LogRows("mpdeep"));
-        browser.Get("MainPage.aspx");
-        Assert.EndsWith("Default.aspx", browser.Url);
+        Seed.User("pcdeep", "secret1234", "2");
+        BuyerLinkLogin(new Browser(), "pcdeep", "0000012345", "5577000001");
+        Assert.Equal(1, LogRows("pcdeep"));
+    }
+
+    [Fact]
+    public void DeepLinksWhileLoggedInLogTheOldSessionOutAndOpenTheLink()
+    {
+        // slip: the still-logged-in branch never read DC, the planner's home then failed on the missing dates
+        var buyer = Seed.LoggedIn("pcdeep2", "2");
+        BuyerLinkLogin(buyer, "pcdeep2", "0000012346", "5577000002");
+        Assert.Equal(3, LogRows("pcdeep2"));   // login, logout by the link, login on the link's page
+
+        Db.Exec(Db.Edi, "INSERT INTO tb_planing_plan (SANo, Item, Vender, Company, Plant, MRPControl, Date, Qty, StatusAck, WorkOn) " +
+                        "VALUES ('5563000001', '00010', '0000063001', 'Acme', '1001', 'Q63', '2031-03-05', 10, '2403$2405$F1', 1)");
+        var planner = Seed.LoggedIn("Q63_1001", "3", "1001");
+        planner.Get("page_login_mp.aspx?DC=0000063001_1001_01032031_31032031");
+        planner.Post("btnSubmit", new() { ["txtUser"] = "Q63_1001", ["txtPass"] = "secret1234", ["ddlPlant"] = "1001" });
+        planner.Get(System.Text.RegularExpressions.Regex.Match(planner.Html, @"window\.open\('([^']+)'").Groups[1].Value);
+        Assert.EndsWith("plan_upload_home.aspx", planner.Url);
+        Assert.Matches("value=\"0000063001\"[^>]*txtVender", planner.Html);
+        Assert.Contains("plan_upload_item.aspx?DC=5563000001", planner.Html);
+        Assert.Equal(3, LogRows("Q63_1001"));
     }
 
     [Fact]
@@ -134,8 +149,13 @@ public class LoginTests
         var browser = Seed.LoggedIn("logoutuser", "3");
         browser.Get("Logout.aspx");
         Assert.EndsWith("Default.aspx", browser.Url);
-        browser.Get("MainPage.aspx");
-        Assert.EndsWith("Default.aspx", browser.Url);
+        // slip: these seven answered HTTP 500 without a session
+        foreach (var page in new[] { "MainPage.aspx", "editor_changepassword.aspx", "vender_changepassword.aspx", "plan_buyer_home.aspx",
+                                     "plan_approve_home.aspx", "plan_invoice_home.aspx", "download_sa.aspx", "download_sa_vender.aspx" })
+        {
+            browser.Get(page);
+            Assert.Equal((System.Net.HttpStatusCode.OK, true), (browser.Status, browser.Url.EndsWith("Default.aspx")));
+        }
     }
 
     [Fact]
