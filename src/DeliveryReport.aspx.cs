@@ -1173,38 +1173,66 @@ namespace edicenter
             {
                 lblResult1.Visible = false;
                 Chart1.Visible = false;
+                Chart2.Visible = false;
                 lblResult2.ForeColor = System.Drawing.Color.Black;
-                lblResult2.Text = "Table : XXXXX";
                 lblResult2.Visible = true;
 
-                // The chart is bound from these fixed arrays. None of the plant, MRP, vendor,
-                // material or date selections are used to fill it.
-                Double[] yValues = { 71.15, 23.19, 5.66,
-                                     71.15, 23.19, 5.66,
-                                     71.15, 23.19, 5.66,
-                                     71.15, 23.19, 5.66 };
+                // The delivery-order rows of the chosen plant's table (all five for ALL) in the date
+                // range, compared as the overview does, narrowed by the MRP, vendor and material
+                // chosen; one point per vendor with its number of rows.
+                String[] tables = { "tb_mrp_sendshiplabel_vender_round_kk", "tb_mrp_sendshiplabel_vender_round_km23", "tb_mrp_sendshiplabel_vender_round_mpi",
+                                    "tb_mrp_sendshiplabel_vender_round_rjn", "tb_mrp_sendshiplabel_vender_round_banpho" };
+                if (ddlPlant.SelectedIndex > 0) tables = new String[] { tables[ddlPlant.SelectedIndex - 1] };
+                String txtFrm = txtSearchDate.Text.Trim().Substring(6, 4) + "." + txtSearchDate.Text.Trim().Substring(3, 2) + "." + txtSearchDate.Text.Trim().Substring(0, 2);
+                String txtFdm = txtSearchDateLast.Text.Trim().Substring(6, 4) + "." + txtSearchDateLast.Text.Trim().Substring(3, 2) + "." + txtSearchDateLast.Text.Trim().Substring(0, 2);
+                System.Collections.Generic.SortedDictionary<String, int> sends = new System.Collections.Generic.SortedDictionary<String, int>();
+                objConn = new SqlConnection(obj_new.str_con());
+                objConn.Open();
+                foreach (String table in tables)
+                {
+                    String strSql = "SELECT vender_id FROM " + table + " WHERE (CONVERT(VARCHAR(10),workdate,102) BETWEEN @from AND @to) ";
+                    SqlCommand objCm = new SqlCommand(strSql, objConn);
+                    objCm.Parameters.AddWithValue("@from", txtFrm);
+                    objCm.Parameters.AddWithValue("@to", txtFdm);
+                    if (ddlMRP.SelectedIndex > 0)
+                    {
+                        objCm.CommandText += "AND mrp_user = @mrp ";
+                        objCm.Parameters.AddWithValue("@mrp", ddlMRP.Items[ddlMRP.SelectedIndex].ToString().Trim().Substring(0, 3) + ":P" + ddlPlant.Items[ddlPlant.SelectedIndex].ToString().Trim().Substring(0, 4));
+                    }
+                    if (ddlVender.SelectedIndex > 0)
+                    {
+                        objCm.CommandText += "AND vender_id = @vender ";
+                        objCm.Parameters.AddWithValue("@vender", VenderID_ADD_Zero(ddlVender.Items[ddlVender.SelectedIndex].ToString().Trim().Substring(0, ddlVender.Items[ddlVender.SelectedIndex].ToString().Trim().IndexOf(" "))));
+                    }
+                    if (ddlMat.SelectedIndex > 0)
+                    {
+                        objCm.CommandText += "AND sa_no IN (SELECT SANo_ FROM tb_planing_status WHERE MatNo_ = @mat) ";
+                        objCm.Parameters.AddWithValue("@mat", ddlMat.Items[ddlMat.SelectedIndex].ToString().Trim().Substring(0, ddlMat.Items[ddlMat.SelectedIndex].ToString().Trim().IndexOf(" ")));
+                    }
+                    SqlDataReader objReader = objCm.ExecuteReader();
+                    while (objReader.Read())
+                    {
+                        String vender = VenderID_DISTINC_Zero(objReader[0].ToString().Trim());
+                        sends[vender] = (sends.ContainsKey(vender) ? sends[vender] : 0) + 1;
+                    }
+                    objReader.Close();
+                }
+                objConn.Close();
+                if (sends.Count == 0)
+                {
+                    lblResult2.Text = "ช่วงระหว่างเดือนที่ค้นหาไม่มีข้อมูล";
+                    return;
+                }
+                lblResult2.Text = "Table : " + String.Join(", ", tables);
 
-                String[] xValues = { "AAA", "BBB", "CCC",
-                                     "AAA", "BBB", "CCC",
-                                     "AAA", "BBB", "CCC",
-                                     "AAA", "BBB", "CCC" };
+                Double[] yValues = sends.Values.Select(n => (Double)n).ToArray();
+                String[] xValues = sends.Select(v => v.Key + " send order: " + v.Value).ToArray();
 
                 Chart2.Series["Default"].Points.DataBindXY(xValues, yValues);
 
-                // The twelve colour lines rely on exactly twelve points being bound from the
-                // arrays above.
-                Chart2.Series["Default"].Points[0].Color = System.Drawing.Color.MediumSeaGreen;
-                Chart2.Series["Default"].Points[1].Color = System.Drawing.Color.PaleGreen;
-                Chart2.Series["Default"].Points[2].Color = System.Drawing.Color.LawnGreen;
-                Chart2.Series["Default"].Points[3].Color = System.Drawing.Color.MediumSeaGreen;
-                Chart2.Series["Default"].Points[4].Color = System.Drawing.Color.PaleGreen;
-                Chart2.Series["Default"].Points[5].Color = System.Drawing.Color.LawnGreen;
-                Chart2.Series["Default"].Points[6].Color = System.Drawing.Color.MediumSeaGreen;
-                Chart2.Series["Default"].Points[7].Color = System.Drawing.Color.PaleGreen;
-                Chart2.Series["Default"].Points[8].Color = System.Drawing.Color.LawnGreen;
-                Chart2.Series["Default"].Points[9].Color = System.Drawing.Color.MediumSeaGreen;
-                Chart2.Series["Default"].Points[10].Color = System.Drawing.Color.PaleGreen;
-                Chart2.Series["Default"].Points[11].Color = System.Drawing.Color.LawnGreen;
+                System.Drawing.Color[] colors = { System.Drawing.Color.MediumSeaGreen, System.Drawing.Color.PaleGreen, System.Drawing.Color.LawnGreen };
+                for (int i = 0; i < Chart2.Series["Default"].Points.Count; i++)
+                    Chart2.Series["Default"].Points[i].Color = colors[i % 3];
                 Chart2.Series["Default"].ChartType = System.Web.UI.DataVisualization.Charting.SeriesChartType.Pie;
                 Chart2.Series["Default"]["PieLabelStyle"] = "Disabled";
                 Chart2.ChartAreas["ChartArea1"].Area3DStyle.Enable3D = true;

@@ -25,9 +25,9 @@ public class ReportTests
                 seq, vender, plant, mrp, date, status, invoice, workOn);
 
     /// <summary>A label send in a plant's round table.</summary>
-    static void Round(string table, string vender, string mrpUser, string workdate) =>
-        Db.Exec(Db.Edi, $"INSERT INTO tb_mrp_sendshiplabel_vender_round_{table} (vender_id, date, time, mrp_user, eventF, sa_no, workdate) VALUES (@p0, '01-01-2016', '08:00:00', @p1, 'F2', '5500017000', @p2)",
-                vender, mrpUser, workdate);
+    static void Round(string table, string vender, string mrpUser, string workdate, string sa = "5500017000") =>
+        Db.Exec(Db.Edi, $"INSERT INTO tb_mrp_sendshiplabel_vender_round_{table} (vender_id, date, time, mrp_user, eventF, sa_no, workdate) VALUES (@p0, '01-01-2016', '08:00:00', @p1, 'F2', @p3, @p2)",
+                vender, mrpUser, workdate, sa);
 
     /// <summary>The rows (cells by column) of the first table of the ReportViewer or Chart, header row left out.</summary>
     static List<List<string>> Table(Browser b, string kind)
@@ -234,5 +234,47 @@ public class ReportTests
         b.Post(values: new() { ["ddlVender"] = Options(b, "ddlVender").First(o => o.StartsWith("17141")) }, eventTarget: "ddlVender");
         Assert.Equal(System.Net.HttpStatusCode.OK, b.Status);
         Assert.Equal(["None"], Options(b, "ddlMat"));
+    }
+
+    [Fact]
+    public void DeliverySearchByCountsTheChosenRowsPerVendor()
+    {
+        // slip: Search by drew twelve fixed points whatever was chosen
+        Seed.User("Q74_1001", "secret1234", "3", "1001");
+        Seed.User("Q75_1001", "secret1234", "3", "1001");
+        foreach (var (vender, mrp, sa, mat) in new[] { ("0000017151", "Q74", "5500017151", "MAT-19A"), ("0000017151", "Q75", "5500017152", "MAT-19B"), ("0000017152", "Q74", "5500017153", "MAT-19A") })
+            Db.Exec(Db.Edi, "INSERT INTO tb_planing_status (SANo_, Item_, VenderID_, Company_, Plant_, MRP_Control_, MatNo_, Description_, MRP_Firm_Date_, Status_, WorkOn_) " +
+                            "VALUES (@p0, '00010', @p1, 'Co' + @p1, '1001', @p2, @p3, 'desc', '2019-06-03', 'F2', 1)", sa, vender, mrp, mat);
+        Round("kk", "0000017151", "Q74:P1001", "2019-06-03 08:00:00", "5500017151");
+        Round("kk", "0000017151", "Q74:P1001", "2019-06-30 18:00:00", "5500017151");
+        Round("kk", "0000017151", "Q75:P1001", "2019-06-12 08:00:00", "5500017152");
+        Round("kk", "0000017152", "Q74:P1001", "2019-06-20 08:00:00", "5500017153");
+        Round("kk", "0000017152", "Q74:P1001", "2019-07-01 08:00:00", "5500017153");   // outside the range
+        Round("km23", "0000017152", "Q74:P1002", "2019-06-05 08:00:00", "5500017153");  // another plant
+        var b = Seed.LoggedIn("rp19dlv", "3");
+        b.Get("DeliveryReport.aspx");
+        List<string> Search()
+        {
+            b.Post("btnSearchBy", new() { ["txtSearchDate"] = "01-06-2019", ["txtSearchDateLast"] = "30-06-2019" });
+            return Table(b, "data-series=\"Default\"").Select(r => r[0] + " | " + r[1]).ToList();
+        }
+
+        b.Post(values: new() { ["ddlPlant"] = "1001 : KK" }, eventTarget: "ddlPlant");
+        Assert.Equal(["17151 send order: 3 | 3", "17152 send order: 1 | 1"], Search());
+        Assert.Equal("Table : tb_mrp_sendshiplabel_vender_round_kk", b.Text("lblResult2"));
+        Assert.Equal(["MediumSeaGreen", "PaleGreen"], Regex.Matches(b.Html, "data-color=\"(\\w+)\"").Select(m => m.Groups[1].Value));
+        b.Post(values: new() { ["ddlMat"] = "MAT-19B : desc" });
+        Assert.Equal(["17151 send order: 1 | 1"], Search());
+        b.Post(values: new() { ["ddlMRP"] = "Q74 : Q74_1001 name" }, eventTarget: "ddlMRP");
+        Assert.Equal(["17151 send order: 2 | 2", "17152 send order: 1 | 1"], Search());
+        b.Post(values: new() { ["ddlVender"] = "17152 : Co0000017152" }, eventTarget: "ddlVender");
+        Assert.Equal(["17152 send order: 1 | 1"], Search());
+
+        b.Post(values: new() { ["ddlPlant"] = "ALL" }, eventTarget: "ddlPlant");
+        Assert.Equal(["17151 send order: 3 | 3", "17152 send order: 2 | 2"], Search());
+        Assert.StartsWith("Table : tb_mrp_sendshiplabel_vender_round_kk, tb_mrp_sendshiplabel_vender_round_km23, ", b.Text("lblResult2"));
+        b.Post("btnSearchBy", new() { ["txtSearchDate"] = "01-06-2018", ["txtSearchDateLast"] = "30-06-2018" });
+        Assert.Equal("ช่วงระหว่างเดือนที่ค้นหาไม่มีข้อมูล", b.Text("lblResult2"));
+        Assert.Empty(Table(b, "data-series"));
     }
 }
