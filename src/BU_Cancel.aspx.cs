@@ -269,6 +269,10 @@ namespace edicenter
                 // an RFC failure, ends here as unconfirmed.
                 Response.Redirect("Default.aspx");
             }
+            finally
+            {
+                objConn.Close();
+            }
 
             #endregion
 
