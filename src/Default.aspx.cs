@@ -214,6 +214,7 @@ namespace edicenter
                                 }
 
                                 datap1.Close();
+                                objConn1.Close();
 
                                 if (objArrayList1.Count > 0)
                                 {
@@ -276,6 +277,10 @@ namespace edicenter
                     catch
                     {
                         Response.Redirect("Default.aspx");
+                    }
+                    finally
+                    {
+                        objConn.Close();
                     }
                 }
                 else
@@ -475,6 +480,10 @@ namespace edicenter
                     catch
                     {
                         Response.Redirect("Default.aspx");
+                    }
+                    finally
+                    {
+                        objConn.Close();
                     }
                 }
                 else
