@@ -179,6 +179,10 @@ namespace edicenter
                 Session["CheckMP_Confirm"] = "0";
                 Response.Redirect("Default.aspx");
             }
+            finally
+            {
+                objConn.Close();
+            }
             // The trigger flag is cleared after every attempt, whether it succeeded or not.
             Session["ShowPageMPCancel"] = "0";
             // Returns to the upload list only after one of the branches above has completed a
