@@ -73,6 +73,7 @@ namespace edicenter
                         myReaderTb.Close();
                         if (alistIndexesSa.Count > 0)
                         {
+                            objConn.Close();
                             objConn = new SqlConnection(obj_new.str_con());
                             objConn.Open();
 
@@ -176,6 +177,7 @@ namespace edicenter
                                     // otherwise.
                                     if (backUpData[(i * 5) + 4].ToString().Trim().Contains("1")) newCounter = newCounter + strtemp + month_ + "$F0*W"; else newCounter = newCounter + strtemp + month_ + "$F1*W";
 
+                                    objConn.Close();
                                     objConn = new SqlConnection(obj_new.str_con());
                                     objConn.Open();
                                     // Setting F1Upload = 1 removes the item's rows from the
@@ -227,6 +229,10 @@ namespace edicenter
             {
                 Session["CheckMP_Confirm"] = "0";
                 Response.Redirect("Default.aspx");
+            }
+            finally
+            {
+                objConn.Close();
             }
             // The trigger flag is cleared after every attempt, so a reload does not confirm again.
             Session["ShowPageMGConfirm"] = "0";
