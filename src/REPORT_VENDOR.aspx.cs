@@ -147,6 +147,13 @@ namespace edicenter
         /// </summary>
         protected void btnSearch_Click(object sender, EventArgs e)
         {
+            if (txtSearchDate.Text.Length < 10 || txtSearchDateLast.Text.Length < 10)
+            {
+                ClearReport();
+                ShowMessage("โปรดใส่ข้อมูลวันเดือนปีให้ถูกต้อง", this.Page);
+                return;
+            }
+
             Session["dateStr"] = txtSearchDate.Text;
             Session["dateStp"] = txtSearchDateLast.Text;
 
@@ -193,8 +200,7 @@ namespace edicenter
             {
                 if (venderLogin != "")
                 {
-                    // The search must stay within one month of one year. Both date strings must be
-                    // at least 10 characters long, or Substring throws.
+                    // The search must stay within one month of one year.
                     if ((txtSearchDate.Text.Substring(3, 2) != txtSearchDateLast.Text.Substring(3, 2)) || (txtSearchDate.Text.Substring(6, 4) != txtSearchDateLast.Text.Substring(6, 4)))
                     {
                         ClearReport();
