@@ -233,6 +233,10 @@ namespace edicenter
                 Session["CheckMP_Confirm"] = "0";
                 Response.Redirect("Default.aspx");
             }
+            finally
+            {
+                objConn.Close();
+            }
             Session["VenderCF"] = 0;
             if(Session["CheckMP_Confirm"] != "0")
                 Response.Redirect("plan_order.aspx?DC=" + Session["refresh_plan_order"].ToString());
