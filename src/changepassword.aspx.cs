@@ -124,6 +124,8 @@ namespace edicenter
                     {
                         UsAccess.Add(dtrCv[0].ToString().Trim());
                     }
+                    dtrCv.Close();
+                    objConn.Close();
 
                     if (UsAccess.Count > 0)
                     {
@@ -229,13 +231,20 @@ namespace edicenter
                                     if (chk_per != 0)
                                     {
                                         objConn = new SqlConnection(obj_new.str_con());
-                                        objConn.Open();
-                                        string Update = "UPDATE tb_useracess SET pass_name = @pass_name WHERE user_name = @user_name";
-                                        SqlDataAdapter Ada = new SqlDataAdapter();
-                                        Ada.UpdateCommand = new SqlCommand(Update, objConn);
-                                        Ada.UpdateCommand.Parameters.AddWithValue("@pass_name", txtConNewPass.Text);
-                                        Ada.UpdateCommand.Parameters.AddWithValue("@user_name", name);
-                                        Ada.UpdateCommand.ExecuteNonQuery();
+                                        try
+                                        {
+                                            objConn.Open();
+                                            string Update = "UPDATE tb_useracess SET pass_name = @pass_name WHERE user_name = @user_name";
+                                            SqlDataAdapter Ada = new SqlDataAdapter();
+                                            Ada.UpdateCommand = new SqlCommand(Update, objConn);
+                                            Ada.UpdateCommand.Parameters.AddWithValue("@pass_name", txtConNewPass.Text);
+                                            Ada.UpdateCommand.Parameters.AddWithValue("@user_name", name);
+                                            Ada.UpdateCommand.ExecuteNonQuery();
+                                        }
+                                        finally
+                                        {
+                                            objConn.Close();
+                                        }
                                         ShowMessage("อัพเดทรหัส Password เสร็จเรียบร้อย", this.Page);
                                     }
                                     else
