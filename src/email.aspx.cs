@@ -210,6 +210,7 @@ namespace edicenter
                         objINTSet.InsertCommand.ExecuteNonQuery();
 
                         ShowMessage("ทำรายการเรียบร้อย", this.Page);
+                        objConn.Close();
                         BindData();
                         Session["email_event"] = "2";
                     }
@@ -227,6 +228,10 @@ namespace edicenter
                     btnExcel.Visible = false;
                     myRepeater.Visible = false;
                     ShowMessage("ผิดพลาดไม่สามารถทำรายการ", this.Page);
+                }
+                finally
+                {
+                    objConn.Close();
                 }
 
             }
@@ -344,6 +349,7 @@ namespace edicenter
             myRepeater.DataSource = dr;
             myRepeater.DataBind();
             dr.Close();
+            objConn.Close();
             dr = null;
 
             Session["email_vender"] = "";
@@ -424,6 +430,7 @@ namespace edicenter
             myRepeater.DataSource = dr;
             myRepeater.DataBind();
             dr.Close();
+            objConn.Close();
             dr = null;
             if (myRepeater.Items.Count > 0)
             {
@@ -494,6 +501,7 @@ namespace edicenter
             myRepeater.DataSource = dr;
             myRepeater.DataBind();
             dr.Close();
+            objConn.Close();
             dr = null;
             if (myRepeater.Items.Count > 0)
             {
