@@ -38,7 +38,7 @@ namespace edicenter
         {
             try
             {
-                if (String.Compare(Session["session_flow"].ToString(), "email") == 0 && String.Compare(Session["email_update"].ToString(), "1") == 0)
+                if (Session["LEVELS"].ToString() == "3" && Session["TYPES"].ToString() == "P" && String.Compare(Session["session_flow"].ToString(), "email") == 0 && String.Compare(Session["email_update"].ToString(), "1") == 0)
                 {
                     Session["email_update"] = "0";
                     String DC = (Request["DC"]);
@@ -58,6 +58,7 @@ namespace edicenter
                         valueBF.Add(dr5[1].ToString().Trim());
                     }
                     dr5.Close();
+                    objConn.Close();
 
                     if (valueBF.Count > 0)
                     {
@@ -69,6 +70,7 @@ namespace edicenter
                         objINT.DeleteCommand.CommandText = sqlINT;
                         objINT.DeleteCommand.Parameters.AddWithValue("@id_index", DataID);
                         objINT.DeleteCommand.ExecuteNonQuery();
+                        objConn.Close();
 
                         objConn = new SqlConnection(obj_new.str_con());
                         objConn.Open();
@@ -80,6 +82,7 @@ namespace edicenter
                         objINTSet.InsertCommand.Parameters.AddWithValue("@mail", valueBF[1].ToString().Trim());
                         objINTSet.InsertCommand.Parameters.AddWithValue("@mrp_user", Session["ULogin"].ToString().Trim());
                         objINTSet.InsertCommand.ExecuteNonQuery();
+                        objConn.Close();
 
                         if (String.Compare(Session["email_event"].ToString(), "0") == 0)
                             Session["email_update_page"] = "1";
