@@ -37,7 +37,7 @@ namespace edicenter
         {
             try
             {
-                if (String.Compare(Session["session_flow"].ToString(), "email") == 0 && String.Compare(Session["email_update"].ToString(), "1") == 0)
+                if (Session["LEVELS"].ToString() == "3" && Session["TYPES"].ToString() == "P" && String.Compare(Session["session_flow"].ToString(), "email") == 0 && String.Compare(Session["email_update"].ToString(), "1") == 0)
                 {
                     Session["email_update"] = "0";
                     String DC = (Request["DC"]);
@@ -94,6 +94,10 @@ namespace edicenter
             catch
             {
                 Response.Redirect("Default.aspx");
+            }
+            finally
+            {
+                objConn.Close();
             }
 
             try
