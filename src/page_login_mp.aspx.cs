@@ -145,6 +145,8 @@ namespace edicenter
                     Session["swPlanOrder"] = "1";
                     Session["CheckMP_Confirm"] = "1";      //  ***  FOR .net แสดง รายการ Plan ที่อนุมัติแล้ว ***
 
+                    try
+                    {
                     string DC = Request["DC"]; //  เรียกข้อมูลที่ส่งมา
                     int stent_comp = DC.IndexOf("_", 0);
                     string V_vender = DC.Substring(0, stent_comp);
@@ -161,6 +163,14 @@ namespace edicenter
                     Session["mp_plant"] = P_plnat;
                     Session["mp_dateFrm"] = P_date_f;
                     Session["mp_dateTo"] = P_date_t;
+                    }
+                    catch
+                    {
+                    }
+                }
+                finally
+                {
+                    objConn.Close();
                 }
             }
         }
@@ -317,6 +327,7 @@ namespace edicenter
                                 }
                             }
                             dr2.Close();
+                            objConn2.Close();
 
                             if (objlistshow2.Count > 0)
                             {
@@ -352,6 +363,10 @@ namespace edicenter
                     }
                     catch {
                          Response.Redirect("Default.aspx");
+                    }
+                    finally
+                    {
+                        objConn.Close();
                     }
                 }
                 else
@@ -450,6 +465,10 @@ namespace edicenter
                     catch
                     {
                         Response.Redirect("Default.aspx");
+                    }
+                    finally
+                    {
+                        objConn.Close();
                     }
                 }
             }

@@ -56,10 +56,10 @@ namespace edicenter
                 ddlF.Items.Add("MP Firm");
                 ddlF.Items.Add("Vender Firm");
 
-                if (Session["mp_login"] == "1")
+                if (Session["mp_login"] == "1" && Session["mp_dateFrm"] != null)
                 {
                     // Opened by page_login_mp's link: vendor and dates (ddMMyyyy) are searched
-                    // at once with the first event.
+                    // at once with the first event. Its page opened without a link sets none.
                     Session["mp_login"] = "0";
                     string dateFrm = Session["mp_dateFrm"].ToString();
                     string dateTo = Session["mp_dateTo"].ToString();
