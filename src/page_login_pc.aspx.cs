@@ -37,6 +37,7 @@ namespace edicenter
                         objConn.Open();
 
                         insert_logNew(V_ulogin, V_us_name, V_vender_id, "YES", V_site_n);
+                        objConn.Close();
 
                         Session.Abandon();
 
@@ -144,6 +145,8 @@ namespace edicenter
                     Session["swPlanOrder"] = "1";
                     Session["CheckMP_Confirm"] = "1";      //  ***  FOR .net แสดง รายการ Plan ที่อนุมัติแล้ว ***
 
+                    try
+                    {
                     string DC = Request["DC"]; //  เรียกข้อมูลที่ส่งมา
                     int stent_comp = DC.IndexOf("_", 0);
                     string V_vender = DC.Substring(0, stent_comp);
@@ -160,6 +163,10 @@ namespace edicenter
                     Session["pc_plant"] = P_plnat;
                     Session["pc_dateFrm"] = P_date_f;
                     Session["pc_dateTo"] = P_date_t;
+                    }
+                    catch
+                    {
+                    }
                 }
             }
         }
@@ -318,6 +325,7 @@ namespace edicenter
                                 }
                             }
                             dr2.Close();
+                            objConn2.Close();
 
                             if (objlistshow2.Count > 0)
                             {
@@ -353,6 +361,10 @@ namespace edicenter
                     catch
                     {
                         Response.Redirect("Default.aspx");
+                    }
+                    finally
+                    {
+                        objConn.Close();
                     }
                 }
                 else
@@ -462,6 +474,10 @@ namespace edicenter
                     catch
                     {
                         Response.Redirect("Default.aspx");
+                    }
+                    finally
+                    {
+                        objConn.Close();
                     }
                 }
                 else
