@@ -106,6 +106,10 @@ namespace edicenter
                 Session["CheckMP_Confirm"] = "0";
                 Response.Redirect("Default.aspx");
             }
+            finally
+            {
+                objConn.Close();
+            }
 
             // Cleared so that opening this page again does not toggle the lock unless the flag is
             // set anew.
