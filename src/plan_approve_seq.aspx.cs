@@ -84,7 +84,7 @@ namespace edicenter
 					}
 					checkItem = str_ + checkItem;
 				}
-				lblItem.Text = checkItem;
+				lblItem.Text = HttpUtility.HtmlEncode(checkItem);
 				// The padded item is what every query binds as @item, so the stored Item values
 				// must use the same five-character zero-padded form.
 				Session["selectItem"] = checkItem;
@@ -229,6 +229,9 @@ namespace edicenter
 			string stQry = "";
 				objConn = new SqlConnection(obj_new.str_con());
 				objConn.Open();
+				SqlConnection approveConn = objConn;
+				try
+				{
 				// Only the first matching row is read. Its Date, StatusAck, CKD and F0 land in
 				// dataMax at indexes 0 to 3, and every later decision in this handler rests on
 				// that one row. The filters leave only lines already released by MP (F1Upload = 1)
@@ -482,6 +485,11 @@ namespace edicenter
 					Session["CheckMP_Confirm"] = "0";
 					Response.Redirect("Default.aspx");
 				}
+				}
+				finally
+				{
+					approveConn.Close();
+				}
 		}
 
 		private void AddLogParameters(SqlCommand cmd, string vender, string sa, string dateF, string dateT, string time, string plant, string mail)
@@ -524,6 +532,7 @@ namespace edicenter
 				da.InsertCommand = new SqlCommand(stQry, objConn);
 				AddLogParameters(da.InsertCommand, vender, sa, firstCode, secondCode, thirdCode, plant, strMail);
 				da.InsertCommand.ExecuteNonQuery();
+				objConn.Close();
 			}
 			catch 
 			{
@@ -534,6 +543,7 @@ namespace edicenter
 				da.InsertCommand = new SqlCommand(stQry, objConn);
 				AddLogParameters(da.InsertCommand, vender, sa, firstCode, secondCode, thirdCode, plant, "Overmail");
 				da.InsertCommand.ExecuteNonQuery();
+				objConn.Close();
 			}
 
 			
@@ -629,6 +639,7 @@ namespace edicenter
 
 			myReader.Close();
 			myReader = null;
+			objConn.Close();
 
 			// The result count comes from the bound repeater items, because a data reader has no
 			// row count of its own.
