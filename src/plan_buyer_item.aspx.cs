@@ -147,6 +147,8 @@ namespace edicenter
 
             objConn = new SqlConnection(obj_new.str_con());
             objConn.Open();
+            try
+            {
             if (Session["event_f"] == "FA")
             {
                 if (Session["id_vender"] == "")
@@ -370,6 +372,11 @@ namespace edicenter
                 myRepeater.DataSource = valueSH;
                 myRepeater.DataBind();
                 lblResultSearch.Text = "พบ " + myRepeater.Items.Count + " ข้อมูล";
+            }
+            }
+            finally
+            {
+                objConn.Close();
             }
         }
 
