@@ -501,6 +501,7 @@ namespace edicenter
 				valueAR.Add(objData[4]);
 			}
 			objData.Close();
+			objConn.Close();
 
 			if (valueAR.Count > 0)
 			{
@@ -861,6 +862,7 @@ namespace edicenter
 										}
 									}
 								}
+								objConn.Close();
 							}
 							else
 							{
@@ -971,6 +973,7 @@ namespace edicenter
 				}
 			}
 			objData.Close();
+			objConn.Close();
 
 			if (valueBF.Count > 0)
 			{
