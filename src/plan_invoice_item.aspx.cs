@@ -148,6 +148,10 @@ namespace edicenter
             dateStp += Session["dateStp"].ToString().Trim().Substring(3, 2) + "-";
             dateStp += Session["dateStp"].ToString().Trim().Substring(0, 2);
             objConn = new SqlConnection(obj_new.str_con());
+            ArrayList value = new ArrayList();
+            SqlDataReader objData = null;
+            try
+            {
             objConn.Open();
             // A query is set only for event F2*; for any other value the command text stays empty
             // and ExecuteReader fails.
@@ -160,8 +164,7 @@ namespace edicenter
             objCmd.Parameters.AddWithValue("@SANo", Session["selectSA"].ToString());
             objCmd.Parameters.AddWithValue("@DateStr", dateStr);
             objCmd.Parameters.AddWithValue("@DateStp", dateStp);
-            SqlDataReader objData = objCmd.ExecuteReader();
-            ArrayList value = new ArrayList();
+            objData = objCmd.ExecuteReader();
             while (objData.Read())
             {
                 value.Add(objData[0]);
@@ -177,8 +180,15 @@ namespace edicenter
                 value.Add(objData[10]);
                 value.Add(objData[11]);
             }
-            objData.Close();
-            objConn.Close();
+            }
+            finally
+            {
+                if (objData != null)
+                {
+                    objData.Close();
+                }
+                objConn.Close();
+            }
             // With no rows the repeater is not bound and lblResultSearch keeps its old text.
             if (value.Count > 0)
             {
