@@ -278,6 +278,7 @@ namespace edicenter
 
             objDR.Close();
             objDR = null;
+            objConn.Close();
 
             this.lblResultSearch.Text = "พบ " + Convert.ToString(myRepeater.Items.Count) + " ข้อมูล";
 
@@ -1850,12 +1851,12 @@ namespace edicenter
                 request.UseBinary = true;
                 request.KeepAlive = false;
 
-                FtpWebResponse response = (FtpWebResponse)request.GetResponse();
-
-                Stream responseStream = response.GetResponseStream();
+                using (FtpWebResponse response = (FtpWebResponse)request.GetResponse())
+                using (Stream responseStream = response.GetResponseStream())
                 // File.Create overwrites a file of the same name left by an earlier attempt in
                 // this folder.
-                FileStream writeStream = File.Create(SaveToDir);
+                using (FileStream writeStream = File.Create(SaveToDir))
+                {
 
                 // Copies in 32 KB chunks until Read returns 0, which marks the end of the stream.
                 int Length = 32768;
@@ -1871,6 +1872,7 @@ namespace edicenter
                 writeStream.Close();
                 responseStream.Close();
                 response.Close();
+                }
 
                 // This point is reached only after every stream is closed, so 1 means the local
                 // file is complete.
