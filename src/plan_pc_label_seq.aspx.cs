@@ -264,7 +264,7 @@ namespace edicenter
             Session["ShowBtnUpAll"] = "";
             bfUpAll = 0;
             string view1 = "";
-            // This connection is stored in a field and is not closed in this method.
+            // This connection is stored in a field and is closed once the repeater is bound.
             objConn = new SqlConnection(obj_new.str_con());
             objConn.Open();
 
@@ -312,6 +312,7 @@ namespace edicenter
             myRepeater.DataBind();
             rdr.Close();
             rdr = null;
+            objConn.Close();
 
             // Items.Count is only known after DataBind, so the count label and the button
             // visibility are set after binding.
@@ -1842,10 +1843,10 @@ namespace edicenter
                 reqFTP.UsePassive = true;
                 reqFTP.UseBinary = true;
                 reqFTP.KeepAlive = false;
-                FtpWebResponse response = (FtpWebResponse)reqFTP.GetResponse();
-                Stream stream = response.GetResponseStream();
-
-                FileStream fs = File.Create(SaveToDir);
+                using (FtpWebResponse response = (FtpWebResponse)reqFTP.GetResponse())
+                using (Stream stream = response.GetResponseStream())
+                using (FileStream fs = File.Create(SaveToDir))
+                {
 
                 // The file is copied in 32 KB chunks until Read returns 0.
                 byte[] buffer = new byte[32 * 1024];
@@ -1858,6 +1859,7 @@ namespace edicenter
                 fs.Close();
                 stream.Close();
                 response.Close();
+                }
                 isflag = 1;
             }
             catch
