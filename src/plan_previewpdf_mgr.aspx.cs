@@ -40,6 +40,21 @@ namespace edicenter
 
         protected void Page_Load(object sender, EventArgs e)
         {
+            try
+            {
+                string UserName = Session["USNAME"].ToString();
+                if (Session["LEVELS"].ToString() == "1" && Session["TYPES"].ToString() == "P")
+                {
+                }
+                else
+                {
+                    Response.Redirect("Default.aspx");
+                }
+            }
+            catch
+            {
+                Response.Redirect("Default.aspx");
+            }
             Session["checkPDF"] = "1";
             int allC = 0;
             bfUpAll = 0;
@@ -99,21 +114,6 @@ namespace edicenter
             catch
             {
                 Session["checkPDF"] = "0";
-            }
-            try
-            {
-                string UserName = Session["USNAME"].ToString();
-                if (Session["LEVELS"].ToString() == "1" && Session["TYPES"].ToString() == "P")
-                {
-                }
-                else
-                {
-                    Response.Redirect("Default.aspx");
-                }
-            }
-            catch
-            {
-                Response.Redirect("Default.aspx");
             }
 
             if (Session["checkPDF"] == "0")
@@ -233,6 +233,7 @@ namespace edicenter
             myRepeater.DataBind();
             dr.Close();
             dr = null;
+            objConn.Close();
             lblResultSearch.Text = "พบ " + Convert.ToString(myRepeater.Items.Count) + " ข้อมูล";
             if (myRepeater.Items.Count > 0)
             {
@@ -1350,9 +1351,10 @@ namespace edicenter
                 ftpRequest.UsePassive = true;
                 ftpRequest.UseBinary = true;
                 ftpRequest.KeepAlive = false;
-                FtpWebResponse ftpResponse = (FtpWebResponse)ftpRequest.GetResponse();
-                Stream ftpStream = ftpResponse.GetResponseStream();
-                FileStream localFileStream = File.Create(SaveToDir);
+                using (FtpWebResponse ftpResponse = (FtpWebResponse)ftpRequest.GetResponse())
+                using (Stream ftpStream = ftpResponse.GetResponseStream())
+                using (FileStream localFileStream = File.Create(SaveToDir))
+                {
                 byte[] byteBuffer = new byte[32768];
                 int bytesRead;
                 while ((bytesRead = ftpStream.Read(byteBuffer, 0, byteBuffer.Length)) > 0)
@@ -1362,6 +1364,7 @@ namespace edicenter
                 localFileStream.Close();
                 ftpStream.Close();
                 ftpResponse.Close();
+                }
                 dd = 1;
             }
             catch { }
