@@ -44,6 +44,23 @@ namespace edicenter
 
             try
             {
+                string xxx = Session["USNAME"].ToString();
+                //เช็ค level
+                if ((Session["LEVELS"].ToString() == "2") && (Session["TYPES"].ToString() == "P"))
+                {
+                }
+                else
+                {
+                    Response.Redirect("Default.aspx");
+                }
+            }
+            catch
+            {
+                Response.Redirect("Default.aspx");
+            }
+
+            try
+            {
                 Session["refresh_plan_upload"] = Request["DC"];
                 string str = Request["DC"];
                 Session["ShipDate"] = str.Substring(0, 4) + "-" + str.Substring(4, 2) + "-" + str.Substring(6, 2);
@@ -93,23 +110,6 @@ namespace edicenter
             catch
             {
                 Session["checkPDF"] = "0";
-            }
-
-            try
-            {
-                string xxx = Session["USNAME"].ToString();
-                //เช็ค level
-                if ((Session["LEVELS"].ToString() == "2") && (Session["TYPES"].ToString() == "P"))
-                {
-                }
-                else
-                {
-                    Response.Redirect("Default.aspx");
-                }
-            }
-            catch
-            {
-                Response.Redirect("Default.aspx");
             }
 
             if (Session["checkPDF"] == "0")
@@ -337,6 +337,7 @@ namespace edicenter
             myRepeater.DataBind();
             dr.Close();
             dr = null;
+            objConn.Close();
             lblResultSearch.Text = "พบ " + (System.Convert.ToString(myRepeater.Items.Count)) + " ข้อมูล";
 
             if (myRepeater.Items.Count > 0)
@@ -1430,10 +1431,10 @@ namespace edicenter
                 requestFileDownload.UseBinary = true;
                 requestFileDownload.KeepAlive = false;
 
-                FtpWebResponse responseFileDownload = (FtpWebResponse)requestFileDownload.GetResponse();
-
-                Stream responseStream = responseFileDownload.GetResponseStream();
-                FileStream writeStream = File.Create(SaveToDir);
+                using (FtpWebResponse responseFileDownload = (FtpWebResponse)requestFileDownload.GetResponse())
+                using (Stream responseStream = responseFileDownload.GetResponseStream())
+                using (FileStream writeStream = File.Create(SaveToDir))
+                {
 
                 int Length = 32768;
                 Byte[] buffer = new Byte[Length];
@@ -1448,6 +1449,7 @@ namespace edicenter
                 writeStream.Close();
                 responseStream.Close();
                 responseFileDownload.Close();
+                }
                 iCheckEror = 1;
             }
             catch
