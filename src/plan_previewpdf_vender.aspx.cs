@@ -64,6 +64,23 @@ namespace edicenter
             int dupFolder = 0;
             bfUpAll = 0;
 
+            try
+            {
+                string strUser = Session["USNAME"].ToString();
+
+                if ((Session["LEVELS"].ToString() == "0") && (Session["TYPES"].ToString() == "P"))
+                {
+                }
+                else
+                {
+                    Response.Redirect("Default.aspx");
+                }
+            }
+            catch
+            {
+                Response.Redirect("Default.aspx");
+            }
+
             btnDLAll.Visible = false;
             btnDLSH.Visible = false;
             btnDLLB.Visible = false;
@@ -122,23 +139,6 @@ namespace edicenter
             catch
             {
                 Session["checkPDF"] = "0";
-            }
-
-            try
-            {
-                string strUser = Session["USNAME"].ToString();
-
-                if ((Session["LEVELS"].ToString() == "0") && (Session["TYPES"].ToString() == "P"))
-                {
-                }
-                else
-                {
-                    Response.Redirect("Default.aspx");
-                }
-            }
-            catch
-            {
-                Response.Redirect("Default.aspx");
             }
 
             if (Session["checkPDF"] == "0")
@@ -268,6 +268,7 @@ namespace edicenter
             myRepeater.DataBind();
             dr.Close();
             dr = null;
+            objConn.Close();
 
             lblResultSearch.Text = "พบ " + Convert.ToString(myRepeater.Items.Count) + " ข้อมูล";
             if (myRepeater.Items.Count > 0)
@@ -1446,9 +1447,10 @@ namespace edicenter
                 reqFtp.UsePassive = true;
                 reqFtp.UseBinary = true;
                 reqFtp.KeepAlive = false;
-                FtpWebResponse response = (FtpWebResponse)reqFtp.GetResponse();
-                Stream responseStream = response.GetResponseStream();
-                FileStream writeStream = File.Create(SaveToDir);
+                using (FtpWebResponse response = (FtpWebResponse)reqFtp.GetResponse())
+                using (Stream responseStream = response.GetResponseStream())
+                using (FileStream writeStream = File.Create(SaveToDir))
+                {
                 int Length = 32768;
                 Byte[] buffer = new Byte[Length];
                 int bytesRead = responseStream.Read(buffer, 0, Length);
@@ -1460,6 +1462,7 @@ namespace edicenter
                 writeStream.Close();
                 responseStream.Close();
                 response.Close();
+                }
                 val_ = 1;
             }
             catch { }
