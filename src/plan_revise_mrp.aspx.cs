@@ -135,6 +135,8 @@ namespace edicenter
             myRepeater.Visible = true;
             objConn = new SqlConnection(obj_new.str_con());
             objConn.Open();
+            try
+            {
             string Strsql = "";
             // Both header queries return the columns in the same order (SANo, Item, vendor, SAKey,
             // Company), so the ar indexes below work for either table.
@@ -213,6 +215,11 @@ namespace edicenter
             else
             {
                 Response.Redirect("page_login.aspx");
+            }
+            }
+            finally
+            {
+                objConn.Close();
             }
 
 
