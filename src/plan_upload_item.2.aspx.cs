@@ -28,6 +28,8 @@ namespace edicenter
         /// </summary>
         public string ExcelA2()
         {
+            OleDbConnection oConn = null;
+            Microsoft.Office.Interop.Excel.Application excelApp = null;
 
             try
             {
@@ -191,7 +193,7 @@ namespace edicenter
                 string path = Server.MapPath("~" +
                     "/" + strSerB + "/" + "Plan.xlsx");
                 connectionString = string.Format(connectionString, path, "No");
-                OleDbConnection oConn = new OleDbConnection(connectionString);
+                oConn = new OleDbConnection(connectionString);
                 string[] colDetail = new string[40] { "C", "D", "E", "F", "G", "H", "I", "J", "K", "L", "M", "N", "O", "P", "Q", "R", "S", "T", "U", "V", "W", "X", "Y", "Z", "AA", "AB", "AC", "AD", "AE", "AF", "AG", "AH", "AI", "AJ", "AK", "AL", "AM", "AN", "AO", "AP" };
                 // Session["dateStr"] is read as dd/MM/yyyy. Month is characters 3-4 and year is
                 // from index 6 onward.
@@ -690,7 +692,7 @@ namespace edicenter
                 oConn.Close();
                 
                 // Excel COM 
-                var excelApp = new Microsoft.Office.Interop.Excel.Application();
+                excelApp = new Microsoft.Office.Interop.Excel.Application();
                 var excelWorkbookII = excelApp.Workbooks.Open(Server.MapPath("~" +
                 "/" + strSerB + "/" + "Plan.xlsx"));
                 Microsoft.Office.Interop.Excel.Worksheet excelWorksheet = excelWorkbookII.ActiveSheet;
@@ -757,6 +759,7 @@ namespace edicenter
                 excelWorkbookII.Save();
                 excelWorkbookII.Close();
                 excelApp.Quit();
+                excelApp = null;
 
                 // Return file
                 string file1 = Session["dateStr"].ToString().Trim().Substring(6) + "-";
@@ -773,6 +776,16 @@ namespace edicenter
             }
             catch (Exception ex)
             {
+                if (oConn != null)
+                    oConn.Close();
+                if (excelApp != null)
+                {
+                    try
+                    {
+                        excelApp.Quit();
+                    }
+                    catch (Exception) { }
+                }
                 return "";
             }
         }
