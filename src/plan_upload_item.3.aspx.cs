@@ -94,6 +94,7 @@ namespace edicenter
                     }
                 }
                 objReader1.Close();
+                objConnM.Close();
                 if (arrRead1.Count > 0)
                 {
                     int cs = 0;
@@ -139,6 +140,7 @@ namespace edicenter
                     arrRead1AMM.Add(objReaderAMM[0].ToString().Trim());
                 }
                 objReaderAMM.Close();
+                objConnMail.Close();
                 if (arrRead1AMM.Count > 0)
                 {
                     strvcTel1 = arrRead1AMM[0].ToString().Trim();
