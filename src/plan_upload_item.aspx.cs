@@ -38,6 +38,7 @@ namespace edicenter
                 idx.Add((objRs[0].ToString().Trim()));
             }
             objRs.Close();
+            objConn.Close();
 
             // Counts earlier log rows for the same vendor, month, planner/plant, event and
             // agreement. The count is taken before this send is logged, so the first send shows
@@ -134,6 +135,7 @@ namespace edicenter
                         Adapter2.InsertCommand.Parameters.AddWithValue("@eventF", Session["event_f"].ToString());
                         Adapter2.InsertCommand.Parameters.AddWithValue("@sa_no", lblSANo.Text.Trim());
                         Adapter2.InsertCommand.ExecuteNonQuery();
+                        objConn.Close();
 
                         string alert = "";
                         if (Session["event_f"] == "F1")
@@ -198,6 +200,7 @@ namespace edicenter
                     aList.Add((objRs[0].ToString().Trim()));
                 }
                 objRs.Close();
+                objConn.Close();
                 // An empty address list skips sending and yields 2.
                 if (aList.Count > 0)
                 {
