@@ -252,6 +252,7 @@ namespace edicenter
 
             myReader.Close();
             myReader = null;
+            objConn.Close();
 
             // The count comes from the repeater items, because a SqlDataReader gives no row count
             // before it is read.
@@ -1804,10 +1805,10 @@ namespace edicenter
                 request.UseBinary = true;
                 request.KeepAlive = false;
 
-                FtpWebResponse response = (FtpWebResponse)request.GetResponse();
-
-                Stream responseStream = response.GetResponseStream();
-                FileStream fs = File.Create(SaveToDir);
+                using (FtpWebResponse response = (FtpWebResponse)request.GetResponse())
+                using (Stream responseStream = response.GetResponseStream())
+                using (FileStream fs = File.Create(SaveToDir))
+                {
                 byte[] buffer = new byte[32 * 1024];
                 int read;
 
@@ -1818,6 +1819,7 @@ namespace edicenter
                 fs.Close();
                 responseStream.Close();
                 response.Close();
+                }
                 SvData = 1;
             }
             catch { }
