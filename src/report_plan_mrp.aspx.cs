@@ -332,6 +332,13 @@ namespace edicenter
                 Session["event_f"] = "F2*";
             }
 
+            if ((tdatefrm ?? "").Length < 10 || (tdateto ?? "").Length < 10)
+            {
+                ClearReport();
+                ShowMessage("โปรดใส่ข้อมูลวันเดือนปีให้ถูกต้อง", this.Page);
+                return;
+            }
+
             // A return of 0 means the start date is after the end date. Equal dates pass.
             count = CheckCalandar_FromTxtbox(tdatefrm, tdateto);
 
