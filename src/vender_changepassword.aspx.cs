@@ -103,6 +103,8 @@ namespace edicenter
                     {
                         pass_confirm.Add(rdMax[0].ToString().Trim());
                     }
+                    rdMax.Close();
+                    objConn.Close();
                     if (pass_confirm.Count > 0)
                     {
                         if (string.Compare(txtOldPass.Text, pass_confirm[0].ToString()) == 0)
@@ -219,6 +221,7 @@ namespace edicenter
                                         UpdateCmd.UpdateCommand.Parameters.AddWithValue("@password_vender", txtConNewPass.Text);
                                         UpdateCmd.UpdateCommand.Parameters.AddWithValue("@user_vender", user_login);
                                         UpdateCmd.UpdateCommand.ExecuteNonQuery();
+                                        objConn.Close();
                                         ShowMessage("อัพเดทรหัส Password เสร็จเรียบร้อย", this.Page);
                                     }
                                     else
