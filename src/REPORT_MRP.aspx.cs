@@ -215,6 +215,13 @@ namespace edicenter
                 Session["event_f"] = "F2*I";
             }
 
+            if ((tdatefrm ?? "").Length < 10 || (tdateto ?? "").Length < 10)
+            {
+                ClearReport();
+                ShowMessage("โปรดใส่ข้อมูลวันเดือนปีให้ถูกต้อง", this.Page);
+                return;
+            }
+
             // A result of 0 means the start date is later than the end date. Equal dates pass the
             // check.
             Get_Check_SDate = CheckCalandar_FromTxtbox(tdatefrm, tdateto);
