@@ -69,7 +69,7 @@ namespace edicenter {
                 pr_no = gen + pr_no;
             }
             
-            lblItem.Text = pr_no;
+            lblItem.Text = HttpUtility.HtmlEncode(pr_no);
 
             Session["selectItem"] = pr_no;
             // The padded item is stored trimmed because later queries and the ERP call read it
@@ -333,6 +333,7 @@ namespace edicenter {
                     // plant "1100" gives "A01P1100". The same key finds the mail recipients here
                     // and is stored as mrp_user in the log.
                     string mP_A = lstData[4].ToString() + "P" + lblPlant.Text.Trim();
+                    objConn.Close();
                     objConn = new SqlConnection(obj_new.str_con());
                     objConn.Open();
 
@@ -387,6 +388,7 @@ namespace edicenter {
                         dsX1.UpdateCommand.Parameters.AddWithValue("@dStr", dStrA);
                         dsX1.UpdateCommand.Parameters.AddWithValue("@dStp", dStpA);
                         dsX1.UpdateCommand.ExecuteNonQuery();
+                        objConn.Close();
 
                         InsertLogSend(lstMail, lblVender.Text.Trim(), lblSANo.Text.Trim(), Session["dateStr"].ToString(), Session["dateStp"].ToString(), mP_A);
                         Session["CheckMP_Confirm"] = "1";
@@ -397,6 +399,7 @@ namespace edicenter {
                     return;
 
                     string mP_A = lstData[4].ToString() + "P" + lblPlant.Text.Trim();
+                    objConn.Close();
                     objConn = new SqlConnection(obj_new.str_con());
                     objConn.Open();
 
@@ -439,6 +442,7 @@ namespace edicenter {
                         dsX1.UpdateCommand.Parameters.AddWithValue("@dStr", dStrA);
                         dsX1.UpdateCommand.Parameters.AddWithValue("@dStp", dStpA);
                         dsX1.UpdateCommand.ExecuteNonQuery();
+                        objConn.Close();
 
                         InsertLogSend(lstMail, lblVender.Text.Trim(), lblSANo.Text.Trim(), Session["dateStr"].ToString(), Session["dateStp"].ToString(), mP_A);
                         Session["CheckMP_Confirm"] = "1";
@@ -493,6 +497,7 @@ namespace edicenter {
                 dsX3.InsertCommand.Parameters.AddWithValue("@mail", validEmail);
                 dsX3.InsertCommand.Parameters.AddWithValue("@pcUser", Session["ULogin"].ToString().Trim());
                 dsX3.InsertCommand.ExecuteNonQuery();
+                objConn.Close();
 
             }
             catch {
@@ -514,6 +519,7 @@ namespace edicenter {
                 dsX3.InsertCommand.Parameters.AddWithValue("@sa", sa);
                 dsX3.InsertCommand.Parameters.AddWithValue("@pcUser", Session["ULogin"].ToString().Trim());
                 dsX3.InsertCommand.ExecuteNonQuery();
+                objConn.Close();
             }
 
         }
@@ -600,6 +606,7 @@ namespace edicenter {
 
             reader.Close();
             reader = null;
+            objConn.Close();
 
             lblResultSearch.Text = "พบ " + Convert.ToString(myRepeater.Items.Count) + " ข้อมูล";
 
