@@ -325,9 +325,10 @@ namespace edicenter
                 request.UseBinary = true;
                 request.KeepAlive = false;
 
-                response = (System.Net.FtpWebResponse)request.GetResponse();
-                stream = response.GetResponseStream();
-                fileStream = System.IO.File.Create(SaveToDir);
+                using (response = (System.Net.FtpWebResponse)request.GetResponse())
+                using (stream = response.GetResponseStream())
+                using (fileStream = System.IO.File.Create(SaveToDir))
+                {
 
                 byte[] buffer = new byte[32 * 1024];
                 int read;
@@ -339,6 +340,7 @@ namespace edicenter
                 fileStream.Close();
                 stream.Close();
                 response.Close();
+                }
             }
             catch
             {
