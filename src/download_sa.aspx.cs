@@ -275,9 +275,10 @@ namespace edicenter
                 request.UsePassive = true;
                 request.UseBinary = true;
                 request.KeepAlive = false;
-                FtpWebResponse response = (FtpWebResponse)request.GetResponse();
-                Stream responseStream = response.GetResponseStream();
-                FileStream writeStream = File.Create(SaveToDir);
+                using (FtpWebResponse response = (FtpWebResponse)request.GetResponse())
+                using (Stream responseStream = response.GetResponseStream())
+                using (FileStream writeStream = File.Create(SaveToDir))
+                {
                 int Length = 32768;
                 Byte[] buffer = new Byte[Length];
                 int bytesRead = responseStream.Read(buffer, 0, Length);
@@ -289,6 +290,7 @@ namespace edicenter
                 writeStream.Close();
                 responseStream.Close();
                 response.Close();
+                }
             }
             catch { ShowMessage("ไม่พบข้อมูล", this.Page); }
         }
