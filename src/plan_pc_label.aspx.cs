@@ -1459,13 +1459,10 @@ namespace edicenter
                 ftpClient.UseBinary = true;
                 ftpClient.KeepAlive = false;
 
-                FtpWebResponse response = (FtpWebResponse)ftpClient.GetResponse();
-
-                Stream ftpStream = response.GetResponseStream();
-
-
-
-                FileStream targetStream = File.Create(SaveToDir);
+                using (FtpWebResponse response = (FtpWebResponse)ftpClient.GetResponse())
+                using (Stream ftpStream = response.GetResponseStream())
+                using (FileStream targetStream = File.Create(SaveToDir))
+                {
 
                 //PDF
                 byte[] buffer = new byte[32 * 1024];
@@ -1480,6 +1477,7 @@ namespace edicenter
                 targetStream.Close();
                 ftpStream.Close();
                 response.Close();
+                }
 
                 cnt = 1;
             }
