@@ -1225,12 +1225,12 @@ private const bool USE_SYSTEM_CREDENTIALS = true;
                 reqFTP1.UsePassive = true;
                 reqFTP1.UseBinary = true;
                 reqFTP1.KeepAlive = false;
-                FtpWebResponse response = (FtpWebResponse)reqFTP1.GetResponse();
-                Stream responseStream = response.GetResponseStream();
-
+                using (FtpWebResponse response = (FtpWebResponse)reqFTP1.GetResponse())
+                using (Stream responseStream = response.GetResponseStream())
                 // File.Create overwrites an existing file of the same name, so a retry replaces
                 // any partial file left by an earlier attempt.
-                FileStream fs = File.Create(SaveToDir);
+                using (FileStream fs = File.Create(SaveToDir))
+                {
                 byte[] buffer = new byte[32 * 1024];
                 int read;
                 while ((read = responseStream.Read(buffer, 0, buffer.Length)) > 0)
@@ -1241,6 +1241,7 @@ private const bool USE_SYSTEM_CREDENTIALS = true;
 
                 responseStream.Close();
                 response.Close();
+                }
 
                 result = 1;
             }
