@@ -140,6 +140,7 @@ namespace edicenter
                         if (SendMail_output != 0)
                         {
                             myDALog.InsertCommand.ExecuteNonQuery();
+                            objConn.Close();
                             objConn = new SqlConnection(obj_new.str_con());
                             objConn.Open();
 
@@ -174,6 +175,7 @@ namespace edicenter
                     }
                     else //excuted log send mail
                     {
+                        objConn.Close();
                         objConn = new SqlConnection(obj_new.str_con());
                         objConn.Open();
                         String strSql = "SELECT SANo,Item FROM tb_planing_plan WHERE indexes = @indexes";
@@ -211,6 +213,10 @@ namespace edicenter
             {
                 Session["CheckMP_Confirm"] = "0";
                 Response.Redirect("Default.aspx");
+            }
+            finally
+            {
+                objConn.Close();
             }
             Session["ShowPageMPConfirm"] = "0";
         }
