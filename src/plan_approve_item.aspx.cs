@@ -203,6 +203,7 @@ namespace edicenter
                 value.Add(MyReader[16]);
             }
             MyReader.Close();
+            objConn.Close();
 
             if (value.Count > 0)
             {
