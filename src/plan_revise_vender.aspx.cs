@@ -177,6 +177,7 @@ public partial class plan_revise_vender : System.Web.UI.Page
             myRepeater.DataBind();
             dtr.Close();
             dtr = null;
+            objConn.Close();
 
             // The count shown is the number of bound repeater items, that is, the number of
             // grouped lines.
