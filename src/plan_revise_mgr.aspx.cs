@@ -112,8 +112,6 @@ namespace edicenter
         public void BindData_New()
         {
             myRepeater.Visible = true;
-            // The connection opened here is not closed in this method. It stays open until the
-            // page object is collected.
             objConn = new SqlConnection(obj_new.str_con());
             objConn.Open();
 
@@ -203,6 +201,7 @@ namespace edicenter
                 myRepeater.DataBind();
                 objReader_2.Close();
                 objReader_2 = null;
+                objConn.Close();
 
                 // Items.Count is the number of rows shown after binding. The Thai text around it
                 // reads as "found N records".
