@@ -490,6 +490,7 @@ namespace edicenter
             myRepeater.DataBind();
             read_data.Close();
             read_data = null;
+            objConn.Close();
 
             lblResultSearch.Text = "พบ " + Convert.ToString(myRepeater.Items.Count) + " ข้อมูล";
 
