@@ -108,6 +108,23 @@ public class LoginTests
     }
 
     [Fact]
+    public void MailLinkLoginPagesOpenedWithoutALinkStillLogIn()
+    {
+        // slip: without the link's DC both pages answered HTTP 500 instead of the login form
+        Seed.User("Q64_1001", "secret1234", "3", "1001");
+        Seed.User("pcnolink", "secret1234", "2");
+        foreach (var (page, user, plant, home) in new[] { ("page_login_mp.aspx", "Q64_1001", "1001", "plan_upload_home.aspx"),
+                                                          ("page_login_pc.aspx", "pcnolink", "0000", "plan_buyer_home.aspx") })
+        {
+            var browser = new Browser();
+            browser.Get(page);
+            browser.Post("btnSubmit", new() { ["txtUser"] = user, ["txtPass"] = "secret1234", ["ddlPlant"] = plant });
+            browser.Get(System.Text.RegularExpressions.Regex.Match(browser.Html, @"window\.open\('([^']+)'").Groups[1].Value);
+            Assert.Equal((System.Net.HttpStatusCode.OK, true), (browser.Status, browser.Url.EndsWith(home)));
+        }
+    }
+
+    [Fact]
     public void ChangePasswordOfInternalUserAndVendor()
     {
         var user = Seed.LoggedIn("chpwuser", "2");

@@ -10,6 +10,7 @@ public class ReportTests
 {
     const string DateOrder = "คุณเลือกวันเดือนปีเริ่มต้นค้นหามากกว่าวันเดือนปีที่สิ้นสุดค้นหา";
     const string NeedMrpPlant = "คุณต้องใส่รหัส MRP และ Plant";
+    const string BadDate = "โปรดใส่ข้อมูลวันเดือนปีให้ถูกต้อง";
 
     /// <summary>A forecast line (tb_planing_plan); seq names the row in the report.</summary>
     static void Plan(string seq, string vender, string mrp, string plant, string date, string status = "F1", int workOn = 1) =>
@@ -96,6 +97,9 @@ public class ReportTests
         Assert.Equal(["อนุญาตให้เลือกโหลด MP Firm โดยต้องไม่เลือกโหลดข้ามเดือนกัน"], b.Alerts());
         b.Post("btnSearch", new() { ["_dateFrm"] = "10-05-2017", ["_dateTo"] = "01-05-2017" });
         Assert.Equal([DateOrder], b.Alerts());
+        // slip: a date left empty answered HTTP 500
+        b.Post("btnSearch", new() { ["_dateFrm"] = "", ["_dateTo"] = "31-05-2017" });
+        Assert.Equal([BadDate], b.Alerts());
     }
 
     [Fact]
@@ -159,6 +163,9 @@ public class ReportTests
         Assert.Empty(Column(b, "Sequence_"));
         b.Post("btnSearch", new() { ["txtPlant"] = "1004", ["_dateFrm"] = "01-07-2017", ["_dateTo"] = "01-08-2017" });
         Assert.Equal(["อนุญาตให้เลือกโหลด Invoice Complete โดยต้องไม่เลือกโหลดข้ามเดือนกัน"], b.Alerts());
+        // slip: a date left empty, or typed without leading zeros, answered HTTP 500
+        b.Post("btnSearch", new() { ["_dateFrm"] = "", ["_dateTo"] = "31-07-2017" });
+        Assert.Equal([BadDate], b.Alerts());
 
         var v = Seed.VendorLoggedIn("0000017121");
         Assert.Contains("href='report_invoice_vender.aspx'", v.Html);
@@ -167,6 +174,8 @@ public class ReportTests
         Assert.Equal(["i1", "i3"], Column(v, "Sequence_"));
         v.Post("btnSearch", new() { ["txtSearchDate"] = "31-07-2017", ["txtSearchDateLast"] = "01-07-2017" });
         Assert.Equal([DateOrder], v.Alerts());
+        v.Post("btnSearch", new() { ["txtSearchDate"] = "1-7-2017", ["txtSearchDateLast"] = "31-7-2017" });
+        Assert.Equal([BadDate], v.Alerts());
     }
 
     [Fact]
