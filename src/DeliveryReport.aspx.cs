@@ -360,6 +360,7 @@ namespace edicenter
                     arrText.Add(objReader1[1].ToString().Trim());
                 }
                 objReader1.Close();
+                objConn.Close();
 
                 if (arrText.Count > 0)
                 {
@@ -660,6 +661,7 @@ namespace edicenter
                 // match-nothing vendor filter.
                 ddlVender.Items.Add("None");
             }
+            objConn.Close();
         }
 
         /// <summary>
@@ -777,6 +779,7 @@ namespace edicenter
                 arrText.Add(objReader[1].ToString().Trim());
             }
             objReader.Close();
+            objConn.Close();
 
             if (arrText.Count > 0)
             {

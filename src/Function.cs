@@ -19,6 +19,7 @@ namespace edicenter
         public string SAMaster = "";
         static readonly string EDIFiles = System.IO.Path.GetFullPath(System.Web.HttpRuntime.AppDomainAppPath + System.Configuration.ConfigurationManager.AppSettings["EDIFiles"]);
         static readonly string FtpServer = System.Configuration.ConfigurationManager.AppSettings["files.example"];
+        static readonly string MailPass = System.Configuration.ConfigurationManager.AppSettings["MailPass"];
         public string MRP_FTPDir1 = EDIFiles;
         public string MRP_FTPDir2 = EDIFiles + "/MRP";
         public string MRP_FTPDir3 = EDIFiles + "/MRP/FTP";
@@ -38,19 +39,19 @@ namespace edicenter
         public string FTP_Path_Label = FtpServer + "BC_Document/Client_900/";
         public string FTP_Path_SAForm = FtpServer + "SA_Document/Client_900/";
         public string FTP_User = "root";
-        public string FTP_Pass = "<ftp-password>";
+        public string FTP_Pass = System.Configuration.ConfigurationManager.AppSettings["FTP_Pass"];
         public string FTP_User_1001 = "p1001";
-        public string FTP_Pass_1001 = "<ftp-password-1001>";
+        public string FTP_Pass_1001 = System.Configuration.ConfigurationManager.AppSettings["FTP_Pass_1001"];
         public string FTP_User_1002 = "p1002";
-        public string FTP_Pass_1002 = "<ftp-password-1002>";
+        public string FTP_Pass_1002 = System.Configuration.ConfigurationManager.AppSettings["FTP_Pass_1002"];
         public string FTP_User_1003 = "p1003";
-        public string FTP_Pass_1003 = "<ftp-password-1003>";
+        public string FTP_Pass_1003 = System.Configuration.ConfigurationManager.AppSettings["FTP_Pass_1003"];
         public string FTP_User_1004 = "p1004";
-        public string FTP_Pass_1004 = "<ftp-password-1004>";
+        public string FTP_Pass_1004 = System.Configuration.ConfigurationManager.AppSettings["FTP_Pass_1004"];
         public string FTP_User_1005 = "p1005";
-        public string FTP_Pass_1005 = "<ftp-password-1005>";
+        public string FTP_Pass_1005 = System.Configuration.ConfigurationManager.AppSettings["FTP_Pass_1005"];
         public string FTP_User_1006 = "p1006";
-        public string FTP_Pass_1006 = "<ftp-password-1006>";
+        public string FTP_Pass_1006 = System.Configuration.ConfigurationManager.AppSettings["FTP_Pass_1006"];
 
         public RfcConfigParameters rfc = new RfcConfigParameters();
 
@@ -198,7 +199,7 @@ namespace edicenter
                 Msg.To.Add(emails);
                 Msg.IsBodyHtml = true;
                 // Settings
-                System.Net.NetworkCredential cred = new System.Net.NetworkCredential("edi.notify@mail.example", "<smtp-password>");
+                System.Net.NetworkCredential cred = new System.Net.NetworkCredential("edi.notify@mail.example", MailPass);
                 client.Host = System.Configuration.ConfigurationManager.AppSettings["smtp.gmail.com"];
                 // Port 587 with EnableSsl set means SmtpClient upgrades the plain connection with
                 // STARTTLS before it logs in.
@@ -243,7 +244,7 @@ namespace edicenter
                 Msg.To.Add(emails);
                 Msg.IsBodyHtml = true;
                 client.Host = System.Configuration.ConfigurationManager.AppSettings["smtp.gmail.com"];
-                System.Net.NetworkCredential cred = new System.Net.NetworkCredential("edi.notify@mail.example", "<smtp-password>");
+                System.Net.NetworkCredential cred = new System.Net.NetworkCredential("edi.notify@mail.example", MailPass);
                 client.Port = Int32.Parse(System.Configuration.ConfigurationManager.AppSettings["smtp.gmail.com.port"]);
                 client.EnableSsl = true;
                 client.UseDefaultCredentials = false;
@@ -281,7 +282,7 @@ namespace edicenter
                 Msg.To.Add(emails);
                 Msg.IsBodyHtml = true;
                 client.Host = System.Configuration.ConfigurationManager.AppSettings["smtp.gmail.com"];
-                System.Net.NetworkCredential cred = new System.Net.NetworkCredential("edi.notify@mail.example", "<smtp-password>");
+                System.Net.NetworkCredential cred = new System.Net.NetworkCredential("edi.notify@mail.example", MailPass);
                 client.Port = Int32.Parse(System.Configuration.ConfigurationManager.AppSettings["smtp.gmail.com.port"]);
                 client.EnableSsl = true;
                 client.UseDefaultCredentials = false;
@@ -328,7 +329,7 @@ namespace edicenter
                 Msg.To.Add(emails);
                 Msg.IsBodyHtml = true;
                 client.Host = System.Configuration.ConfigurationManager.AppSettings["smtp.gmail.com"];
-                System.Net.NetworkCredential cred = new System.Net.NetworkCredential("edi.notify@mail.example", "<smtp-password>");
+                System.Net.NetworkCredential cred = new System.Net.NetworkCredential("edi.notify@mail.example", MailPass);
                 client.Port = Int32.Parse(System.Configuration.ConfigurationManager.AppSettings["smtp.gmail.com.port"]);
                 client.EnableSsl = true;
                 client.UseDefaultCredentials = false;
@@ -368,7 +369,7 @@ namespace edicenter
                 Msg.To.Add(emails);
                 Msg.IsBodyHtml = true;
                 client.Host = System.Configuration.ConfigurationManager.AppSettings["smtp.gmail.com"];
-                System.Net.NetworkCredential cred = new System.Net.NetworkCredential("edi.notify@mail.example", "<smtp-password>");
+                System.Net.NetworkCredential cred = new System.Net.NetworkCredential("edi.notify@mail.example", MailPass);
                 client.Port = Int32.Parse(System.Configuration.ConfigurationManager.AppSettings["smtp.gmail.com.port"]);
                 client.EnableSsl = true;
                 client.UseDefaultCredentials = false;
@@ -399,7 +400,7 @@ namespace edicenter
                 Msg.To.Add(emails);
                 Msg.IsBodyHtml = true;
                 client.Host = System.Configuration.ConfigurationManager.AppSettings["smtp.gmail.com"];
-                System.Net.NetworkCredential cred = new System.Net.NetworkCredential("edi.notify@mail.example", "<smtp-password>");
+                System.Net.NetworkCredential cred = new System.Net.NetworkCredential("edi.notify@mail.example", MailPass);
                 client.Port = Int32.Parse(System.Configuration.ConfigurationManager.AppSettings["smtp.gmail.com.port"]);
                 client.EnableSsl = true;
                 client.UseDefaultCredentials = false;

@@ -69,9 +69,10 @@ namespace edicenter
                             objConn = new System.Data.SqlClient.SqlConnection(obj_new.str_con());
                             objConn.Open();
                             string sql9 = "SELECT SAKey_,MRP_Firm_Qty_,MRP_Firm_Date_,QtyDivDown_,QtyDivUp_,Status_Ack_,QtyLk_,Sequence_,ReschedDate_ FROM dbo.tb_planing_status " +
-                                "WHERE indexes_ = @indexes";
+                                "WHERE indexes_ = @indexes AND VenderID_ = @vender";
                             SqlCommand cmd13 = new SqlCommand(sql9, objConn);
                             cmd13.Parameters.AddWithValue("@indexes", txtIDX);
+                            cmd13.Parameters.AddWithValue("@vender", Session["ULogin"].ToString().Trim().PadLeft(10, '0'));
                             SqlDataReader reader13 = cmd13.ExecuteReader();
                             System.Collections.ArrayList ArrayDATA = new System.Collections.ArrayList();
                             while (reader13.Read())

@@ -635,6 +635,7 @@ namespace edicenter
                 test_arr.Add(myReader[10]);
             }
             myReader.Close();
+            objConn.Close();
 
             if (test_arr.Count > 0)
             {

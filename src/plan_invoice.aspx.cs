@@ -304,6 +304,7 @@ namespace edicenter
 
             dr.Close();
             dr = null;
+            objConn.Close();
 
             // The count comes from the bound repeater items, because a reader cannot report its
             // row count in advance.

@@ -201,9 +201,9 @@ namespace edicenter
                         Response.Redirect("Default.aspx");
                     }
                 }
-                catch (Exception ex)
+                catch
                 {
-                    ShowMessage("Z01" + ex.Message, this.Page);
+                    Response.Redirect("Default.aspx");
                 }
                 #endregion
             }

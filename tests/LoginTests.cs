@@ -166,9 +166,10 @@ public class LoginTests
         var browser = Seed.LoggedIn("logoutuser", "3");
         browser.Get("Logout.aspx");
         Assert.EndsWith("Default.aspx", browser.Url);
-        // slip: these seven answered HTTP 500 without a session
+        // slip: these seven answered HTTP 500 without a session, plan_mrp_label its page with an alert
         foreach (var page in new[] { "MainPage.aspx", "editor_changepassword.aspx", "vender_changepassword.aspx", "plan_buyer_home.aspx",
-                                     "plan_approve_home.aspx", "plan_invoice_home.aspx", "download_sa.aspx", "download_sa_vender.aspx" })
+                                     "plan_approve_home.aspx", "plan_invoice_home.aspx", "download_sa.aspx", "download_sa_vender.aspx",
+                                     "plan_mrp_label.aspx" })
         {
             browser.Get(page);
             Assert.Equal((System.Net.HttpStatusCode.OK, true), (browser.Status, browser.Url.EndsWith("Default.aspx")));

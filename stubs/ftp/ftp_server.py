@@ -1,6 +1,6 @@
 # Stand-in for the FTP server files.example, on Debian's pyftpdlib (python3-pyftpdlib).
 # Usage: /usr/bin/python3 ftp_server.py <root folder> [port]   (listens on 127.0.0.1, default 2121)
-# Users and passwords are the literal ones src/Function.cs names; every user has <root> as home,
+# Users are the ones src/Function.cs names, passwords the ones src/Web.config sets; every user has <root> as home,
 # with read/write permission. Passive ports 30000-30100 on 127.0.0.1.
 import logging
 import sys
