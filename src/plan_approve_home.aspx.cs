@@ -1191,8 +1191,9 @@ namespace edicenter
 
                     // mm1 is the month distance between the two 4-digit yymm blocks at the start
                     // of StatusAck, read as chars 0-3 and 5-8. It is added to the current month to
-                    // get the target month.
+                    // get the target month. A negative distance, as from 12 to 01, counts 12 more.
                     int mm1 = (System.Convert.ToInt16(m2t1) - System.Convert.ToInt16(m1t1));
+                    if (mm1 < 0) mm1 += 12;
                     int mm12 = (System.Convert.ToInt16(System.DateTime.Now.Month.ToString()) + mm1);
                     if (mm12 <= 9)
                     {
@@ -1524,7 +1525,8 @@ namespace edicenter
                         {
                             // Only the completion text approves: F2Upload = 1, Version '1' and the
                             // new StatusAck take the row out of the pending set. Any other reply
-                            // leaves it pending.
+                            // leaves it pending. Only the rows the selection took are updated, so a cancelled line
+                            // keeps its status.
                             string q_InsertF2 = "UPDATE dbo.tb_planing_plan";
                             q_InsertF2 += " SET Version='1',F2Upload = 1,StatusAck = @StatusAck";
                             q_InsertF2 += " WHERE Vender = @Vender";
@@ -1532,6 +1534,7 @@ namespace edicenter
                             q_InsertF2 += " AND Item = @Item";
                             q_InsertF2 += " AND WorkOn = 1 ";
                             q_InsertF2 += " AND (Date BETWEEN @DateFrom AND @DateTo) ";
+                            q_InsertF2 += " AND Plant = @Plant AND (StatusAck Like '%F1%' OR StatusAck Like '%F0%') AND NOT (StatusAck Like '%W%') AND NOT (StatusAck Like '%FC%') AND NOT (StatusAck Like '%F1*%') AND NOT (StatusAck Like '%F0*%') AND F1Upload = 1 AND (CKDUpload IS NULL OR CKDUpload <> 1) AND (F0Upload IS NULL OR F0Upload <> 1) AND (F2Upload IS NULL OR F2Upload <> 1) ";
 
                             SqlDataAdapter cmdF2 = new SqlDataAdapter();
                             cmdF2.UpdateCommand = new SqlCommand(q_InsertF2, objConn);
@@ -1540,6 +1543,7 @@ namespace edicenter
                             // practice the '$' was appended before the year/month part, so the
                             // stored value is the status without a trailing separator.
                             cmdF2.UpdateCommand.Parameters.AddWithValue("@StatusAck", _now.Substring(0, _now.Length - 1));
+                            cmdF2.UpdateCommand.Parameters.AddWithValue("@Plant", Session["id_plant"].ToString().Trim());
                             AddItemParameters(cmdF2.UpdateCommand, test_arr[test_i + 6].ToString().Trim(), test_arr[test_i + 2].ToString().Trim(), test_arr[test_i + 3].ToString().Trim(), dfSearch, dlSearch);
                             cmdF2.UpdateCommand.ExecuteNonQuery();
 
@@ -1554,6 +1558,7 @@ namespace edicenter
 
                 // Rebinding after the updates refreshes the list, which now leaves out the rows
                 // flagged above.
+                objConn.Close();
                 BindData_New();
             }
             else
@@ -1561,6 +1566,7 @@ namespace edicenter
                 // An empty pending set sets CheckMP_Confirm to "0", so Page_Load shows the failure
                 // alert on the next visit.
                 Session["CheckMP_Confirm"] = "0";
+                objConn.Close();
                 Response.Redirect("Default.aspx");
             }
         }
@@ -1593,6 +1599,7 @@ namespace edicenter
 
             try
             {
+                objConn.Close();
                 objConn = new SqlConnection(obj_new.str_con());
                 objConn.Open();
 
@@ -1613,6 +1620,7 @@ namespace edicenter
             }
             catch
             {
+                objConn.Close();
                 objConn = new SqlConnection(obj_new.str_con());
                 objConn.Open();
 

@@ -331,8 +331,10 @@ namespace edicenter
 
 
 					// diff_total is the year gap between the two StatusAck blocks, in years. It is
-					// added to the current month number as if it were a count of months.
+					// added to the current month number as if it were a count of months. A negative gap,
+					// as from 12 to 01, counts 12 more.
 					int diff_total = Convert.ToInt16(yy2) - Convert.ToInt16(yy);
+					if (diff_total < 0) diff_total += 12;
 					string CheckUpdate_CycleMM = "";
 					// A cycle month from 1 to 12 is used as is. Above 12 it wraps by modulo 12,
 					// but an exact multiple of 12 keeps its own value. So current month 11 with a
@@ -468,7 +470,8 @@ namespace edicenter
 						{
 							// The status value is concatenated into the SQL text, not bound. It is
 							// built only from digits, '$' and the fixed suffix above.
-							stQry = "UPDATE dbo.tb_planing_plan SET Version='1',F2Upload = 1,StatusAck = '" + send_edi_YRM.Substring(0, send_edi_YRM.Length - 1) + "' WHERE  Vender = @vender AND SANo = @sa AND Item = @item AND WorkOn = 1 AND (Date BETWEEN @dateFrm AND @dateTo) ";
+							// Only the lines the selection above takes are updated, so a cancelled line keeps its status.
+							stQry = "UPDATE dbo.tb_planing_plan SET Version='1',F2Upload = 1,StatusAck = '" + send_edi_YRM.Substring(0, send_edi_YRM.Length - 1) + "' WHERE  Vender = @vender AND SANo = @sa AND Item = @item AND WorkOn = 1 AND (Date BETWEEN @dateFrm AND @dateTo) AND Plant = @plant AND (StatusAck Like '%F1%' OR StatusAck Like '%F0%') AND NOT (StatusAck Like '%W%') AND NOT (StatusAck Like '%FC%') AND NOT (StatusAck Like '%F1*%') AND NOT (StatusAck Like '%F0*%') AND F1Upload = 1 AND (CKDUpload IS NULL OR CKDUpload <> 1) AND (F0Upload IS NULL OR F0Upload <> 1) AND (F2Upload IS NULL OR F2Upload <> 1) ";
 							SqlDataAdapter da = new SqlDataAdapter();
 							da.UpdateCommand = new SqlCommand(stQry, objConn);
 							AddPlanParameters(da.UpdateCommand, dirPath, dirPath2);

@@ -1251,6 +1251,7 @@ namespace edicenter
             cmd.Parameters.AddWithValue("@item", row[idx + 3].ToString().Trim());
             cmd.Parameters.AddWithValue("@dateFrom", dateFrom);
             cmd.Parameters.AddWithValue("@dateTo", dateTo);
+            cmd.Parameters.AddWithValue("@plant", row[idx + 9].ToString().Trim());
         }
 
         protected void btnApproveAll_Click(object sender, EventArgs e)
@@ -1376,8 +1377,10 @@ namespace edicenter
                     string sysYEAR = System.DateTime.Now.Year.ToString().Substring(2, 2) + sysMONTH + "$";
                     string newMonth = "";
                     // The month gap between the two YYMM blocks is added to the current month. If
-                    // the gap is 1 and the current month is 3, numMonth is 4 and newMonth is "04".
+                    // the gap is 1 and the current month is 3, numMonth is 4 and newMonth is "04". A
+                    // negative gap, as from December to January, counts 12 months on.
                     int newChkM = Convert.ToInt16(tmpToM) - Convert.ToInt16(tmpFrmM);
+                    if (newChkM < 0) newChkM += 12;
                     int numMonth = Convert.ToInt16(DateTime.Now.Month.ToString()) + newChkM;
 
                     // Results of 1-9 get a leading zero, and 10-12 are kept as they are. Larger
@@ -1488,8 +1491,8 @@ namespace edicenter
 
                                 // Only the first address is stored in lstApp, but the whole list
                                 // s4 is passed to the mail call. If the account has no row, s4 is
-                                // empty and indexing it throws.
-                                lstApp.Add(s4[0].ToString());
+                                // empty and an empty address is stored.
+                                lstApp.Add(s4.Count > 0 ? s4[0].ToString() : "");
 
                                 int cntC1 = 0;
 
@@ -1517,12 +1520,14 @@ namespace edicenter
                                     SQL_COLLECT_3 += "AND SANo = @sa AND Item = @item ";
                                     SQL_COLLECT_3 += "AND WorkOn = 1 ";
                                     SQL_COLLECT_3 += "AND (Date BETWEEN @dateFrom AND @dateTo) ";
+                                    SQL_COLLECT_3 += "AND Plant = @plant AND (StatusAck Like '%F1%' OR StatusAck Like '%F0%') AND NOT (StatusAck Like '%W%') AND NOT (StatusAck Like '%FC%') AND NOT (StatusAck Like '%F1*%') AND NOT (StatusAck Like '%F0*%') AND F1Upload = 1 AND ((CKDUpload = 1 AND CKD = 1) OR (F0Upload = 1 AND F0 = 1)) AND (F2Upload IS NULL OR F2Upload <> 1) ";
 
                                     System.Data.SqlClient.SqlDataAdapter objDelData_3 = new System.Data.SqlClient.SqlDataAdapter();
                                     objDelData_3.UpdateCommand = new System.Data.SqlClient.SqlCommand(SQL_COLLECT_3, objConn);
                                     // The SQL parameters come from the same 11-field row as the
-                                    // RFC call: vender at +6, SANo at +2, Item at +3. The dates
-                                    // are the yyyy-MM-dd forms s1 and s2.
+                                    // RFC call: vender at +6, SANo at +2, Item at +3, Plant at +9.
+                                    // The dates are the yyyy-MM-dd forms s1 and s2. Only the rows the
+                                    // selection took are updated, so a cancelled line keeps its status.
                                     AddApproveParameters(objDelData_3.UpdateCommand, sysYEAR.Substring(0, sysYEAR.Length - 1), ss, cntX, s1, s2);
                                     objDelData_3.UpdateCommand.ExecuteNonQuery();
 
@@ -1542,6 +1547,7 @@ namespace edicenter
                                 SQL_COLLECT_3 += "AND SANo = @sa AND Item = @item ";
                                 SQL_COLLECT_3 += "AND WorkOn = 1 ";
                                 SQL_COLLECT_3 += "AND (Date BETWEEN @dateFrom AND @dateTo) ";
+                                SQL_COLLECT_3 += "AND Plant = @plant AND (StatusAck Like '%F1%' OR StatusAck Like '%F0%') AND NOT (StatusAck Like '%W%') AND NOT (StatusAck Like '%FC%') AND NOT (StatusAck Like '%F1*%') AND NOT (StatusAck Like '%F0*%') AND F1Upload = 1 AND ((CKDUpload = 1 AND CKD = 1) OR (F0Upload = 1 AND F0 = 1)) AND (F2Upload IS NULL OR F2Upload <> 1) ";
 
                                 System.Data.SqlClient.SqlDataAdapter objDelData_3 = new System.Data.SqlClient.SqlDataAdapter();
                                 objDelData_3.UpdateCommand = new System.Data.SqlClient.SqlCommand(SQL_COLLECT_3, objConn);
@@ -1573,7 +1579,7 @@ namespace edicenter
                             }
                             dr_mail.Close();
 
-                            lstApp.Add(s4[0].ToString());
+                            lstApp.Add(s4.Count > 0 ? s4[0].ToString() : "");
 
                             int cntC1 = 0;
 
@@ -1595,6 +1601,7 @@ namespace edicenter
                                 SQL_COLLECT_3 += "AND SANo = @sa AND Item = @item ";
                                 SQL_COLLECT_3 += "AND WorkOn = 1 ";
                                 SQL_COLLECT_3 += "AND (Date BETWEEN @dateFrom AND @dateTo) ";
+                                SQL_COLLECT_3 += "AND Plant = @plant AND (StatusAck Like '%F1%' OR StatusAck Like '%F0%') AND NOT (StatusAck Like '%W%') AND NOT (StatusAck Like '%FC%') AND NOT (StatusAck Like '%F1*%') AND NOT (StatusAck Like '%F0*%') AND F1Upload = 1 AND ((CKDUpload = 1 AND CKD = 1) OR (F0Upload = 1 AND F0 = 1)) AND (F2Upload IS NULL OR F2Upload <> 1) ";
 
                                 System.Data.SqlClient.SqlDataAdapter objDelData_3 = new System.Data.SqlClient.SqlDataAdapter();
                                 objDelData_3.UpdateCommand = new System.Data.SqlClient.SqlCommand(SQL_COLLECT_3, objConn);
@@ -1613,6 +1620,7 @@ namespace edicenter
                                 SQL_COLLECT_3 += "AND SANo = @sa AND Item = @item ";
                                 SQL_COLLECT_3 += "AND WorkOn = 1 ";
                                 SQL_COLLECT_3 += "AND (Date BETWEEN @dateFrom AND @dateTo) ";
+                                SQL_COLLECT_3 += "AND Plant = @plant AND (StatusAck Like '%F1%' OR StatusAck Like '%F0%') AND NOT (StatusAck Like '%W%') AND NOT (StatusAck Like '%FC%') AND NOT (StatusAck Like '%F1*%') AND NOT (StatusAck Like '%F0*%') AND F1Upload = 1 AND ((CKDUpload = 1 AND CKD = 1) OR (F0Upload = 1 AND F0 = 1)) AND (F2Upload IS NULL OR F2Upload <> 1) ";
 
                                 System.Data.SqlClient.SqlDataAdapter objDelData_3 = new System.Data.SqlClient.SqlDataAdapter();
                                 objDelData_3.UpdateCommand = new System.Data.SqlClient.SqlCommand(SQL_COLLECT_3, objConn);

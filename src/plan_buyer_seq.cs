@@ -266,8 +266,9 @@ namespace edicenter {
                 
                 // chk is the year difference between the two MMyy halves of StatusAck. It is added
                 // to the current month. For example, in month 11 with chk 1, cur_1 is 12 and
-                // calCurY is "12".
+                // calCurY is "12". A negative difference, as from 12 to 01, counts 12 more.
                 int chk = Convert.ToInt16(dateYearTo) - Convert.ToInt16(dateYearFrm);
+                if (chk < 0) chk += 12;
                 int cur_1 = Convert.ToInt16(System.DateTime.Now.Month.ToString()) + chk;
                 if (cur_1 <= 9) {
                     calCurY = "0" + cur_1.ToString();
@@ -371,10 +372,11 @@ namespace edicenter {
                     // send_mailToPC returning 1. If it returns anything else, the ERP call above
                     // has already been made but the rows and the log are left untouched.
                     if (chk_result1 == 1) {
-                        // The rows are matched by vendor, SA, item, WorkOn and the date range.
+                        // The rows are matched by vendor, SA, item, WorkOn, the date range and the
+                        // filters of the selection above, so a cancelled line keeps its status.
                         // Version is set to '1', and F2Upload = 1 takes the rows out of every FA
                         // selection.
-                        string sql3 = "UPDATE dbo.tb_planing_plan SET Version='1',F2Upload = 1,StatusAck = @status WHERE  Vender = @vender AND SANo = @sa AND Item = @item AND WorkOn = 1 AND (Date BETWEEN @dStr AND @dStp) ";                        
+                        string sql3 = "UPDATE dbo.tb_planing_plan SET Version='1',F2Upload = 1,StatusAck = @status WHERE  Vender = @vender AND SANo = @sa AND Item = @item AND WorkOn = 1 AND (Date BETWEEN @dStr AND @dStp) AND Plant = @plant AND (StatusAck Like '%F1%' OR StatusAck Like '%F0%') AND NOT (StatusAck Like '%W%') AND NOT (StatusAck Like '%FC%') AND NOT (StatusAck Like '%F1*%') AND F1Upload = 1 AND ((CKDUpload = 1 AND CKD = 1) OR (F0Upload = 1 AND F0 = 1)) AND (F2Upload IS NULL OR F2Upload <> 1) ";                        
                         SqlDataAdapter dsX1 = new SqlDataAdapter();
                         dsX1.UpdateCommand = new SqlCommand(sql3, objConn);
                         // The stored StatusAck is the ERP status with its final character dropped,
@@ -387,6 +389,7 @@ namespace edicenter {
                         dsX1.UpdateCommand.Parameters.AddWithValue("@item", Session["selectItem"].ToString().Trim());
                         dsX1.UpdateCommand.Parameters.AddWithValue("@dStr", dStrA);
                         dsX1.UpdateCommand.Parameters.AddWithValue("@dStp", dStpA);
+                        dsX1.UpdateCommand.Parameters.AddWithValue("@plant", Session["id_plant"].ToString().Trim());
                         dsX1.UpdateCommand.ExecuteNonQuery();
                         objConn.Close();
 
@@ -432,7 +435,7 @@ namespace edicenter {
                     chk_result1 = obj_new.send_mailToPC("noreply@supplier-portal.example", lstMail, msg, comMsg1);
 
                     if (chk_result1 == 1) {
-                        string sql3 = "UPDATE dbo.tb_planing_plan SET Version='1',F2Upload = 1,StatusAck = @status WHERE  Vender = @vender AND SANo = @sa AND Item = @item AND WorkOn = 1 AND (Date BETWEEN @dStr AND @dStp) ";                        
+                        string sql3 = "UPDATE dbo.tb_planing_plan SET Version='1',F2Upload = 1,StatusAck = @status WHERE  Vender = @vender AND SANo = @sa AND Item = @item AND WorkOn = 1 AND (Date BETWEEN @dStr AND @dStp) AND Plant = @plant AND (StatusAck Like '%F1%' OR StatusAck Like '%F0%') AND NOT (StatusAck Like '%W%') AND NOT (StatusAck Like '%FC%') AND NOT (StatusAck Like '%F1*%') AND F1Upload = 1 AND ((CKDUpload = 1 AND CKD = 1) OR (F0Upload = 1 AND F0 = 1)) AND (F2Upload IS NULL OR F2Upload <> 1) ";                        
                         SqlDataAdapter dsX1 = new SqlDataAdapter();
                         dsX1.UpdateCommand = new SqlCommand(sql3, objConn);
                         dsX1.UpdateCommand.Parameters.AddWithValue("@status", up_all.Substring(0, (up_all.Length - 1)));
@@ -441,6 +444,7 @@ namespace edicenter {
                         dsX1.UpdateCommand.Parameters.AddWithValue("@item", Session["selectItem"].ToString().Trim());
                         dsX1.UpdateCommand.Parameters.AddWithValue("@dStr", dStrA);
                         dsX1.UpdateCommand.Parameters.AddWithValue("@dStp", dStpA);
+                        dsX1.UpdateCommand.Parameters.AddWithValue("@plant", Session["id_plant"].ToString().Trim());
                         dsX1.UpdateCommand.ExecuteNonQuery();
                         objConn.Close();
 

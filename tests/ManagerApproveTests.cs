@@ -84,6 +84,7 @@ public class ManagerApproveTests
         PlanLine("0000081002", "5581000011", "00010", "2030-06-10", 40, 2m);
         PlanLine("0000081002", "5581000012", "00010", "2030-06-11", 10, 2m, f0: 1);
         PlanLine("0000081002", "5581000013", "00010", "2030-06-12", 10, 2m, ckd: 1);
+        PlanLine("0000081002", "5581000011", "00010", "2030-06-20", 10, 2m, statusAck: "3006$3006$FCMP");   // cancelled by MP_Cancel
         var browser = Search("MGR1001a", "81002", "01-06-2030", "30-06-2030");
         Assert.Equal(3, Rows(browser, "sa").Count);
         // slip: a refusal was saved as an approval
@@ -99,6 +100,7 @@ public class ManagerApproveTests
         Assert.Contains("ZMMI009_8 INSERT_OR_UPDATE=U SA_NO=5581000011 SA_ITEM=00010 STATUS=" + ApprovedStatus("F1*W") + " VERSION=1 MONTH=06 YEAR=2030", SapCalls());
         Assert.Equal(["1", "1", ApprovedStatus("F1*")],
             Db.Rows(Db.Edi, "SELECT Version, F2Upload, StatusAck FROM tb_planing_plan WHERE SANo = '5581000011'")[0].Select(Convert.ToString));
+        Assert.Equal("3006$3006$FCMP", Db.Scalar(Db.Edi, "SELECT StatusAck FROM tb_planing_plan WHERE SANo = '5581000011' AND Date = '2030-06-20'"));
         Assert.DoesNotContain("SA_NO=5581000012", SapCalls());
         Assert.DoesNotContain("SA_NO=5581000013", SapCalls());
         Assert.Equal(1, Convert.ToInt32(Db.Scalar(Db.Edi, "SELECT F0Upload FROM tb_planing_plan WHERE SANo = '5581000012'")));
@@ -137,6 +139,7 @@ public class ManagerApproveTests
         PlanLine("0000081003", "5581000021", "00010", "2030-07-10", 40, 2m);
         PlanLine("0000081003", "5581000021", "00010", "2030-07-20", 60, 2m);
         PlanLine("0000081003", "5581000021", "00020", "2030-07-10", 5, null);
+        PlanLine("0000081003", "5581000021", "00010", "2030-07-15", 10, 2m, statusAck: "3007$3007$FCMP");   // cancelled by MP_Cancel
         var browser = Search("MGR1001i", "81003", "01-07-2030", "31-07-2030");
         browser.Get("plan_approve_item.aspx?DC=5581000021");
         Assert.Equal("5581000021", browser.Text("lblSANo"));
@@ -157,8 +160,8 @@ public class ManagerApproveTests
         BuyerTests.SapAnswer("ZMMI009_8", "{\"E_MESSAGE\": \"Update Acknowledge Complete\"}");
         browser.Post("btnApproveAll");
         Assert.Contains("ZMMI009_8 INSERT_OR_UPDATE=U SA_NO=5581000021 SA_ITEM=00010 STATUS=" + ApprovedStatus("F1*W") + " VERSION=1 MONTH=07 YEAR=2030", SapCalls());
-        Assert.Equal([ApprovedStatus("F1*"), ApprovedStatus("F1*")],
-            Db.Rows(Db.Edi, "SELECT StatusAck FROM tb_planing_plan WHERE SANo = '5581000021' AND Item = '00010'").Select(r => r[0].ToString()));
+        Assert.Equal([ApprovedStatus("F1*"), "3007$3007$FCMP", ApprovedStatus("F1*")],
+            Db.Rows(Db.Edi, "SELECT StatusAck FROM tb_planing_plan WHERE SANo = '5581000021' AND Item = '00010' ORDER BY Date").Select(r => r[0].ToString()));
         Assert.Empty(Rows(browser, "line"));
         Assert.DoesNotContain("SA_ITEM=00020", SapCalls());
     }
