@@ -254,8 +254,8 @@ namespace edicenter
                 {
                     // The three queries match the three events. F1 reads forecast rows from
                     // tb_planing_plan. F2 reads rows still waiting for the vendor (Status_ 'F2').
-                    // The vendor-firm event reads rows already confirmed ('F2*'). All of them also
-                    // include cancelled (FC) rows and leave out rows marked W.
+                    // The vendor-firm event reads rows already confirmed ('F2*'). F1 and vendor-firm
+                    // also include cancelled (FC) rows, and all of them leave out rows marked W.
                     SQL2 = "SELECT indexes AS FileNo,SANo,Item,Sequence,Location,Plant,ArticleMat,MatNo,Description,Date,ReschedDate AS Reschedule,ExmStr AS RescheduleStatus,Qty,Unit,MRPControl,MRPName FROM dbo.tb_planing_plan WHERE Vender = @vender AND WorkOn = 1 AND (Date Between @dateFrom And @dateTo) AND (StatusAck Like '%F1*%' OR StatusAck Like '%FC%') AND NOT (StatusAck Like '%W%') AND (F0 IS NULL OR F0 <> 1) AND SANo = @saNo AND Item = @item GROUP BY indexes,SANo,Item,Sequence,Location,Plant,ArticleMat,MatNo,Description,Date,ReschedDate,ExmStr,Qty,Unit,MRPControl,MRPName ORDER BY Item,Date,Sequence";
                 }
 
@@ -263,9 +263,9 @@ namespace edicenter
                 //frm tb_planing_status 
                 else if (Session["event_f"] == "F2")
                 {
-                    // The column order here is the same as in SetData_Prepare. A sheet exported
-                    // for F2 and uploaded again lines up cell by cell with valueBF.
-                    SQL2 = "SELECT indexes_ AS FileNo_,SANo_,Item_,Sequence_,Location_,Plant_,ArticleMat_,MatNo_,Description_,MRP_Firm_Time_,MRP_Firm_Date_,ReschedDate_ AS Reschedule,ExmStr_ AS RescheduleStatus,MRP_Firm_Qty_,MRP_Firm_Unit_,MRP_Control_,MRP_Name_ FROM dbo.tb_planing_status WHERE VenderID_ = @vender AND WorkOn_ = 1 AND (MRP_Firm_Date_ Between @dateFrom And @dateTo) AND (Status_ = 'F2' OR Status_ Like '%FC%') AND NOT (Status_ Like '%W%') AND SANo_ = @saNo AND Item_ = @item GROUP BY indexes_,SANo_,Item_,Sequence_,Location_,Plant_,ArticleMat_,MatNo_,Description_,MRP_Firm_Time_,MRP_Firm_Date_,ReschedDate_,ExmStr_,MRP_Firm_Qty_,MRP_Firm_Unit_,MRP_Control_,MRP_Name_ ORDER BY Item_,MRP_Firm_Date_,Sequence_";
+                    // The columns, filter and order here are the same as in SetData_Prepare. A sheet
+                    // exported for F2 and uploaded again lines up cell by cell with valueBF.
+                    SQL2 = "SELECT indexes_ AS FileNo_,SANo_,Item_,Sequence_,Location_,Plant_,ArticleMat_,MatNo_,Description_,MRP_Firm_Time_,MRP_Firm_Date_,ReschedDate_ AS Reschedule,ExmStr_ AS RescheduleStatus,MRP_Firm_Qty_,MRP_Firm_Unit_,MRP_Control_,MRP_Name_ FROM dbo.tb_planing_status WHERE VenderID_ = @vender AND WorkOn_ = 1 AND (MRP_Firm_Date_ Between @dateFrom And @dateTo) AND Status_ = 'F2' AND NOT (Status_ Like '%W%') AND SANo_ = @saNo AND Item_ = @item GROUP BY indexes_,SANo_,Item_,Sequence_,Location_,Plant_,ArticleMat_,MatNo_,Description_,MRP_Firm_Time_,MRP_Firm_Date_,ReschedDate_,ExmStr_,MRP_Firm_Qty_,MRP_Firm_Unit_,MRP_Control_,MRP_Name_ ORDER BY Item_,MRP_Firm_Date_,Sequence_";
                 }               
                 else
                 {
@@ -1300,11 +1300,11 @@ namespace edicenter
 
                     if (cr8 != 0)
                     {
-                        // With a dot, Length - po is 1 plus the number of decimals. For example,
-                        // "12.5" gives 2 and "12.500" gives 4, so between 1 and 3 decimals are
-                        // allowed.
+                        // A whole number has no dot and passes. With a dot, Length - po is 1 plus the
+                        // number of decimals. For example, "12.5" gives 2 and "12.500" gives 4, so
+                        // between 1 and 3 decimals are allowed.
                         int po = Tm1.IndexOf(".");
-                        if ((Tm1.Length - po) <= 4 && (Tm1.Length - po) >= 2)
+                        if (po < 0 || ((Tm1.Length - po) <= 4 && (Tm1.Length - po) >= 2))
                         {
 
                         }

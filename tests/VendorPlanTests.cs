@@ -105,6 +105,8 @@ public class VendorPlanTests
         SapAnswer("{\"SA_INFORMATION\": [[\"ok\"]]}");
         var a = Status("0000141003", "5514100005", "00010", "0001", "SK141e", "2031-01-15", "100.000", "F2");
         var c = Status("0000141003", "5514100005", "00010", "0002", "SK141f", "2031-01-16", "1200.500", "F2", time: "09:30:00");
+        var d = Status("0000141003", "5514100005", "00010", "0003", "SK141j", "2031-01-17", "1000", "F2", time: "10:00:00");
+        var x = Status("0000141003", "5514100005", "00010", "0004", "SK141k", "2031-01-18", "100.000", "FCMP");   // cancelled before the vendor confirmed
         Plan("0000141003", "5514100005", "00010", "SK141e", "2031-01-15");
         var b = Search("0000141003", "MP Firm");
         b.Get("plan_order.aspx?DC=551410000510");
@@ -114,8 +116,8 @@ public class VendorPlanTests
         // refused: changed cells, a row count that differs
         b.Get("plan_order.aspx?DC=551410000510");
         b.Post("btnUpExcel");
-        b.Post("btnUpload", file: ("FileUpload1", "f.xlsx", Edit(sheet, ws => { ws.Cell(2, 9).Value = "Gadget"; ws.Cell(3, 14).Value = "1300.500"; })));
-        Assert.Contains("Error มีจำนวน 2 รายการนี้ที่ไม่สามารถทำรายการได้", b.Alerts());
+        b.Post("btnUpload", file: ("FileUpload1", "f.xlsx", Edit(sheet, ws => { ws.Cell(2, 9).Value = "Gadget"; ws.Cell(3, 14).Value = "1300.500"; ws.Cell(4, 9).Value = "Gadget"; })));
+        Assert.Contains("Error มีจำนวน 3 รายการนี้ที่ไม่สามารถทำรายการได้", b.Alerts());
         b.Post("btnUpExcel");
         b.Post("btnUpload", file: ("FileUpload1", "f.xlsx", Edit(sheet, ws => ws.Row(3).Delete())));
         Assert.Contains("error ไม่สามารถอัพโหลดไฟล์ได้ เนื่องจากจำนวนแถวของข้อมูลไม่ตรงกัน", b.Alerts());
@@ -125,9 +127,11 @@ public class VendorPlanTests
         b.Post("btnUpExcel");
         b.Post("btnUpload", file: ("FileUpload1", "f.xlsx", sheet));
         Assert.Empty(b.Alerts());
-        Assert.Equal("พบ 0 ข้อมูล", b.Text("lblResultSearch"));
+        Assert.Equal("พบ 1 ข้อมูล", b.Text("lblResultSearch"));   // the cancelled line
         Assert.Equal(new object[] { "F2*", "100.000", "2031-01-15", "08:00:00", "2401$2402$F2*" }, Firm(a));
         Assert.Equal(new object[] { "F2*", "1200.500", "2031-01-16", "09:30:00", "2401$2402$F2*" }, Firm(c));
+        Assert.Equal(new object[] { "F2*", "1000" }, Firm(d)[..2]);
+        Assert.Equal("FCMP", Firm(x)[0]);
         Assert.Equal(new object[] { "2401$2402$F2*", 1 }, Db.Rows(Db.Edi, "SELECT StatusAck,F2Upload FROM tb_planing_plan WHERE SAKey = 'SK141e'")[0]);
         Assert.Equal("ZMMI009_7 INSERT_OR_UPDATE=U SA_KEY=SK141e STATUS=F2* VERSION=2 QUANTITY=100.000 UPDATE_DELIVERY_DATE_4_F2_STAR=2031-01-15 " +
                      "UPDATE_TIME_4_F2_STAR=08:00:00 SCHEDULING_LINE=0001", Assert.Single(SapCalls("SK141e")));
