@@ -1396,7 +1396,7 @@ namespace edicenter
                     CompressFolder(folder, zipStream, folderOffset);
                 }
             }
-            catch { }
+            catch { throw; }
         }
 
         protected void btnSendMail_Click(object sender, System.EventArgs e)
@@ -1559,8 +1559,9 @@ namespace edicenter
                             if ((ckSHIP == ckLABEL) && (chk2DLCom == ck_q_cpy))
                             {
                                 string nameZIP = obj_new.MRP_FTPDirShip + "/" + Session["selectSA"].ToString() + "/" + Session["ULogin"].ToString().Trim() + "/" + "ShippingAndLabel_" + Session["selectSA"].ToString() + "_" + swDtDL + "_to_" + ewDtDL + "_" + lblMRP.Text.Trim() + "P" + lblPlant.Text.Trim() + "_" + Session["id_vender"].ToString() + ".zip";
-                                FTPDownloadSend_ZIP(obj_new.MRP_FTPDir3 + "/" + Session["selectSA"].ToString() + "/" + Session["ULogin"].ToString().Trim(), nameZIP);
-                                SendShipLabel(nameZIP);
+                                if (FTPDownloadSend_ZIP(obj_new.MRP_FTPDir3 + "/" + Session["selectSA"].ToString() + "/" + Session["ULogin"].ToString().Trim(), nameZIP) == 1)
+                                    SendShipLabel(nameZIP);
+                                else ShowMessage("ผิดพลาด จำนวนไฟล์ไม่สมบูรณ์ โปรดทำรายการใหม่อีกครั้ง", this.Page);
                             }
                             else ShowMessage("ผิดพลาด จำนวนไฟล์ไม่สมบูรณ์ โปรดทำรายการใหม่อีกครั้ง", this.Page);
                         }

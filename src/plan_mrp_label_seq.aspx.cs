@@ -1820,6 +1820,7 @@ namespace edicenter
             }
             catch
             {
+                throw;
             }
         }
         ///Mail Sending Shipping & Label
@@ -1926,8 +1927,9 @@ namespace edicenter
                             string zipPh = obj_new.MRP_FTPDirShip + "/" + Session["selectSA"].ToString() + "/" + Session["ULogin"].ToString().Trim() + "/" + "ShippingAndLabel_" + Session["selectSA"].ToString() + "_" + Session["ShipDate"].ToString().Substring(2, 2) + Session["ShipDate"].ToString().Substring(5, 2) + Session["ShipDate"].ToString().Substring(8, 2) + "_" + lblTime.Text.Substring(0, 2) + lblTime.Text.Substring(3, 2) + lblTime.Text.Substring(6, 2) + "_" + lblMRP.Text + "P" + lblPlant.Text + "_" + Session["id_vender"].ToString() + ".zip"; 
                             // The working folder holds only this request's PDFs, because
                             // CreateDirForSaveFTP emptied it first.
-                            FTPDownloadSend_ZIP(obj_new.MRP_FTPDir3 + "/" + Session["selectSA"].ToString() + "/" + Session["ULogin"].ToString().Trim(), zipPh);
-                            SendShipLabel(zipPh);
+                            if (FTPDownloadSend_ZIP(obj_new.MRP_FTPDir3 + "/" + Session["selectSA"].ToString() + "/" + Session["ULogin"].ToString().Trim(), zipPh) == 1)
+                                SendShipLabel(zipPh);
+                            else ShowMessage("ผิดพลาด จำนวนไฟล์ไม่สมบูรณ์ โปรดทำรายการใหม่อีกครั้ง", this.Page);
                         }
                         else ShowMessage("ผิดพลาด จำนวนไฟล์ไม่สมบูรณ์ โปรดทำรายการใหม่อีกครั้ง", this.Page);
                     }
