@@ -1098,6 +1098,7 @@ namespace edicenter
                     arrText.Add(objReader[0]);
                 }
                 objReader.Close();
+                objConn.Close();
                 if (arrText.Count > 0) w5 = arrText.Count;
                 lblResult1.Visible = false;
                 // The chart is drawn only when at least one plant has rows. With sum 0 a pie would

@@ -1099,6 +1099,7 @@ namespace edicenter
                                     }
                                 }
                                 //== = = =  end loop
+                                objConn.Close();
 
                             }
                             else
@@ -1126,6 +1127,7 @@ namespace edicenter
                 }
                 catch
                 {
+                    objConn.Close();
                     ShowMessage("อัพโหลดไฟล์ไม่สำเร็จ โปรดลองใหม่อีกครั้ง", this.Page);
                 }
 
@@ -1188,6 +1190,7 @@ namespace edicenter
                     valueBF.Add(dr[j]);
             }
             dr.Close();
+            objConn.Close();
 
             if (valueBF.Count > 0)
             {

@@ -274,6 +274,7 @@ namespace edicenter
             }
 
             dr.Close();
+            objConn.Close();
 
             if (valueSC.Count > 0)
             {

@@ -185,6 +185,7 @@ public partial class plan_revise_vender : System.Web.UI.Page
         }
         else
         {
+            objConn.Close();
             Response.Redirect("Default.aspx");
         }
     }

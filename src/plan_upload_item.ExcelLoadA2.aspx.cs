@@ -135,6 +135,7 @@ namespace edicenter
                     }
                 }
                 dr_anv.Close();
+                con_u.Close();
 
                 if (al_tb_mrp_sendemail_vender.Count > 0)
                 {
@@ -190,6 +191,7 @@ namespace edicenter
                     al_phone.Add(dr_v[0].ToString().Trim());
                 }
                 dr_v.Close();
+                con_v.Close();
 
                 if (al_phone.Count > 0)
                 {
