@@ -1243,6 +1243,9 @@ namespace edicenter
         /// These six parameters must match the names in the approve UPDATE text. idx is the start
         /// of an 11-field row in the approve SELECT order.
         /// </summary>
+        /// <summary>The filters of the approve-all selection. An approve UPDATE that appends them changes only the rows that selection took.</summary>
+        private const string SelectedRows = "AND Plant = @plant AND (StatusAck Like '%F1%' OR StatusAck Like '%F0%') AND NOT (StatusAck Like '%W%') AND NOT (StatusAck Like '%FC%') AND NOT (StatusAck Like '%F1*%') AND NOT (StatusAck Like '%F0*%') AND F1Upload = 1 AND ((CKDUpload = 1 AND CKD = 1) OR (F0Upload = 1 AND F0 = 1)) AND (F2Upload IS NULL OR F2Upload <> 1) ";
+
         private static void AddApproveParameters(SqlCommand cmd, string status, ArrayList row, int idx, string dateFrom, string dateTo)
         {
             cmd.Parameters.AddWithValue("@status", status);
@@ -1520,7 +1523,7 @@ namespace edicenter
                                     SQL_COLLECT_3 += "AND SANo = @sa AND Item = @item ";
                                     SQL_COLLECT_3 += "AND WorkOn = 1 ";
                                     SQL_COLLECT_3 += "AND (Date BETWEEN @dateFrom AND @dateTo) ";
-                                    SQL_COLLECT_3 += "AND Plant = @plant AND (StatusAck Like '%F1%' OR StatusAck Like '%F0%') AND NOT (StatusAck Like '%W%') AND NOT (StatusAck Like '%FC%') AND NOT (StatusAck Like '%F1*%') AND NOT (StatusAck Like '%F0*%') AND F1Upload = 1 AND ((CKDUpload = 1 AND CKD = 1) OR (F0Upload = 1 AND F0 = 1)) AND (F2Upload IS NULL OR F2Upload <> 1) ";
+                                    SQL_COLLECT_3 += SelectedRows;
 
                                     System.Data.SqlClient.SqlDataAdapter objDelData_3 = new System.Data.SqlClient.SqlDataAdapter();
                                     objDelData_3.UpdateCommand = new System.Data.SqlClient.SqlCommand(SQL_COLLECT_3, objConn);
@@ -1547,7 +1550,7 @@ namespace edicenter
                                 SQL_COLLECT_3 += "AND SANo = @sa AND Item = @item ";
                                 SQL_COLLECT_3 += "AND WorkOn = 1 ";
                                 SQL_COLLECT_3 += "AND (Date BETWEEN @dateFrom AND @dateTo) ";
-                                SQL_COLLECT_3 += "AND Plant = @plant AND (StatusAck Like '%F1%' OR StatusAck Like '%F0%') AND NOT (StatusAck Like '%W%') AND NOT (StatusAck Like '%FC%') AND NOT (StatusAck Like '%F1*%') AND NOT (StatusAck Like '%F0*%') AND F1Upload = 1 AND ((CKDUpload = 1 AND CKD = 1) OR (F0Upload = 1 AND F0 = 1)) AND (F2Upload IS NULL OR F2Upload <> 1) ";
+                                SQL_COLLECT_3 += SelectedRows;
 
                                 System.Data.SqlClient.SqlDataAdapter objDelData_3 = new System.Data.SqlClient.SqlDataAdapter();
                                 objDelData_3.UpdateCommand = new System.Data.SqlClient.SqlCommand(SQL_COLLECT_3, objConn);
@@ -1601,7 +1604,7 @@ namespace edicenter
                                 SQL_COLLECT_3 += "AND SANo = @sa AND Item = @item ";
                                 SQL_COLLECT_3 += "AND WorkOn = 1 ";
                                 SQL_COLLECT_3 += "AND (Date BETWEEN @dateFrom AND @dateTo) ";
-                                SQL_COLLECT_3 += "AND Plant = @plant AND (StatusAck Like '%F1%' OR StatusAck Like '%F0%') AND NOT (StatusAck Like '%W%') AND NOT (StatusAck Like '%FC%') AND NOT (StatusAck Like '%F1*%') AND NOT (StatusAck Like '%F0*%') AND F1Upload = 1 AND ((CKDUpload = 1 AND CKD = 1) OR (F0Upload = 1 AND F0 = 1)) AND (F2Upload IS NULL OR F2Upload <> 1) ";
+                                SQL_COLLECT_3 += SelectedRows;
 
                                 System.Data.SqlClient.SqlDataAdapter objDelData_3 = new System.Data.SqlClient.SqlDataAdapter();
                                 objDelData_3.UpdateCommand = new System.Data.SqlClient.SqlCommand(SQL_COLLECT_3, objConn);
@@ -1620,7 +1623,7 @@ namespace edicenter
                                 SQL_COLLECT_3 += "AND SANo = @sa AND Item = @item ";
                                 SQL_COLLECT_3 += "AND WorkOn = 1 ";
                                 SQL_COLLECT_3 += "AND (Date BETWEEN @dateFrom AND @dateTo) ";
-                                SQL_COLLECT_3 += "AND Plant = @plant AND (StatusAck Like '%F1%' OR StatusAck Like '%F0%') AND NOT (StatusAck Like '%W%') AND NOT (StatusAck Like '%FC%') AND NOT (StatusAck Like '%F1*%') AND NOT (StatusAck Like '%F0*%') AND F1Upload = 1 AND ((CKDUpload = 1 AND CKD = 1) OR (F0Upload = 1 AND F0 = 1)) AND (F2Upload IS NULL OR F2Upload <> 1) ";
+                                SQL_COLLECT_3 += SelectedRows;
 
                                 System.Data.SqlClient.SqlDataAdapter objDelData_3 = new System.Data.SqlClient.SqlDataAdapter();
                                 objDelData_3.UpdateCommand = new System.Data.SqlClient.SqlCommand(SQL_COLLECT_3, objConn);
