@@ -1221,10 +1221,10 @@ namespace edicenter
                     }
 
                     int co = 0;
-                    // From June onward the year part of the target is the next year. For example,
-                    // in 2024 with month >= 6, yy1 is "25". The year difference ym1 from the
-                    // status is not used here.
-                    if (Convert.ToInt32(cMNnow) >= 6) co = 1;
+                    // The year part of the target is the next year when mm12 passed December. For
+                    // example, in November 2024 with a gap of 2, yy1 is "25". The year difference
+                    // ym1 from the status is not used here.
+                    if (mm12 > 12) co = 1;
                     else co = 0;
 
                     int tt1 = System.Convert.ToInt16(System.DateTime.Now.Year.ToString().Substring(2, 2)) + co;

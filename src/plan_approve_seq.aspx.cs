@@ -363,9 +363,10 @@ namespace edicenter
 						CheckUpdate_CycleMM = "0" + CheckUpdate_CycleMM;
 					}
 
-					// The cycle year is the current year plus one from month 6 onward and the
-					// current year before that. diff_mm is reused only as that 0/1 increment.
-					if (Convert.ToInt32(PMonth) >= 6)
+					// The cycle year is the current year plus one when the cycle month passed
+					// December and the current year otherwise. diff_mm is reused only as that 0/1
+					// increment.
+					if (diff_totalCycle > 12)
 						diff_mm = 1;
 					else
 						diff_mm = 0;

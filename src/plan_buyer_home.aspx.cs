@@ -1367,7 +1367,7 @@ namespace edicenter
                     string tmpToY = datTo.Substring(0, 2);
 
                     // This value is overwritten further down before it is used. The year offset
-                    // actually comes from the current month.
+                    // actually comes from the month sum numMonth.
                     int numChkM = Convert.ToInt16(tmpToY) - Convert.ToInt16(tmpFrmY);
 
                     string sysMONTH = System.DateTime.Now.Month.ToString();
@@ -1405,10 +1405,10 @@ namespace edicenter
                         newMonth = "0" + newMonth;
                     }
 
-                    // The year of the second block is the current year plus 1 from month 6 onward,
-                    // and the current year before that. The years stored in StatusAck are not used
-                    // here.
-                    if (Convert.ToInt32(sysMONTH) < 6) numChkM = 0; else numChkM = 1;
+                    // The year of the second block is the current year plus 1 when numMonth passed
+                    // December, and the current year otherwise. The years stored in StatusAck are
+                    // not used here.
+                    if (numMonth <= 12) numChkM = 0; else numChkM = 1;
 
                     int sysYear = Convert.ToInt16((System.DateTime.Now.Year.ToString()).Substring(2, 2)) + numChkM;
                     string newYear = sysYear.ToString();

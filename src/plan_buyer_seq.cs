@@ -258,8 +258,8 @@ namespace edicenter {
                 // The status sent to the ERP is built in pieces: "yyMM$" for today, then "yy" and
                 // "MM" for the target period, then "$F0*W" or "$F1*W". Worked example: on
                 // 2025-07-15, with a StatusAck whose two MMyy halves share a year (chk = 0),
-                // calCurY is "07", calMonth becomes 1 because July is 6 or later, cal_2 is "26",
-                // and for a non-F0 row the result is "2507$2607$F1*W".
+                // calCurY is "07", calMonth becomes 0 because cur_1 does not pass 12, cal_2 is "25",
+                // and for a non-F0 row the result is "2507$2507$F1*W".
                 string up_all = System.DateTime.Now.Year.ToString().Substring(2, 2) + calCurM + "$";
 
                 string calCurY = "";
@@ -289,9 +289,9 @@ namespace edicenter {
                 }
 
                 // This reassigns calMonth. The month difference worked out above is discarded, and
-                // only the current month decides whether the year part moves ahead by one: June or
-                // later adds 1, earlier adds 0.
-                if (Convert.ToInt32(calCurM) >= 6)
+                // only the month sum decides whether the year part moves ahead by one: past
+                // December adds 1, otherwise 0.
+                if (cur_1 > 12)
                     calMonth = 1;
                 else
                     calMonth = 0;
@@ -380,7 +380,7 @@ namespace edicenter {
                         SqlDataAdapter dsX1 = new SqlDataAdapter();
                         dsX1.UpdateCommand = new SqlCommand(sql3, objConn);
                         // The stored StatusAck is the ERP status with its final character dropped,
-                        // so "2507$2607$F1*W" is saved as "2507$2607$F1*". The saved value
+                        // so "2507$2507$F1*W" is saved as "2507$2507$F1*". The saved value
                         // contains "F1*" and F2Upload becomes 1, so the FA queries never list
                         // these rows again.
                         dsX1.UpdateCommand.Parameters.AddWithValue("@status", up_all.Substring(0, (up_all.Length - 1)));

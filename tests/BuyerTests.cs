@@ -62,12 +62,8 @@ public class BuyerTests
             : System.Net.WebUtility.UrlDecode(m.Groups[2].Value.Replace("=", "%").Replace("_", " "))).Trim();
     }
 
-    /// <summary>The status the approve sends to SAP for a plan whose two months are gap apart.</summary>
-    static string Approved(int gap)
-    {
-        var now = DateTime.Now;
-        return $"{now:yyMM}${now.Year % 100 + (now.Month >= 6 ? 1 : 0)}{(now.Month + gap - 1) % 12 + 1:00}$F1*W";
-    }
+    /// <summary>The status the approve sends to SAP for a plan whose two months are gap apart: this month, then gap months on.</summary>
+    static string Approved(int gap) => $"{DateTime.Now:yyMM}${DateTime.Now.AddMonths(gap):yyMM}$F1*W";
 
     /// <summary>The texts of the repeater cells with this class, in row order.</summary>
     public static List<string> Cells(string html, string cls) =>
@@ -125,7 +121,7 @@ public class BuyerTests
         Seed.User("A73P1001", "secret1234", "3", "1001", email: "");
         Plan("5572000001", "00010", "0000072001", "2031-03-10", 2m, mrp: "A72");
         Plan("5572000002", "00020", "0000072001", "2031-03-10", 2m, mrp: "A73");
-        Plan("5572000003", "00030", "0000072001", "2031-03-10", 2m, mrp: "A75");   // its planner has no account
+        Plan("5572000003", "00030", "0000072001", "2031-03-10", 2m, mrp: "A75", status: "3103$3103$F1");   // its planner has no account
         Plan("5572000001", "00010", "0000072001", "2031-03-20", 2m, mrp: "A72", status: "3103$3104$FCMG");   // cancelled by BU_Cancel
         var b = Buyer("pcapprove");
         Search(b, "1001", "72001", "Approve", "01-03-2031", "31-03-2031");
@@ -143,8 +139,8 @@ public class BuyerTests
         var call = SapCalls("ZMMI009_8", "5572000001").Last();
         Assert.Equal($"ZMMI009_8 INSERT_OR_UPDATE=U SA_NO=5572000001 SA_ITEM=00010 STATUS={Approved(1)} VERSION=1 MONTH=03 YEAR=2031", call);
         // every SA is approved, also those whose planner could not be mailed; the cancelled line stays cancelled
-        foreach (var sa in new[] { "5572000001", "5572000002", "5572000003" })
-            Assert.Equal([Approved(1)[..^1], 1, "1"], Db.Rows(Db.Edi, "SELECT StatusAck, F2Upload, Version FROM tb_planing_plan WHERE SANo = @p0", sa)[0]);
+        foreach (var (sa, gap) in new[] { ("5572000001", 1), ("5572000002", 1), ("5572000003", 0) })
+            Assert.Equal([Approved(gap)[..^1], 1, "1"], Db.Rows(Db.Edi, "SELECT StatusAck, F2Upload, Version FROM tb_planing_plan WHERE SANo = @p0", sa)[0]);
         Assert.Equal("3103$3104$FCMG", Db.Scalar(Db.Edi, "SELECT StatusAck FROM tb_planing_plan WHERE SANo = '5572000001' AND Date = '2031-03-20'"));
         var mail = Assert.Single(Mails("planner72@company.example"));
         Assert.Contains("Vender ID:0000072001 SA No:5572000001 01-03-2031 to 31-03-2031", Subject(mail));
@@ -156,8 +152,8 @@ public class BuyerTests
     {
         SapLogon();
         Seed.User("A74P1001", "secret1234", "3", "1001", email: "planner74@company.example");
-        Plan("5574000001", "00010", "0000074001", "2031-03-05", null, 4, mrp: "A74");
-        Plan("5574000001", "00010", "0000074001", "2031-03-20", null, 6, mrp: "A74");
+        Plan("5574000001", "00010", "0000074001", "2031-03-05", null, 4, status: "3103$3103$F1", mrp: "A74");
+        Plan("5574000001", "00010", "0000074001", "2031-03-20", null, 6, status: "3103$3103$F1", mrp: "A74");
         Plan("5574000001", "00020", "0000074001", "2031-03-20", 1.5m, 2, mrp: "A74");
         Plan("5574000001", "00010", "0000074001", "2031-03-12", null, 3, mrp: "A74", status: "3103$3104$FCMG");   // cancelled by BU_Cancel
         var b = Buyer("pcitem");
@@ -185,8 +181,8 @@ public class BuyerTests
         SapAnswer("ZMMI009_8", "{\"E_MESSAGE\": \"Update Acknowledge Complete\"}");
         b.Post("btnApproveAll");
         Assert.Equal("พบ 0 ข้อมูล", b.Text("lblResultSearch"));
-        Assert.Contains($"SA_NO=5574000001 SA_ITEM=00010 STATUS={Approved(1)} ", SapCalls("ZMMI009_8", "5574000001").Last());
-        Assert.Equal([Approved(1)[..^1], Approved(1)[..^1], "3103$3104$F1", "3103$3104$FCMG"],
+        Assert.Contains($"SA_NO=5574000001 SA_ITEM=00010 STATUS={Approved(0)} ", SapCalls("ZMMI009_8", "5574000001").Last());
+        Assert.Equal([Approved(0)[..^1], Approved(0)[..^1], "3103$3104$F1", "3103$3104$FCMG"],
                      Db.Rows(Db.Edi, "SELECT StatusAck FROM tb_planing_plan WHERE SANo = '5574000001' ORDER BY indexes").Select(r => r[0]));
         Assert.Single(Mails("planner74@company.example"));
     }

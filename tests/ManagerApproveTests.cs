@@ -47,7 +47,7 @@ public class ManagerApproveTests
     static string ApprovedStatus(string marker)
     {
         var now = DateTime.Now;
-        return now.ToString("yyMM") + "$" + (now.Year % 100 + (now.Month >= 6 ? 1 : 0)) + now.ToString("MM") + "$" + marker;
+        return now.ToString("yyMM") + "$" + now.ToString("yyMM") + "$" + marker;
     }
 
     [Fact]
