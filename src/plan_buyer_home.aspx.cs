@@ -823,6 +823,7 @@ namespace edicenter
                 ss.Add(dr_conn[10]);
             }
             dr_conn.Close();
+            objConn.Close();
             // Approve All is offered only for FA results with at least one row.
             if (ss.Count > 0)
             {
@@ -1478,6 +1479,7 @@ namespace edicenter
                                 string user1 = ss[cntX + 7].ToString() + "P" + ss[cntX + 9].ToString();
                                 // A new connection replaces objConn for the mail lookup. The
                                 // approve UPDATE below runs on this same connection.
+                                objConn.Close();
                                 objConn = new System.Data.SqlClient.SqlConnection(obj_new.str_con());
                                 objConn.Open();
 
@@ -1568,6 +1570,7 @@ namespace edicenter
                             lstApp.Add(ss[cntX + 8].ToString());
 
                             string user1 = ss[cntX + 7].ToString() + "P" + ss[cntX + 9].ToString();
+                            objConn.Close();
                             objConn = new System.Data.SqlClient.SqlConnection(obj_new.str_con());
                             objConn.Open();
 
@@ -1664,6 +1667,7 @@ namespace edicenter
                                 lstApp.Add(ss[cntX + 8].ToString());
 
                                 string user1 = ss[cntX + 7].ToString() + "P" + ss[cntX + 9].ToString();
+                                objConn.Close();
                                 objConn = new System.Data.SqlClient.SqlConnection(obj_new.str_con());
                                 objConn.Open();
 
@@ -1736,6 +1740,7 @@ namespace edicenter
                             lstApp.Add(ss[cntX + 8].ToString());
 
                             string user1 = ss[cntX + 7].ToString() + "P" + ss[cntX + 9].ToString();
+                            objConn.Close();
                             objConn = new System.Data.SqlClient.SqlConnection(obj_new.str_con());
                             objConn.Open();
 
@@ -1804,6 +1809,7 @@ namespace edicenter
                 }
                 // The grid is rebuilt with the same session filters, so approved rows drop out of
                 // the FA list.
+                objConn.Close();
                 BindData_New();
             }
             else
@@ -1811,6 +1817,7 @@ namespace edicenter
                 // No pending rows were found. The flag makes the next Page_Load show the failure
                 // alert once, and it is reset to "1" there.
                 Session["CheckMP_Confirm"] = "0";
+                objConn.Close();
                 Response.Redirect("Default.aspx");
             }
         }
@@ -1830,6 +1837,7 @@ namespace edicenter
 
             try
             {
+                objConn.Close();
                 objConn = new System.Data.SqlClient.SqlConnection(obj_new.str_con());
                 objConn.Open();
 
@@ -1850,6 +1858,7 @@ namespace edicenter
             }
             catch
             {
+                objConn.Close();
                 objConn = new System.Data.SqlClient.SqlConnection(obj_new.str_con());
                 objConn.Open();
 

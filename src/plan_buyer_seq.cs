@@ -462,6 +462,7 @@ namespace edicenter {
                 // When no row qualifies, a flag of "0" is left for Page_Load. On the next load it
                 // shows the alert once and resets the flag to "1".
                 Session["CheckMP_Confirm"] = "0";
+                objConn.Close();
                 Response.Redirect("Default.aspx");
             }
 

@@ -352,8 +352,7 @@ namespace edicenter
                 dt += Session["dateStp"].ToString().Trim().Substring(0, 2);
             }
 
-            // The connection is kept in the objConn field and is not closed here. The upload path
-            // opens its own connection.
+            // The connection is closed after binding. The upload path opens its own connection.
             objConn = new SqlConnection(obj_new.str_con());
             objConn.Open();
 
@@ -390,6 +389,7 @@ namespace edicenter
             myRepeater.DataBind();
             objDR.Close();
             objDR = null;
+            objConn.Close();
 
             // The Thai text reports the row count.
             lblResultSearch.Text = "พบ " + Convert.ToString(myRepeater.Items.Count) + " ข้อมูล";
@@ -1127,7 +1127,7 @@ namespace edicenter
                                         }
                                     }
                                 }
-
+                                objConn.Close();
                             }
                             else
                             {
@@ -1152,6 +1152,7 @@ namespace edicenter
                 }
                 catch
                 {
+                    objConn.Close();
                     ShowMessage("อัพโหลดไฟล์ไม่สำเร็จ โปรดลองใหม่อีกครั้ง", this.Page);                    
                 }
             }
@@ -1206,6 +1207,7 @@ namespace edicenter
                 }
             }
             objDR.Close();
+            objConn.Close();
 
             if (valueBF.Count > 0)
             {

@@ -209,6 +209,7 @@ namespace edicenter
             }
             else
             {
+                objConn.Close();
                 Response.Redirect("Default.aspx");
             }
         }
